@@ -1,0 +1,6 @@
+public class CheckEnemyPos
+{
+    public CheckEnemyPos()
+    {
+    }
+}

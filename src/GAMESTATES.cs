@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Values count up from -2: WAITING is -1, MENU 0, PLAYING 2, TOMENU 5. A default GAMESTATES
+/// therefore reads as MENU.
+/// </summary>
+public enum GAMESTATES
+{
+GAMESTATE_CANCEL = -2,
+GAMESTATE_WAITING,   
+GAMESTATE_MENU,
+GAMESTATE_READY,
+GAMESTATE_PLAYING,
+GAMESTATE_PAUSING,
+GAMESTATE_END,
+GAMESTATE_TOMENU,
+
+}

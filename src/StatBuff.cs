@@ -1,0 +1,151 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Timed stat change added at runtime. It removes itself when its duration ends or when the object
+/// is disabled.
+/// </summary>
+public class StatBuff : MonoBehaviour
+{
+    public float duration;
+    public float startTime;
+    public float repeatTime;
+    PlayerControl target;
+    public BuffType buffType;
+    public float buffValue;
+    public string effectId;
+    GameObject effectObject;
+    private float slowdownValue;
+
+    
+    public void Init(BuffType buffType,float duration, int startTime, int repeatTime, float buffValue, string effectId, PlayerControl playerControl)
+    {
+        target = playerControl;
+        this.buffType = buffType;
+        this.duration = duration;
+        this.startTime = startTime;
+        this.repeatTime = repeatTime;
+        this.buffValue = buffValue;
+        this.effectId = effectId;
+        // Looked up once, switched on at each apply and off at the end. SetActive is called on it
+        // without a check, so it must exist.
+        effectObject = target.data.GetSkillFXObject(effectId);
+
+
+        ActiveBuff();
+    }
+
+    void OnDisable()
+    {
+        // Cancels the pending ticks and end call and removes the component. The stat reversal in
+        // EndEffect does not run on this path.
+        CancelInvoke();
+        Destroy(this);
+    }
+
+    // Activate the effect
+    void ActiveBuff()
+    {
+        // A repeat of 1 ticks every second until the duration ends. A repeat of 0 applies once
+        // after startTime.
+        if (repeatTime > 0.0f)
+        {
+            InvokeRepeating("ApplyEffect", startTime, repeatTime);
+        }
+        else
+        {
+            Invoke("ApplyEffect", startTime);
+        }
+
+        Invoke("EndEffect", duration);
+    }
+
+    // The effect itself.
+    protected virtual void ApplyEffect()
+    {
+        switch (buffType)
+        {
+            case BuffType.hp:
+                target.hpNRage.UpdateHpValues((int)Math.Round(buffValue), 1, HitType.Normal, true);
+                break;
+            case BuffType.rage:
+                target.hpNRage.UpdateRgValues((int)buffValue);
+                break;
+            case BuffType.atk:
+                target.skill.AddAtk += buffValue; 
+                break;
+            case BuffType.feeling:
+                break;
+            case BuffType.force:
+                target.skill.buffForce += buffValue;
+                break;
+            case BuffType.mass:
+                Debug.Log("mass1 " + target.rigid.mass);
+                target.rigid.mass += buffValue;
+                Debug.Log("mass2 " + target.rigid.mass);
+                break;
+            case BuffType.friction:
+                break;
+            case BuffType.elasticity:
+                break;
+            case BuffType.giddy:
+                target.movement.enableMove = false;
+                break;
+            case BuffType.retaliate:
+                break;
+            case BuffType.speed:
+                // The change is a fraction of base moveForce, stored so EndEffect removes the same
+                // amount. Base 100 with speed -0.3 adds -30.
+                slowdownValue = target.data.moveForce * buffValue;
+                target.movement.moveForce += slowdownValue;
+                break;
+        }
+        effectObject.SetActive(true);
+    }
+
+    // This stops the effect.
+    protected virtual void EndEffect()
+    {
+        // Only one-shot buffs are reverted. Repeating hp and rage ticks stay applied.
+        if (repeatTime == 0)
+        {
+            switch (buffType)
+            {
+                case BuffType.hp:
+                    break;
+                case BuffType.rage:
+                    break;
+                case BuffType.atk:
+                    target.skill.AddAtk -= buffValue; //Back to default
+                    break;
+                case BuffType.feeling:
+                    break;
+                case BuffType.force:
+                    target.skill.buffForce -= buffValue;//Back to default
+                    break;
+                case BuffType.mass:
+                    target.rigid.mass -= buffValue;
+                    break;
+                case BuffType.friction:
+                    break;
+                case BuffType.elasticity:
+                    break;
+                case BuffType.giddy:
+                    // Lifts the movement lock set by giddy.
+                    target.movement.enableMove = true;
+                    break;
+                case BuffType.retaliate:
+                    break;
+                case BuffType.speed:
+                    target.movement.moveForce -= slowdownValue;
+                    break;
+            }
+        }
+
+        effectObject.SetActive(false);
+        CancelInvoke();
+
+        Destroy(this); // End the buff
+    }
+ 
+}
