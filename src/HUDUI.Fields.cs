@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class HUDUI
+{
+    Vector3 playerScreenPos, TargetScreenPos;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class MiniPlayer
+{
+    Vector3 movement;
+}

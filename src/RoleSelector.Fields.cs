@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class RoleSelector
+{
+    Vector3 mouseTouch, mouseEnd;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class RotateObject
+{
+    Vector3 mouseOrigin;
+}
