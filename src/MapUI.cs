@@ -68,6 +68,10 @@ public class MapUI : MonoBehaviour {
     /// quicklyStages by ids of the same type, so it has to match the type Awake used.
     /// </summary>
     private byte MapType = 101;
+    /// <summary>
+    /// Stage type groups of get_Stage_TypeOf that the map can show.
+    /// </summary>
+    public enum FogType : byte { Stage = 101 }
 
     private Dictionary<int, Dictionary<int, short>> stageScore;
     private int stageID;
@@ -220,9 +224,9 @@ public class MapUI : MonoBehaviour {
 
     private void SetActorSwitch(bool isOpen) {
         if (MenuUI.ins() != null) {
-            MenuUI.ins().panel_Actor.Display(!isOpen ? ActorUI.DisplayOption.Actor_Only : ActorUI.DisplayOption.All);
+            MenuUI.ins().panel_Actor.Display(!isOpen ? ActorUI.DisplayOption.Actor : ActorUI.DisplayOption.All);
         } else if (NoviceUI.ins() != null) {
-            NoviceUI.ins().panel_Actor.Display(!isOpen ? ActorUI.DisplayOption.Actor_Only : ActorUI.DisplayOption.All);
+            NoviceUI.ins().panel_Actor.Display(!isOpen ? ActorUI.DisplayOption.Actor : ActorUI.DisplayOption.All);
         }
     }
 
@@ -430,9 +434,9 @@ public class MapUI : MonoBehaviour {
 
     private void SetActorObjectSwitch(bool isActive) {
         if (MenuUI.ins() != null) {
-            MenuUI.ins().panel_Actor.Display(!isActive ? ActorUI.DisplayOption.Actor_Only : ActorUI.DisplayOption.All);
+            MenuUI.ins().panel_Actor.Display(!isActive ? ActorUI.DisplayOption.Actor : ActorUI.DisplayOption.All);
         } else if(NoviceUI.ins() != null) {
-            NoviceUI.ins().panel_Actor.Display(!isActive ? ActorUI.DisplayOption.Actor_Only : ActorUI.DisplayOption.All);
+            NoviceUI.ins().panel_Actor.Display(!isActive ? ActorUI.DisplayOption.Actor : ActorUI.DisplayOption.All);
         }
     }
     /// <summary>

@@ -605,7 +605,7 @@ public class NoviceUI : MonoBehaviour
             Steps++;
             btn_Global.gameObject.SetActive(true);
             actorTeacher.SetActive(true);
-            panel_Map.SetMapType(MapUI.FogType.Stage);
+            panel_Map.SetMapType((byte)MapUI.FogType.Stage);
             panel_Town.SetActive(false);
             panel_Map.gameObject.SetActive(true);
             panel_Actor.gameObject.SetActive(false);

@@ -119,8 +119,8 @@ namespace InventorySys
                 if (IsSkill == true)
                 {
                     LoadAttribute();
-                    panel_PictureSign.SetActive(obj_Slot.skillItem.type != ItemType.Normal);
-                    if (obj_Slot.skillItem.type == ItemType.Bullet)
+                    panel_PictureSign.SetActive(obj_Slot.skillItem.type != ItemType.a);
+                    if (obj_Slot.skillItem.type == ItemType.b)
                     {
                         //PictureSign
                         txt_SignTitle.text = Localization.ins().Get_Text("skilltriggersign");
@@ -175,7 +175,7 @@ namespace InventorySys
                             img_SubProject.sprite = SpriteManager.ins().LoadSkillSubProject(obj_Slot.skillItem.subproject);
                         }
                     }
-                    else if (obj_Slot.skillItem.type == ItemType.Passive)
+                    else if (obj_Slot.skillItem.type == ItemType.p)
                     {   //BUFF顯示
                         //PictureSign
                         txt_SignTitle.text = Localization.ins().Get_Text("skillstatuseffect");
@@ -236,7 +236,7 @@ namespace InventorySys
                     equipFrame.DisplayAttribute(AttributeType.TARGET_RA, NowSkill.target_ra, float.Parse(NextSkill["target_ra"]) - NowSkill.target_ra, 5);
                     equipFrame.DisplayAttribute(AttributeType.CD, NowSkill.cd, float.Parse(NextSkill["cd"]) - NowSkill.cd, 6);
                     // The last argument is the display order; non-passive skills skip slot 7.
-                    if (NowSkill.type == ItemType.Passive)
+                    if (NowSkill.type == ItemType.p)
                         equipFrame.DisplayAttribute(AttributeType.PERCENT, NowSkill.percent, float.Parse(NextSkill["percent"]) - NowSkill.percent, 7);
 
                     equipFrame.DisplayAttribute(AttributeType.FORCE_DEFENSE, NowSkill.force_defense, float.Parse(NextSkill["force_defense"]) - NowSkill.force_defense, 8);
@@ -250,7 +250,7 @@ namespace InventorySys
             equipFrame.DisplayAttribute(AttributeType.SELF_RC, Mathf.Abs(NowSkill.self_rc), null, 4);
             equipFrame.DisplayAttribute(AttributeType.TARGET_RA, NowSkill.target_ra, null, 5);
             equipFrame.DisplayAttribute(AttributeType.CD, NowSkill.cd, null, 6);
-            if (NowSkill.type == ItemType.Passive)
+            if (NowSkill.type == ItemType.p)
                 equipFrame.DisplayAttribute(AttributeType.PERCENT, NowSkill.percent, null, 7);
             equipFrame.DisplayAttribute(AttributeType.FORCE_DEFENSE, NowSkill.force_defense, null, 8);
             equipFrame.DisplayAttribute(AttributeType.ATK_DEFENSE, NowSkill.atk_defense, null, 9);
