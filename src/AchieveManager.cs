@@ -635,7 +635,17 @@ public class AchieveManager : MonoBehaviour
 	}
 	/*--*/
     /*{邀請碼*/
-    public void SetRecommenderSuccess() { }
+    public void SetRecommenderSuccess()
+    {
+        // Entering a code reaches the items of the enter-a-code theme; InvitationCodeUI shows them on Refresh.
+        MissionManager.MissionStruct.ThemeStruct theme = Achievement.GetThemeStruct((int)AchieveOption.WriteFriendCode);
+        if (theme != null)
+        {
+            foreach (MissionManager.MissionStruct.ItemInfo item in theme.GetAll())
+                item.Reached();
+        }
+        Achievement.Refresh();
+    }
     /*--*/
     private void Awake()
 	{

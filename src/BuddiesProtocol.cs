@@ -435,7 +435,7 @@ public class BuddiesProtocol : BaseProtocol
                 // the reply. If a second start request goes out before this reply arrives, the
                 // later flag decides both the Friend data and the battle state.
                 OptionSetting.ins().friendData = new Friend(resp, isGlobal);
-                OptionSetting.ins().LoadPVFBattle(isGlobal ? BattleState.PVFG : BattleState.PVF);
+                OptionSetting.ins().LoadPVFBattle(isGlobal ? BattleState.PVG : BattleState.PVF);
 
                 break;
 

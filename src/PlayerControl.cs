@@ -28,6 +28,8 @@ public class PlayerControl : MonoBehaviour
     
     public bool isPlayer;
     public bool lose;
+    [HideInInspector]
+    public bool IsAttacker; // set when this fighter lands a B skill; the last attacker, for ring-out judging
 
     [HideInInspector]
     public Transform target;

@@ -1293,6 +1293,14 @@ public class PlayerManager : MonoBehaviour
         return equipSkills;
     }
 
+    /// <summary>
+    /// Skill slots of all groups together (five per group).
+    /// </summary>
+    public int GetPassiveGroupCount()
+    {
+        return equipSkills.Count;
+    }
+
     public List<SkillItem> GetCurrentEquipSkills()
     {
         List<SkillItem> ski = new List<SkillItem>();
