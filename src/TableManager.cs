@@ -90,6 +90,13 @@ public class TableManager
 
 	private CSVReader _pvp_substitute_ai_value;
 
+	//段位表
+	private CSVReader _rank;
+
+	private CSVReader _ranking_score;
+
+	private CSVReader _rank_prompt_message_id;
+
     //讀取本地語言時用
     public string language = string.Empty;
 
@@ -98,8 +105,7 @@ public class TableManager
 	/// </summary>
 	private static TableManager pIns = new TableManager();
 	/// <summary>
-	/// Shared scratch fields. get_Rank_List, get_Rank_Data, get_Ranking_Score and
-	/// get_Rank_Prompt_Message_ID read whatever the last getter left here.
+	/// Shared scratch fields.
 	/// </summary>
 	private static List<Dictionary<string, string>> _content = new List<Dictionary<string, string>>();
 	private static Dictionary<string, Dictionary<string, string>> _dictionaryContent 
@@ -136,6 +142,7 @@ public class TableManager
         // null, and the log line then throws.
         languagesetting = SaveDataSystem.LoadGame("GameSetting") as InGameSetting;
         UnityEngine.Debug.Log("Language setting " + languagesetting.Language);
+        Localization.ins().LanguageSetting = languagesetting.Language;
 
         // The column read from the language table is the one named by the saved Language setting.
         _localText = new CSVReader();//多国翻译
@@ -145,6 +152,7 @@ public class TableManager
 		_character.ReadAllTable ("_character");
 
 		_level = new CSVReader();
+		_level.ReadAllTable ("_level");
 
 		_stage = new CSVReader();
 		_stage.ReadAllTable ("_stage");
@@ -162,8 +170,10 @@ public class TableManager
 		_effects.ReadAllTable ("_effect");
 
 		_chrse = new CSVReader();
+		_chrse.ReadAllTable ("_chrse");
 
 		_avatars = new CSVReader();
+		_avatars.ReadAllTable ("_avatars");
 
 		_symbol_id = new CSVReader();
 		_symbol_id.ReadAllTable ("_symbol_id");
@@ -178,18 +188,25 @@ public class TableManager
 		_ai.ReadAllTable ("_ai");
 
 		_attribute = new CSVReader();
+		_attribute.ReadAllTable ("_attribute");
 
 		_simulation_ai = new CSVReader();
+		_simulation_ai.ReadAllTable ("_simulation_ai");
 
 		_pvf_ai_value_friend = new CSVReader();
+		_pvf_ai_value_friend.ReadAllTable ("_pvf_ai_value_friend");
 
 		_pvf_ai_value = new CSVReader();
+		_pvf_ai_value.ReadAllTable ("_pvf_ai_value");
 
 		_pvf_enemy = new CSVReader();
+		_pvf_enemy.ReadAllTable ("_pvf_enemy");
 
 		_pvp_substitute_ai_value = new CSVReader();
+		_pvp_substitute_ai_value.ReadAllTable ("_pvp_substitute_ai_value");
 
 		_stage_star_rating = new CSVReader();
+		_stage_star_rating.ReadAllTable ("_stage_star_rating");
 
 		_status_effects = new CSVReader();
 		_status_effects.ReadAllTable ("_status_effects");
@@ -202,21 +219,37 @@ public class TableManager
 		_server_ref.ReadAllTable ("_server_ref");
 
 		_mall = new CSVReader();
+		_mall.ReadAllTable ("_mall");
 
 		_chest_reward = new CSVReader();
+		_chest_reward.ReadAllTable ("_chest_reward");
 
 		_skill_group_id = new CSVReader();
 		_skill_group_id.ReadAllTable ("_skill_group_id");
 
 		_base_value = new CSVReader();
+		_base_value.ReadAllTable ("_base_value");
 
 		_achievement = new CSVReader ();
+		_achievement.ReadAllTable ("_achievement");
 
 		_dailymission = new CSVReader ();
+		_dailymission.ReadAllTable ("_dailymission");
 
 		_language_system = new CSVReader ();
+		_language_system.ReadAllTable ("_language_system");
 
 		_color = new CSVReader ();
+		_color.ReadAllTable ("_color");
+
+		_rank = new CSVReader ();
+		_rank.ReadAllTable ("_rank");
+
+		_ranking_score = new CSVReader ();
+		_ranking_score.ReadAllTable ("_ranking_score");
+
+		_rank_prompt_message_id = new CSVReader ();
+		_rank_prompt_message_id.ReadAllTable ("_rank_prompt_message_id");
     }
 
 	//獲取角色表
@@ -329,26 +362,27 @@ public class TableManager
 	}
 
 	/// <summary>
-	/// Returns the index list set by the last *_List getter.
+	/// Returns the rank ids of the rank table, in table order.
 	/// </summary>
 	public List<string> get_Rank_List() {
+		_index = _rank.GetTableIndex();
 		return _index;
 	}
 
 	public Dictionary<string, string> get_Rank_Data(string rankId)
     {
-		// Reads from whichever table last filled _dictionaryContent.
+		_dictionaryContent = _rank.GetDictionaryTableData();
 		return _dictionaryContent[rankId];
     }
 
 	public Dictionary<string, Dictionary<string,string>> get_Ranking_Score()
 	{
-		return _dictionaryContent;
+		return _ranking_score.GetDictionaryTableData();
 	}
 
 	public Dictionary<string, Dictionary<string, string>> get_Rank_Prompt_Message_ID() 
 	{
-		return _dictionaryContent;
+		return _rank_prompt_message_id.GetDictionaryTableData();
 	}
 
 	public Dictionary<string, Dictionary<string,string>> get_Symbol_ID_All() 
