@@ -171,10 +171,73 @@ public class SpriteManager
         // LoadPoliticialSymbol(int) reads keys with two digits, so id 5 becomes
         // "sumo_ex_character_symbol_05". LoadPoliticialSymbolSquare appends "_square". These loads
         // must produce keys of those shapes.
-        political_symbol_IconDic = AssetLoader.ins().LoadSpritesFile("political_symbol", "sumo_ex_character_symbol_", num, indexDigit: 2);
-        political_symbol_Square_IconDic = AssetLoader.ins().LoadSpritesFile("political_symbol", "sumo_ex_character_symbol_", num, indexDigit: 2,icon_concatenated:"_square");
+        political_symbol_IconDic = AssetLoader.ins().LoadSpritesFile("political_symbol", "sumo_ex_character_symbol_", num, digits: 2);
+        political_symbol_Square_IconDic = AssetLoader.ins().LoadSpritesFile("political_symbol", "sumo_ex_character_symbol_", num, digits: 2,spriteEndName:"_square");
+
+        // The caches below are keyed by the icon ids the tables name.
+        TableManager table = TableManager.ins();
+        foreach (string rankId in table.get_Rank_List())
+        {
+            Dictionary<string, string> rank = table.get_Rank_Data(rankId);
+            LoadNamedIcon(rank_IconDic, "rank", rank["icon_id"]);
+            LoadNamedIcon(rankTab_IconDic, "rank_tab", rank["tab_icon"]);
+            LoadNamedIcon(mall_IconDic_Gold, "mall", rank["daily_pay_icon"]);
+        }
+        foreach (Dictionary<string, string> attr in table.get_Attribute_All())
+            LoadNamedIcon(attr_IconDic, "attribute", attr["icon"]);
+        foreach (Dictionary<string, string> stage in table.get_Stage_All())
+            LoadNamedIcon(stage_IconDic, "stage", stage["2d_icon_id"]);
+        foreach (Dictionary<string, string> avatar in table.get_Avatar_All())
+        {
+            switch ((ItemType)int.Parse(avatar["type"]))
+            {
+                case ItemType.face: LoadNamedIcon(avatar_IconDic_Face, "avatar", avatar["icon_id"]); break;
+                case ItemType.head: LoadNamedIcon(avatar_IconDic_Head, "avatar", avatar["icon_id"]); break;
+                case ItemType.stripe: LoadNamedIcon(avatar_IconDic_Stripe, "avatar", avatar["icon_id"]); break;
+                case ItemType.pants: LoadNamedIcon(avatar_IconDic_Pants, "avatar", avatar["icon_id"]); break;
+            }
+        }
+        foreach (Dictionary<string, string> chest in table.get_All_Chest_Reward())
+        {
+            // Package 1 is a chest with closed, open and shop pictures; package 2 a gift.
+            if (chest["package"] == "2")
+            {
+                LoadNamedIcon(gift_IconDic, "gift", chest["icon_id_close"]);
+                LoadNamedIcon(gift_IconDic, "gift", chest["icon_id_open"]);
+                LoadNamedIcon(gift_IconDic, "gift", chest["icon_id_mall"]);
+                continue;
+            }
+            LoadNamedIcon(chest_IconDic_Close, "chest", chest["icon_id_close"]);
+            LoadNamedIcon(chest_IconDic_Open, "chest", chest["icon_id_open"]);
+            LoadNamedIcon(chest_IconDic_Mall, "chest", chest["icon_id_mall"]);
+        }
+        LoadNamedIcon(mall_IconDic_Gold, "mall", "gold_mall_00");
+        LoadNamedIcon(mall_IconDic_Gem, "mall", "ruby_mall_00");
+        foreach (Dictionary<string, string> mall in table.get_Mall_All())
+        {
+            // display_area 6 lists gems, 7 gold, 101 energy.
+            if (mall["display_area"] == "6")
+                LoadNamedIcon(mall_IconDic_Gem, "mall", mall["icon_id"]);
+            else if (mall["display_area"] == "7")
+                LoadNamedIcon(mall_IconDic_Gold, "mall", mall["icon_id"]);
+            else if (mall["display_area"] == "101")
+                LoadNamedIcon(mall_IconDic_Energy, "mall", mall["icon_id"]);
+        }
+        foreach (Dictionary<string, string> character in table.get_Character_All())
+            LoadNamedIcon(actorProxy_IconDic, "proxy", "proxy_" + character["id"]);
+        // Profile pictures are head_0000 onward; only the default 0 is ever asked for.
+        profile_IconDic = AssetLoader.ins().LoadSpritesFile("profile", "head_", 1, 4, true);
         // This is set only after every load has returned. If one throws, isPrepare stays false.
         isPrepare = true;
+    }
+    /// <summary>
+    /// Adds the sprite of that name from iconui/folderName to the cache; "0" or empty means no icon.
+    /// </summary>
+    private void LoadNamedIcon(Dictionary<string, Sprite> cache, string folderName, string name)
+    {
+        if (string.IsNullOrEmpty(name) || name == "0" || cache.ContainsKey(name))
+            return;
+        cache.Add(name, AssetLoader.ins().LoadSpriteFile(folderName, name));
     }
     public void Clear()
     {
@@ -204,6 +267,7 @@ public class SpriteManager
         mall_IconDic_Gem = new Dictionary<string, UnityEngine.Sprite>();
         mall_IconDic_Gold = new Dictionary<string, UnityEngine.Sprite>();
         mall_IconDic_Energy = new Dictionary<string, UnityEngine.Sprite>();
+        actorProxy_IconDic = new Dictionary<string, UnityEngine.Sprite>();
         profile_IconDic = new Dictionary<string, UnityEngine.Sprite>();
     }
     public Sprite LoadRankIcon(string id)

@@ -339,6 +339,11 @@ public class TableManager
 		return _dictionaryStageTypeOf;
 	}
 
+	public List<Dictionary<string,string>> get_Stage_All ()
+	{
+		return _stage.GetListTableData();
+	}
+
 	//根據Key獲取關卡總表資料
 	public Dictionary<string,string> get_Stage (string stageID)
 	{
@@ -510,6 +515,10 @@ public class TableManager
 		return _dictionaryContent[id];
 	}
 
+	public List<Dictionary<string,string>> get_Attribute_All () {
+		return _attribute.GetListTableData();
+	}
+
 	//取得 stage_star_rating Index
 	public List<string> get_Stage_Star_Rating_List() {
 		_index = _stage_star_rating.GetTableIndex();
@@ -638,6 +647,11 @@ public class TableManager
 	{
 		_dictionaryContent = _avatars.GetDictionaryTableData();
 		return _dictionaryContent[avatarId];
+	}
+
+	public List<Dictionary<string,string>> get_Avatar_All ()
+	{
+		return _avatars.GetListTableData();
 	}
 
 	public List<string> get_Owned_Avatar_list ()
