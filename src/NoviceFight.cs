@@ -219,6 +219,7 @@ public partial class NoviceFight : MonoBehaviour
             }
         }
 
+        control[Index].data.id = PlayerManager.ins().UserNum.ToString();
         control[Index].data.SetData(PlayerManager.ins().BodyId, PlayerManager.ins().CharName, PlayerManager.ins().CharLevel.ToString(), PlayerManager.ins().UserRankId.ToString(), skill, actor[Index].transform, PlayerManager.ins().GetAllEquipAvatars(), 3.0f, 1f, 1f);
     }
 
@@ -234,6 +235,7 @@ public partial class NoviceFight : MonoBehaviour
         actor[Index] = BattleSetup.ins().InstantiateActor(enemyData[Index]["body"] as string, instObj, control[Index].effectPivots);
 
         control[Index].SetUp(Pos[Index], false, actor[Index].transform);
+        control[Index].data.id = enemyID.ToString();
 
         // The 15-unit lift comes after SetUp, so SetUp sees the ground position.
         instObj.position = instObj.position + (isInTheSky == false ? Vector3.zero : new Vector3(0, 15, 0));

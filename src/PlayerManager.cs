@@ -768,6 +768,7 @@ public class PlayerManager : MonoBehaviour
         PVP_RecentLose = iPVP_RecentLose;
         UserIntro = strChaIntro;
         RoleId = shBoneId.ToString();
+        BodyId = TableManager.ins().get_Characater(RoleId)["body_id"];
         ChallengeRank = challengeRank;
         IsCanReceiveRankUpgradeReward = isCanReceiveRankUpgradeReward;
         IsCanReceiveRankDailyPay = isCanReceiveRankDailyPay;

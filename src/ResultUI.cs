@@ -55,6 +55,15 @@ public class ResultUI : MonoBehaviour
         }
         if (NoviceUI.ins() == null)
             Debug.Log("!!!???");
+        // GameEnding runs once the reward chest is closed.
+        if (PlayerManager.ins() != null)
+            PlayerManager.ins().uiOpenChest.OnCloseChest += OnCloseChest;
+    }
+
+    void OnDisable()
+    {
+        if (PlayerManager.ins() != null)
+            PlayerManager.ins().uiOpenChest.OnCloseChest -= OnCloseChest;
     }
 
     private void OnButtonClick(GameObject go)
@@ -87,7 +96,7 @@ public class ResultUI : MonoBehaviour
     /// a reward stops at the chest button, and the stars wait for GameEnding. Any other case shows
     /// options, stars for the listed modes, and the broadcast at once.
     /// </summary>
-    public void ShowPlayerGet(bool? getReward)
+    public void ShowPlayerGet(bool? getReward = null)
     {
         if (getReward == null)
         {
