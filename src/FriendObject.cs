@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using FriendUI;
+using static FriendUI;
 
 public class FriendObject : MonoBehaviour
 {

@@ -101,12 +101,12 @@ public class FriendUI : MonoBehaviour
         pvf_ActionBoard.refreshCD = int.Parse(TableManager.ins().
             get_Server_Ref_Data("pvf_search_cd")["value"]);
 
-        // Child i is wired to tab value i + 1, so the order of the children must follow the
-        // FriendTab numbering.
+        // Child i is wired to the (i + 1)-th FriendTab value (after None; the values skip 4), so
+        // the order of the children must follow the FriendTab order.
         for (int i = 0; i < panel_TabContainer.childCount; i++)
         {
             this.AddListener(panel_TabContainer.GetChild(i).
-                GetComponent<Button>(), i + 1);
+                GetComponent<Button>(), (int)TabOfChild(i));
         }
 
         // Sizes the request board to the social background height, so sliding it down by its own
@@ -119,6 +119,11 @@ public class FriendUI : MonoBehaviour
     private void OnDisable()
     {
         MimicSysTime.ins().OnTimeUpdate -= OnTimeUpdate;
+    }
+
+    private static FriendTab TabOfChild(int i)
+    {
+        return (FriendTab)Enum.GetValues(typeof(FriendTab)).GetValue(i + 1);
     }
 
     private void AddListener(Button btn, int index)
@@ -164,7 +169,7 @@ public class FriendUI : MonoBehaviour
 
             for (int i = 0; i < panel_TabContainer.childCount; i++)
             {
-                bool isSelect = (i + 1) == (int)friendTab;
+                bool isSelect = TabOfChild(i) == friendTab;
                 panel_TabContainer.GetChild(i).GetComponent<Image>().sprite =
                                                 sprite_Tab[isSelect ? 1 : 0];
                 panel_TabContainer.GetChild(i).Find("Text").GetComponent<Text>().color =

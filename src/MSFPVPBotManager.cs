@@ -97,6 +97,8 @@ public class MSFPVPBotManager : MonoBehaviour
 
     public void SetBotData(Friend friendData = null)
     {
+        // With an opponent from the server the bot is built from it; otherwise from the politician.
+        this.friendData = friendData;
         SpawnAllActors();
     }
 
@@ -123,12 +125,12 @@ public class MSFPVPBotManager : MonoBehaviour
 
         enemyPlayerControl = enemys[0].GetComponent<PlayerControl>();
 
-        enemyData = LoadPoliticianData();
-        enemyActor = BattleSetup.ins().InstantiateActor(enemyData["id"].ToString(), enemys[0], enemyPlayerControl.effectPivots);
+        enemyData = friendData != null ? LoadFriendData() : LoadPoliticianData();
+        enemyActor = BattleSetup.ins().InstantiateActor(enemyData[friendData != null ? "bodyId" : "id"].ToString(), enemys[0], enemyPlayerControl.effectPivots);
         enemySkis = enemyData["skills"] as List<InventorySys.SkillItem>;
-        enemyAvas = new List<InventorySys.AvatarItem>();
+        enemyAvas = friendData != null ? enemyData["avatars"] as List<InventorySys.AvatarItem> : new List<InventorySys.AvatarItem>();
         enemyPlayerControl.SetUp(ePos[0], false, enemyActor.transform);
-        enemys[0].gameObject.AddComponent<ActorAI>().Init(false, player, enemyData["id"].ToString(), null);
+        enemys[0].gameObject.AddComponent<ActorAI>().Init(false, player, enemyData["id"].ToString(), friendData != null ? enemyData["ai"].ToString() : null);
 
         #region damage reduction
 
@@ -165,7 +167,10 @@ public class MSFPVPBotManager : MonoBehaviour
         playerControl.data.SetData(PlayerManager.ins().selectPoliticianID.ToString(), PlayerManager.ins().GetPoliticianEquipSkills(), playerActor.transform, 3.0f, playerUserAtkNumber, playerUserForceNumber);
 
         enemyPlayerControl.data.id = enemyPlayerControl.actorAI.EnemyID;
-        enemyPlayerControl.data.SetData(enemyData["id"].ToString(), enemyData["skills"] as List<InventorySys.SkillItem>, enemyActor.transform, float.Parse(enemyData["combotime"].ToString()), enemyUserAtkNumber, enemyUserForceNumber);
+        if (friendData != null)
+            enemyPlayerControl.data.SetData(enemyData["bodyId"].ToString(), enemyData["name"].ToString(), enemyData["lv"].ToString(), enemyData["rank"].ToString(), enemySkis, enemyActor.transform, enemyAvas, float.Parse(enemyData["combotime"].ToString()), enemyUserAtkNumber, enemyUserForceNumber);
+        else
+            enemyPlayerControl.data.SetData(enemyData["id"].ToString(), enemyData["skills"] as List<InventorySys.SkillItem>, enemyActor.transform, float.Parse(enemyData["combotime"].ToString()), enemyUserAtkNumber, enemyUserForceNumber);
 
         SetCameraTargets();
 

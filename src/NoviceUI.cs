@@ -96,7 +96,7 @@ public class NoviceUI : MonoBehaviour
         //初始資料
         pIns = this;
         Debug.Log("====================== Novice UI ");
-        panel_Actor.DisplayEnergy(PlayerManager.ins().EnergyNow, PlayerManager.ins().EnergyMax);
+        panel_Actor.DisplayEnergy(PlayerManager.ins().EnergyNow, PlayerManager.ins().EnergyMax, 0);
         PlayerManager.ins().ClearAllData();
         UserProtocol.GetIns().getUserSkills();
         ItemProtocol.GetIns().getUserEquips();

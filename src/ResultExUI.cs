@@ -90,7 +90,7 @@ public class ResultExUI : MonoBehaviour
         {
             var name = TableManager.ins().get_Enemy(PlayerManager.ins().selectPoliticianID)["name"];
             var prompt = "<size=48>投他一票</size>\n您是否要投給"+ name + "一票，\n以提升他的民調人氣。\n <color=#ff0000ff><size=24>註：角色介紹頁面中進行更改投票對象。</size></color>";
-            WarningUI.Ins().BoxWarningMessage(prompt, WarningUI.ButtonsOption.OkCancel, false, 0, "投他一票", "我不要");
+            WarningUI.Ins().BoxWarningMessage(prompt, WarningUI.ButtonsOption.OkCancel, false, 0, new[] { "投他一票", "我不要" });
             WarningUI.Ins().OnClickConfirm += VoteForHim;
         }
     }

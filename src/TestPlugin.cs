@@ -11,6 +11,6 @@ public class TestPlugin : MonoBehaviour
     {
         textObj = GetComponent<Text>();
         // Outside Android, or if the Java call throws, the fallback string is shown.
-        textObj.text =  Util.StaticCall<string>("sayHello","Invalid Response From JNI", "com.bellalio.texturehelper.HelloWorld");
+        textObj.text =  BellaLio.Jni.Util.StaticCall<string>("sayHello","Invalid Response From JNI", "com.bellalio.texturehelper.HelloWorld");
     }
 }
