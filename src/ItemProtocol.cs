@@ -40,6 +40,9 @@ public class ItemProtocol : BaseProtocol
 		case "gutz2c":
 			onGetUserItems(rs, resp);
 			break;
+		case "uiz2c":
+			onUseItem(rs, resp);
+			break;
 		case "chez2c":
 			onCheckHaveNewAvatar(rs, resp);
 			break;

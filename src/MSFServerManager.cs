@@ -361,7 +361,7 @@ public class MSFServerManager : NetworkBehaviour {
         BattleSetup.ins().ChangeGameState(GAMESTATES.GAMESTATE_PLAYING);
         // Tilt is calibrated at round start so the device's current pose becomes neutral.
         BattleSetup.ins().battleController.CalibrateAccelerometer();
-        localPlayer.anim.UpdateAnimationValues(AnimType.SetBool, "Fight", 0);
+        localPlayer.anim.UpdateAnimationValues(AnimType.SetBool, "Fight", 0, 0f, boolv: true);
 
         StartCoroutine(ClientRoundStartingFade());
     }

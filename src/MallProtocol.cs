@@ -139,7 +139,9 @@ public class MallProtocol : BaseProtocol
                     {
                         string skillId = resp.GetUtfString(MallCmd.BuyMallItem.Answer.Skill);
                         long endTime = resp.GetLong(MallCmd.BuyMallItem.Answer.SkillTime);
-                        PlayerManager.ins().UpdateSkill(skillId, endTime);
+                        // The reply carries no exp: an owned skill keeps its exp, a new one starts at 0.
+                        InventorySys.SkillItem ownedSkill = PlayerManager.ins().FindCertainSkill(skillId);
+                        PlayerManager.ins().UpdateSkill(skillId, ownedSkill != null ? ownedSkill.exp : 0);
                     }
                     //拿到新造型
                     if (resp.ContainsKey(MallCmd.BuyMallItem.Answer.Avatar))

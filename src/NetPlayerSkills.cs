@@ -154,7 +154,7 @@ public class NetPlayerSkills : NetworkBehaviour
     {
         if (!isLocalPlayer)
         {
-            playerControl.voice.Cast_Skill(0);
+            playerControl.voice.Cast_Skill(Skill_Type.ASkill);
             return;
         }
 
@@ -196,7 +196,7 @@ public class NetPlayerSkills : NetworkBehaviour
                 CmdNormalAttack(normalSkill.id, normalSkill.lv, normalSkill.anim_id, transform.forward, comboDamage, eAtkDef);
             }
 
-            playerControl.voice.Cast_Skill(0);
+            playerControl.voice.Cast_Skill(Skill_Type.ASkill);
         }
     }
 
@@ -264,7 +264,7 @@ public class NetPlayerSkills : NetworkBehaviour
     {
         if (!isLocalPlayer)
         {
-            playerControl.voice.Cast_Skill(1);
+            playerControl.voice.Cast_Skill(Skill_Type.BSkill);
             return;
         }
 
@@ -282,7 +282,7 @@ public class NetPlayerSkills : NetworkBehaviour
 
             GameUI.ins().Panel_Fight.GetComponent<UINetFight>().Reset();
 
-            playerControl.voice.Cast_Skill(1);
+            playerControl.voice.Cast_Skill(Skill_Type.BSkill);
 
             StartCoroutine(TrackEvent());
         }       
@@ -535,7 +535,7 @@ public class NetPlayerSkills : NetworkBehaviour
                 multiAtk = (int)(atk * (1 + addAtk));
 
                 hitControl.hpNRage.UpdateRgValues(addRage);
-                hitControl.hpNRage.UpdateHpValues(multiAtk, attackCount, HitType.CounterAttack);
+                hitControl.hpNRage.UpdateHpValues(-multiAtk, attackCount, HitType.CounterAttack);
                 hit.rigidbody.AddForce(transform.forward * multiForce, ForceMode.Impulse);
             }
             else
@@ -557,7 +557,7 @@ public class NetPlayerSkills : NetworkBehaviour
     {
         if (!isLocalPlayer)
         {
-            playerControl.voice.Cast_Skill(2);
+            playerControl.voice.Cast_Skill(Skill_Type.PSkill);
             return;
         }
 
@@ -606,7 +606,7 @@ public class NetPlayerSkills : NetworkBehaviour
             }
             #endregion
         }
-        playerControl.voice.Cast_Skill(2);
+        playerControl.voice.Cast_Skill(Skill_Type.PSkill);
         
     }
 

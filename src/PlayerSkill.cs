@@ -368,7 +368,7 @@ public class PlayerSkill : MonoBehaviour
         // trigger is 1. So one sprint damages at most once.
         if (this.enabled && col.collider.tag == playerControl.target.tag && trigger == 1)
         {
-            playerControl.movement.targetControl.hpNRage.UpdateHpValues(sprintAtk, 1, HitType.Normal, true);
+            playerControl.movement.targetControl.hpNRage.UpdateHpValues(-sprintAtk, 1, HitType.Normal, true);
             trigger = 0;
         }
     }

@@ -216,7 +216,7 @@ public class SetAudioSwitch : MonoBehaviour
             List<Dictionary<string, string>> table = TableManager.ins().get_EnemySE_All();
             // Counts the distinct "status" values among this enemy's voice rows. That count bounds
             // the voice index.
-            int seCount = table.Where(t => int.Parse(t["id"]) == enemyID).GroupBy(t => t["status"]).Count();
+            int seCount = table.Where(t => int.Parse(t["enemy_id"]) == enemyID).GroupBy(t => t["status"]).Count();
 
             // Voice indices start at 1. With 3 statuses, values below 1 give 1, 2 or 3. With no
             // rows it is 1.
