@@ -92,9 +92,9 @@ public class RankGameProtocol : BaseProtocol
 		int win = data.GetInt("w");
 		int lose = data.GetInt("l");
 		int comb = data.GetInt("c");
-		int ranking = data.GetInt("t");
+		int currentWinContinue = data.GetInt("t");
 		int graveID = data.GetInt("m");
-		MenuUI.ins().panel_PVP.panel_Tradition.OnGetTraditionalData(win, lose, comb, ranking, graveID);
+		MenuUI.ins().panel_PVP.panel_Tradition.OnGetTraditionalData(win, lose, comb, currentWinContinue, graveID);
 	}
 
 	public void registerRankGame(int rank = 0)
@@ -326,9 +326,8 @@ public class RankGameProtocol : BaseProtocol
 				}
 
 				int bonusPoint, point;
-				// Only "bp" is checked, and "bpc" is read alongside it. UserBonus takes the "bp"
-				// value.
-				if(resp.ContainsKey("bp"))
+				// UserBonus takes the "bp" value.
+				if(resp.ContainsKey("bp") && resp.ContainsKey("bpc"))
 				{
 					bonusPoint = resp.GetInt("bpc");
 					point = resp.GetInt("bp");

@@ -195,7 +195,7 @@ public class SkillProtocol : BaseProtocol
 				}
 				PlayerManager.ins().UpdateSkill(charLev, charExp, item.id, (byte)item.lv, item.exp);
 				
-				PlayerManager.ins().UpdateGold((int)newGold);
+				PlayerManager.ins().UpdateGold(newGold);
 
 			break;
 

@@ -153,10 +153,9 @@ public class UserProtocol : BaseProtocol
 				bool systemD = systemObj.GetBool("d");
 				bool systemP = systemObj.GetBool("p");
 				int stage = systemObj.GetInt("s");
-				// The stage count maps to dungeon nodes as stage / 2 + 1, so stage 0 gives 1 node
-				// and stages 4 and 5 both give 3. The byte cast wraps from stage 510 onward (510 /
-				// 2 + 1 = 256 becomes 0).
-				byte dungeonNodeCount = (byte)(stage / 2 + 1);
+				// The ranked-competition week is stage / 2 + 1: stages 0 and 1 give week 1, stages 2
+				// and 3 give week 2.
+				byte rankGameWeek = (byte)(stage / 2 + 1);
 				bool hasO = systemObj.GetBool("c");
 				int systemO = systemObj.GetInt("o");
 				int systemM = systemObj.GetInt("m");
@@ -166,7 +165,7 @@ public class UserProtocol : BaseProtocol
 				PlayerManager.ins().CharInfo(charLevel, charName, boneId, charExp, rankValue, scoreValue, silverValue, energyNow, energyMax, countWinF, countLoseF, countWinE, countLoseE, countWin, countLose, countWinR, countLoseR, charIntro, systemR, (!hasO) ? 0 : systemO, systemD, systemP);
 				int[] rankList = userObj.GetIntArray("rl");
 				PlayerManager.ins().Ranking(rankList);
-				PlayerManager.ins().SystemInfo(serverTime, systemE, systemU, userT, systemT, fanCount, fanGet, dungeonNodeCount);
+				PlayerManager.ins().SystemInfo(serverTime, systemE, systemU, userT, systemT, fanCount, fanGet, rankGameWeek);
 				OptionSetting.ins().openIdSetting.OpenIdPanel(false);
 			}
 			else if (rs == Result.SYSTEM_ERROR)
@@ -748,7 +747,7 @@ public class UserProtocol : BaseProtocol
 				int gainedGold = presentData.GetInt("gg");
 				long gold = presentData.GetLong("g");
 				RewardTooltip.ins().AddReward(RewardTooltip.RewardType.Avatar, "gold", gainedGold);
-				PlayerManager.ins().UpdateGold((int)gold);
+				PlayerManager.ins().UpdateGold(gold);
 			}
 			else
 			{
@@ -773,7 +772,7 @@ public class UserProtocol : BaseProtocol
 			int gainedGold = presentData.GetInt("gg");
 			long gold = presentData.GetLong("g");
 			RewardTooltip.ins().AddReward(RewardTooltip.RewardType.Gold, string.Empty, gainedGold);
-			PlayerManager.ins().UpdateGold((int)gold);
+			PlayerManager.ins().UpdateGold(gold);
 			break;
 		}
 		case PresentType.ENERGY:
