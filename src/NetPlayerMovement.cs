@@ -79,8 +79,8 @@ public class NetPlayerMovement : NetworkBehaviour
                 else
                 {
                     GameUI.ins().joystick.gameObject.SetActive(true);
-                    iPx = joystick.Horizontal;
-                    iPz = joystick.Vertical;
+                    iPx = GameUI.ins().joystick.Horizontal;
+                    iPz = GameUI.ins().joystick.Vertical;
                 }
             }
         }

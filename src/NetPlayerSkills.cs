@@ -491,11 +491,11 @@ public class NetPlayerSkills : NetworkBehaviour
 
     public void RemovePSkill()
     {
-        var pSkills = GetComponents<PSkill>();
+        var pSkills = GetComponents<NetPSkill>();
 
         for (int i = 0; i < pSkills.Length; i++)
         {
-            Destroy(GetComponents<PSkill>()[i]);
+            Destroy(GetComponents<NetPSkill>()[i]);
         }
 
         var buffs = GetComponents<StatBuff>();

@@ -90,7 +90,7 @@ public class PopUpState : MonoBehaviour
             canvas = GameUI.ins().panel_PopUpValue.transform;
         }
         var PopUp = PoolManager.Pools["PopUpValue"].Spawn(popUpValuePref, this.canvas).GetComponent<PopUpValueUI>();
-        PopUp.Init(value, transform, HitType.Normal, 0.25f, isEndHide);
+        PopUp.Init(value, transform, beenHitType, 0.25f, isEndHide);
         PopUp.transform.SetParent(canvas);
         return PopUp;
     }

@@ -98,6 +98,7 @@ public class ShopUI : MonoBehaviour {
         MimicSysTime.ins().OnTimeUpdate += OnTimeUpdate;
         PlayerManager.ins().OnGemUpdate += OnGemUpdate;
         PlayerManager.ins().OnGoldUpdate += OnGoldUpdate;
+        PlayerManager.ins().OnEnergyUpdate += OnEnergyUpdate;
         tx_Gem.text = Util.NumberFractile(PlayerManager.ins().UserGem);
         tx_Gold.text = Util.NumberFractile(PlayerManager.ins().UserGold);
         tx_Energy.text = PlayerManager.ins().EnergyNow.ToString() + "/" + PlayerManager.ins().EnergyMax.ToString();
@@ -115,6 +116,7 @@ public class ShopUI : MonoBehaviour {
         MimicSysTime.ins().OnTimeUpdate -= OnTimeUpdate;
         PlayerManager.ins().OnGemUpdate -= OnGemUpdate;
         PlayerManager.ins().OnGoldUpdate -= OnGoldUpdate;
+        PlayerManager.ins().OnEnergyUpdate -= OnEnergyUpdate;
         // Scrolls back to the top, so the next open starts there.
         totalContainer.anchoredPosition3D = Vector3.zero;
         if (MenuUI.ins().panel_Equip.gameObject.activeSelf)
@@ -186,7 +188,7 @@ public class ShopUI : MonoBehaviour {
         updateFund.CountToValue(UpdateFund.Field.Gold, value, 1, true);
     }
 
-    void OnEnergyUpdate(int value)
+    void OnEnergyUpdate(short value)
     {
         tx_Energy.text = PlayerManager.ins().EnergyNow.ToString() + "/" + PlayerManager.ins().EnergyMax.ToString();
     }
