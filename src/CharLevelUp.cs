@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using WindwardOpen3D;
 using System;
 using System.Collections.Generic;
 

@@ -3,7 +3,6 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using Updater;
 using System.IO;
-using Purchasing;
 using DG.Tweening;
 using LitJson;
 using System.Diagnostics;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using CodeStage.AntiCheat.ObscuredTypes;
 using PathologicalGames;
 
 public class FloatingText : MonoBehaviour

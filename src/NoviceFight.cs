@@ -1,4 +1,3 @@
-using Skill;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

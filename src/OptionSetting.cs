@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
-using PVPMatchProto;
 using DG.Tweening;
 
 public class OptionSetting : MonoBehaviour {

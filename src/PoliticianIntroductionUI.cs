@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using UIFramework;
 using System.Collections.Generic;
 
 /// <summary>

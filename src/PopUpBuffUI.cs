@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using PathologicalGames;
-using Tacticsoft;
 
 /// <summary>
 /// Shows buff icons above a fighter. Local and target icons use separate pools, so each side is

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.EventSystems;
-using WindwardOpen3D;
 
 public partial class RankLevelUp: MonoBehaviour, IPointerClickHandler
 {

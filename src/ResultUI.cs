@@ -2,7 +2,6 @@ using PathologicalGames;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using Stores;
 using TMPro;
 
 

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using Network;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TMPro;
 using DG.Tweening;
-using GameLogic;
 
 /// <summary>
 /// Popup shown after a skill levels up. It drains the exp bar, reveals the new level, then lists

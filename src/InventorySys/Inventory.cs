@@ -1,4 +1,3 @@
-using Evt;
 using System;
 using System.Collections.Generic;
 using System.Linq;
