@@ -1,13 +1,72 @@
 using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Host
 {
+    /// <summary>The start: plays the engine's part. Loads build index 0, runs the frames, and reads commands from standard input, one a
+    /// line, which stand in for the touch screen (see Commands).</summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
-            Console.WriteLine("host: the start is not written yet");
+            var options = Options.Parse(args);
+            Start(options);
+            var commands = new Commands(Console.Out);
+            commands.Settle();
+            string line;
+            while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                if (!commands.Run(line)) break;
+            }
+            Stop();
             return 0;
+        }
+
+        public static void Start(Options options)
+        {
+            EngineLoop.Reset();
+            string baseDir = AppContext.BaseDirectory;
+            AssetRegistry.ResourcesFolder = Path.Combine(baseDir, "Resources");
+            AssetRegistry.BundlesFolder = Path.Combine(baseDir, "Bundles");
+            Application.persistentDataPath = options.DataPath;
+            Application.temporaryCachePath = Path.Combine(options.DataPath, "cache");
+            Directory.CreateDirectory(options.DataPath);
+            typeof(PreLoad).Assembly.GetType("ProtocolManager")?.GetField("USE_SFS_SYSTEM")?.SetValue(null, options.Online);
+            Servers.Start(options);
+            BuildList.Register();
+            SceneManager.LoadScene(options.Arena ? BuildSettings.IndexOf("GamePlatform") : options.SkillTest ? BuildSettings.IndexOf("SkillTest") : 0);
+            EngineLoop.Step();
+        }
+
+        public static void Stop()
+        {
+            Servers.Stop();
+        }
+    }
+
+    public sealed class Options
+    {
+        public bool Online, Arena, SkillTest, ServersRunning;
+        public string DataPath = Path.Combine(Path.GetTempPath(), "sumo-host");
+
+        public static Options Parse(string[] args)
+        {
+            var o = new Options();
+            for (int i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--online": o.Online = true; break;
+                    case "--arena": o.Arena = true; break;
+                    case "--skilltest": o.SkillTest = true; break;
+                    case "--servers-running": o.ServersRunning = true; break;
+                    case "--data": o.DataPath = args[++i]; break;
+                    default: Console.Error.WriteLine("unknown option " + args[i]); break;
+                }
+            }
+            return o;
         }
     }
 }

@@ -1,0 +1,90 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    /// <summary>The standard-input commands that stand in for the touch screen:
+    /// call &lt;Type&gt;.&lt;Method&gt; [args], click &lt;path&gt;, type &lt;path&gt; &lt;text&gt;, tilt &lt;x&gt; &lt;y&gt; &lt;z&gt;, wait &lt;seconds&gt;, show, quit.</summary>
+    public sealed class Commands
+    {
+        readonly TextWriter output;
+        public Commands(TextWriter output) { this.output = output; }
+
+        /// <summary>Runs frames until the start has settled (the boot's patch, tables and sign-in).</summary>
+        public void Settle(float seconds = 5f) => EngineLoop.Run(seconds);
+
+        /// <summary>Runs one command line; false on quit.</summary>
+        public bool Run(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) return true;
+            string rest = words.Length > 1 ? words[1] : "";
+            try
+            {
+                switch (words[0])
+                {
+                    case "quit": return false;
+                    case "wait": EngineLoop.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+                    case "tilt":
+                        float[] v = rest.Split(' ').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                        Input.acceleration = new Vector3(v[0], v[1], v[2]);
+                        break;
+                    case "call": Call(rest); EngineLoop.Step(); break;
+                    case "show": Show(); break;
+                    default: output.WriteLine("unknown command: " + words[0]); break;
+                }
+            }
+            catch (Exception e)
+            {
+                output.WriteLine("command failed: " + (e is TargetInvocationException t ? t.InnerException : e));
+            }
+            return true;
+        }
+
+        /// <summary>Invokes the handler on the active component of that type, as a wired button does.</summary>
+        public void Call(string spec)
+        {
+            string[] parts = spec.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            int dot = parts[0].LastIndexOf('.');
+            string typeName = parts[0].Substring(0, dot), method = parts[0].Substring(dot + 1);
+            Type type = typeof(PreLoad).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName)
+                        ?? throw new ArgumentException("no type " + typeName);
+            string[] args = parts.Skip(1).ToArray();
+            MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                               .FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length)
+                           ?? throw new ArgumentException("no method " + typeName + "." + method + " taking " + args.Length + " arguments");
+            object target = null;
+            if (!m.IsStatic)
+            {
+                target = UnityEngine.Object.FindObjectOfType(type) ?? throw new ArgumentException("no active " + typeName);
+            }
+            ParameterInfo[] ps = m.GetParameters();
+            object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+            object result = m.Invoke(target, values);
+            if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+            output.WriteLine("called " + typeName + "." + method);
+        }
+
+        static object Convert(string s, Type t)
+        {
+            if (t == typeof(string)) return s;
+            if (t.IsEnum) return int.TryParse(s, out int n) ? Enum.ToObject(t, n) : Enum.Parse(t, s);
+            if (t == typeof(bool)) return bool.Parse(s);
+            return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The active scene and the objects on screen.</summary>
+        public void Show()
+        {
+            output.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+            foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects().Where(g => g.activeInHierarchy))
+                output.WriteLine("  " + root.name);
+        }
+    }
+}

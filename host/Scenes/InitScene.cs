@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Host
+{
+    public static class InitScene
+    {
+        public static void Build()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Host
+{
+    public static class MenuScene
+    {
+        public static void Build()
+        {
+        }
+    }
+}
