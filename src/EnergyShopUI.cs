@@ -27,7 +27,8 @@ public class EnergyShopUI : MonoBehaviour
     private void Awake()
     {
         updateFund.Init(UpdateFund.Field.Energy, txt_Energy);
-        updateFund.Init(UpdateFund.Field.Gem, txt_Gem);
+        // The panel's second balance (img_Gem, txt_Gem) shows the player's gold.
+        updateFund.Init(UpdateFund.Field.Gold, txt_Gem);
 
         // Only mall rows with display_area "101" and sales "1" are listed; the list is built once,
         // so table changes after Awake are not picked up.
@@ -69,8 +70,7 @@ public class EnergyShopUI : MonoBehaviour
 
     void UpdateGold(long value)
     {
-        // The gold balance is shown in the Gem label and field.
-        updateFund.CountToValue(UpdateFund.Field.Gem, value, 1f, true);
+        updateFund.CountToValue(UpdateFund.Field.Gold, value, 1f, true);
     }
 
     public void Open()
