@@ -215,10 +215,8 @@ public class SpriteManager
         LoadNamedIcon(mall_IconDic_Gem, "mall", "ruby_mall_00");
         foreach (Dictionary<string, string> mall in table.get_Mall_All())
         {
-            // display_area 6 lists gems, 7 gold, 101 energy.
-            if (mall["display_area"] == "6")
-                LoadNamedIcon(mall_IconDic_Gem, "mall", mall["icon_id"]);
-            else if (mall["display_area"] == "7")
+            // display_area 7 lists gold, 101 energy.
+            if (mall["display_area"] == "7")
                 LoadNamedIcon(mall_IconDic_Gold, "mall", mall["icon_id"]);
             else if (mall["display_area"] == "101")
                 LoadNamedIcon(mall_IconDic_Energy, "mall", mall["icon_id"]);
