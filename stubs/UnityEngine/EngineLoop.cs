@@ -28,6 +28,8 @@ namespace UnityEngine
 
         /// <summary>Exceptions the game's messages threw; each is also logged, and the frame goes on, as in the engine.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
+        /// <summary>Called at the start of Reset, so that stand-ins keeping static state (network, master server) forget it too.</summary>
+        internal static event Action Resetting;
         /// <summary>Called after each frame (the host uses it to print, tests to watch).</summary>
         public static event Action FrameEnded;
 
@@ -92,6 +94,7 @@ namespace UnityEngine
         /// <summary>Forgets every object, scene, coroutine, timer and input, as a fresh start of the engine.</summary>
         public static void Reset()
         {
+            Resetting?.Invoke();
             foreach (GameObject go in objects.ToList()) { foreach (Component c in go.components) c.destroyed = true; go.destroyed = true; }
             objects.Clear(); behaviours.Clear(); pendingDestroy.Clear(); timedDestroy.Clear(); deferred.Clear();
             deferDepth = 0; fixedAccumulator = 0; InFrame = false; BuildingAsset = false; Exceptions.Clear();
