@@ -1,8 +1,6 @@
 using Barebones.MasterServer;
 using Barebones.Networking;
 using Barebones.Utils;
-using BansheeGz.BGDatabase;
-using Stores;
 using System;
 using System.Collections;
 using System.Collections.Generic;

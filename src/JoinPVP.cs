@@ -2,8 +2,6 @@ using UnityEngine;
 using Barebones.MasterServer;
 using Barebones.Utils;
 using Barebones.Networking;
-using BansheeGz.BGDatabase;
-using Stores;
 
 /// <summary>
 /// Holds the same master server address and timeout fields as InitMGConnection. GetConnection

@@ -3,8 +3,6 @@ using System.Collections;
 using Barebones.MasterServer;
 using Barebones.Utils;
 using Barebones.Networking;
-using BansheeGz.BGDatabase;
-using Stores;
 using System.Collections.Generic;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 using mu;
-using BarebonesLogger;
 /// <summary>
 /// Client-side prediction: the local player applies each input at once and sends it to the server,
 /// then replays unconfirmed inputs on every server state.

@@ -4,7 +4,6 @@ using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using System.Collections;
 using System.Collections.Generic;
-using BansheeGz.BGDatabase;
 
 using Barebones.Logging;
 

@@ -1,8 +1,6 @@
 using Barebones.MasterServer;
 using UnityEngine;
 using UnityEngine.Networking;
-using BansheeGz.BGDatabase;
-using Stores;
 
 /// <summary>
 /// Client-side watcher. It moves the game to WAITING on the first connection. In WAITING, READY or

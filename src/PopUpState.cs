@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using PathologicalGames;
-using BarebonesGaming.DataPersistence;
 
 /// <summary>
 /// Per-fighter helper that spawns value pop-ups, records decision sprites and turns status table

@@ -1,7 +1,5 @@
 using UnityEngine;
-using BarebonesDataCore.BasicDataController;
 using UnityEngine.UI;
-using BarebonesDataCore.Switch;
 using UnityEngine.EventSystems;
 
 public class ProfileObject : MonoBehaviour,IPointerClickHandler

@@ -1,4 +1,3 @@
-using BarebonesLogger;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,7 +8,6 @@ using PathologicalGames;
 using UnityEngine.UI;
 using Barebones.MasterServer;
 using Barebones.Networking;
-using GameScheme;
 
 /// <summary>
 /// Holds waiting players keyed by UNET id.
