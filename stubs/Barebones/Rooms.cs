@@ -3,7 +3,6 @@
 // to the room's address (the NetworkManager's own client when the manager has none yet, so the first player becomes the host's
 // local client; else a client of its own) and sends the access token, which the room (UnetGameRoom, UnetRoom.cs) checks.
 using System;
-using System.Collections.Generic;
 using Barebones.Networking;
 using UnityEngine;
 using UnityEngine.Networking;
