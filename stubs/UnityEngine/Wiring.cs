@@ -99,11 +99,19 @@ namespace UnityEngine
             return dst;
         }
 
+        static readonly object Keep = new object();
+
+        /// <summary>Copies the serialized fields; a value the engine does not serialize keeps what the new instance was given.</summary>
         static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
             foreach (FieldInfo fi in SerializedFields.Fields(from.GetType()))
-                fi.SetValue(to, CopyValue(fi.GetValue(from), fi.FieldType, map, SerializedFields.IsEngineType(fi.DeclaringType)));
+            {
+                object v = CopyValue(fi.GetValue(from), fi.FieldType, map, SerializedFields.IsEngineType(fi.DeclaringType));
+                if (v != Keep) fi.SetValue(to, v);
+            }
         }
+
+        static object Element(object v) => v == Keep ? null : v;
 
         static object CopyValue(object v, Type declared, Dictionary<object, object> map, bool engineField)
         {
@@ -116,21 +124,21 @@ namespace UnityEngine
             {
                 var a = Array.CreateInstance(t.GetElementType(), arr.Length);
                 map[v] = a;
-                for (int i = 0; i < arr.Length; i++) a.SetValue(CopyValue(arr.GetValue(i), t.GetElementType(), map, engineField), i);
+                for (int i = 0; i < arr.Length; i++) a.SetValue(Element(CopyValue(arr.GetValue(i), t.GetElementType(), map, engineField)), i);
                 return a;
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var l = (IList)Activator.CreateInstance(t);
                 map[v] = l;
-                foreach (object e in (IList)v) l.Add(CopyValue(e, t.GetGenericArguments()[0], map, engineField));
+                foreach (object e in (IList)v) l.Add(Element(CopyValue(e, t.GetGenericArguments()[0], map, engineField)));
                 return l;
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>))
             {
                 var dct = (IDictionary)Activator.CreateInstance(t);
                 map[v] = dct;
-                foreach (DictionaryEntry e in (IDictionary)v) dct[e.Key] = CopyValue(e.Value, t.GetGenericArguments()[1], map, engineField);
+                foreach (DictionaryEntry e in (IDictionary)v) dct[e.Key] = Element(CopyValue(e.Value, t.GetGenericArguments()[1], map, engineField));
                 return dct;
             }
             if (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
@@ -140,7 +148,7 @@ namespace UnityEngine
                 CopyFields(v, copy, map);
                 return copy;
             }
-            return engineField ? v : null;
+            return engineField ? v : Keep;
         }
     }
 
