@@ -768,6 +768,7 @@ public class PlayerManager : MonoBehaviour
         PVP_RecentLose = iPVP_RecentLose;
         UserIntro = strChaIntro;
         RoleId = shBoneId.ToString();
+        BodyId = TableManager.ins().get_Characater(RoleId)["body_id"];
         ChallengeRank = challengeRank;
         IsCanReceiveRankUpgradeReward = isCanReceiveRankUpgradeReward;
         IsCanReceiveRankDailyPay = isCanReceiveRankDailyPay;
@@ -1291,6 +1292,14 @@ public class PlayerManager : MonoBehaviour
     public List<SkillItem> GetAllEquipSkills()
     {
         return equipSkills;
+    }
+
+    /// <summary>
+    /// Skill slots of all groups together (five per group).
+    /// </summary>
+    public int GetPassiveGroupCount()
+    {
+        return equipSkills.Count;
     }
 
     public List<SkillItem> GetCurrentEquipSkills()
