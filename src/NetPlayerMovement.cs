@@ -13,6 +13,12 @@ public class NetPlayerMovement : NetworkBehaviour
     [SyncVar]
     public int posId;
 
+    public int NetworkposId
+    {
+        get { return posId; }
+        set { SetSyncVar(value, ref posId, 1u); }
+    }
+
     public float iPx = 0;      //水平方向
     public float iPz = 0;     //垂直方向
     public bool isMoving = false;

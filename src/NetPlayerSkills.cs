@@ -64,8 +64,6 @@ public class NetPlayerSkills : NetworkBehaviour
     private float normalAtkRatio            = 1.0f;
     private float activeAtkRatio            = 1.2f;
 
-    public SkillTrigger    skillTrigger;
-
     private float cd                        = 1.5f;
     private float skillBCD                  = 1.0f;
     private bool skillBCDDone               = true;
