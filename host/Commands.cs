@@ -5,7 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -36,6 +38,12 @@ namespace Host
                         Input.acceleration = new Vector3(v[0], v[1], v[2]);
                         break;
                     case "call": Call(rest); EngineLoop.Step(); break;
+                    case "click": Click(rest); EngineLoop.Step(); break;
+                    case "type":
+                        int space = rest.IndexOf(' ');
+                        Type(space < 0 ? rest : rest.Substring(0, space), space < 0 ? "" : rest.Substring(space + 1));
+                        EngineLoop.Step();
+                        break;
                     case "show": Show(); break;
                     default: output.WriteLine("unknown command: " + words[0]); break;
                 }
@@ -79,12 +87,62 @@ namespace Host
             return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The active scene and the objects on screen.</summary>
+        /// <summary>The active object at a path from a root ("Canvas/panel/btn"), or else the active object of that name.</summary>
+        public static GameObject Find(string path)
+        {
+            GameObject go = GameObject.Find(path);
+            if (go == null && path.Contains("/"))
+            {
+                string last = path.Substring(path.LastIndexOf('/') + 1);
+                go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                        .FirstOrDefault(g => g.name == last && PathOf(g).EndsWith(path));
+            }
+            return go ?? throw new ArgumentException("no active object at " + path);
+        }
+
+        static string PathOf(GameObject go)
+        {
+            string p = go.name;
+            for (Transform t = go.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
+            return p;
+        }
+
+        /// <summary>A tap on the object: pointer down, up and click go to the handlers under the finger, as the event system sends them.</summary>
+        public void Click(string path)
+        {
+            GameObject go = Find(path);
+            EventSystem system = EventSystem.current;
+            if (system != null) system.pointerOver = go;
+            var data = new PointerEventData(system) { pointerPress = go };
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+            if (system != null) system.pointerOver = null;
+            output.WriteLine("clicked " + PathOf(go));
+        }
+
+        /// <summary>Types the text into the input field at that path and ends the edit.</summary>
+        public void Type(string path, string text)
+        {
+            GameObject go = Find(path);
+            InputField field = go.GetComponent<InputField>();
+            if (field != null) { field.text = text; field.onEndEdit.Invoke(field.text); }
+            else
+            {
+                TMPro.TMP_InputField tmp = go.GetComponent<TMPro.TMP_InputField>() ?? throw new ArgumentException("no input field at " + path);
+                tmp.text = text; tmp.onEndEdit.Invoke(tmp.text);
+            }
+            output.WriteLine("typed into " + PathOf(go));
+        }
+
+        /// <summary>The active scene and the texts on screen, each with the path of its object.</summary>
         public void Show()
         {
             output.WriteLine("scene: " + SceneManager.GetActiveScene().name);
-            foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects().Where(g => g.activeInHierarchy))
-                output.WriteLine("  " + root.name);
+            foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+                output.WriteLine("  " + PathOf(t.gameObject) + ": " + t.text);
+            foreach (TMPro.TMP_Text t in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+                output.WriteLine("  " + PathOf(t.gameObject) + ": " + t.text);
         }
     }
 }
