@@ -135,7 +135,7 @@ public class NetPlayerController : NetworkBehaviour
     [Command]
     void CmdTalkToPoint(int pointId)
     {
-        MSFGroup group = msfServerManager.FindPlayerStayPoint(pointId);
+        MSFGroup group = pointId >= 0 ? msfServerManager.FindPlayerStayPoint(pointId) : null;
         if (group == null)
         {
             Debug.LogWarning("TalkToPoint: no point " + pointId);
