@@ -98,12 +98,14 @@ public class NetPlayerController : NetworkBehaviour
     }
 
     /// <summary>
-    /// The owner's client sends its fighter (politician, skills, record) and asks the matchmaker
-    /// for the opponent chosen in the menu. The fight panel gets the player once its setup has
-    /// loaded (NetPlayerSetup).
+    /// Once started, the owner's client sends its fighter (politician, skills, record) and asks the
+    /// matchmaker for the opponent chosen in the menu. The fight panel gets the player once its
+    /// setup has loaded (NetPlayerSetup).
     /// </summary>
-    public override void OnStartLocalPlayer()
+    void Start()
     {
+        if (!isLocalPlayer)
+            return;
         PlayerManager pm = PlayerManager.ins();
         string politicianName = TableManager.ins().get_Enemy(pm.selectPoliticianID)["name"];
         m_Setup.SendSetup();
