@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using LitJson;
 using UnityEngine;
 
 /// <summary>
@@ -9,6 +11,13 @@ using UnityEngine;
 /// </summary>
 public static class SaveDataSystem
 {
+    static SaveDataSystem()
+    {
+        // Dates are kept to the tick and with their kind.
+        JsonMapper.RegisterExporter<DateTime>((date, writer) => writer.Write(date.ToString("o", CultureInfo.InvariantCulture)));
+        JsonMapper.RegisterImporter<string, DateTime>(text => DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind));
+    }
+
     static string PathOf(string key)
     {
         return Path.Combine(Application.persistentDataPath, key + ".sav");
@@ -22,7 +31,7 @@ public static class SaveDataSystem
     public static void SaveData(object data, string key)
     {
         Directory.CreateDirectory(Application.persistentDataPath);
-        File.WriteAllText(PathOf(key), data.GetType().FullName + "\n" + JsonUtility.ToJson(data));
+        File.WriteAllText(PathOf(key), data.GetType().FullName + "\n" + JsonMapper.ToJson(data));
     }
 
     /// <summary>
@@ -43,7 +52,7 @@ public static class SaveDataSystem
             {
                 return null;
             }
-            return JsonUtility.FromJson(text.Substring(lineEnd + 1), type);
+            return JsonMapper.ToObject(text.Substring(lineEnd + 1), type);
         }
         catch (Exception e)
         {
