@@ -15,10 +15,10 @@ public static class MallCmd
 
         public static class Answer
         {
-            public const string EndTime = "e";
-            public const string AnotherItems = "aa";
-            public const string Items = "is";
-            public const string Chests = "cds";
+            public const string EndTime = "t";
+            public const string AnotherItems = "a";
+            public const string Items = "i";
+            public const string Chests = "c";
         }
     }
 
@@ -35,18 +35,18 @@ public static class MallCmd
             public const string ItemType = "t";
             public const string ItemID = "i";
             public const string Amount = "a";
-            public const string Receipt = "rc";
+            public const string Receipt = "r";
         }
 
         public static class Answer
         {
             public const string Skill = "sk";
             public const string SkillTime = "st";
-            public const string Avatar = "eq";
+            public const string Avatar = "av";
             public const string Item = "it";
             public const string Chest = "cd";
             public const string Point = "p";
-            public const string Silver = "s";
+            public const string Silver = "v";
             public const string EnergyBuy = "e";
         }
 
@@ -69,7 +69,7 @@ public static class MallCmd
 /// </summary>
 public static class MessageKey
 {
-    public const string Reply = "d";
+    public const string Reply = "v";
 }
 
 /// <summary>
