@@ -155,20 +155,11 @@ namespace UnityEngine
     /// <summary>Wires what the host builds as the editor would have: every serialized field (public or [SerializeField], not
     /// [HideInInspector] or [NonSerialized]) still null gets a value. An object or component reference gets the one component of that
     /// game type the host made, or else a new child object named after the field carrying that component; art gets a blank placeholder;
-    /// strings become "", arrays and lists empty, [Serializable] classes a new instance. Fields the host names with LeaveEmpty stay
-    /// null. Objects the game makes at run time are never wired.</summary>
+    /// strings become "", arrays and lists empty, [Serializable] classes a new instance. Objects the game makes at run time are never
+    /// wired.</summary>
     public static class SceneWiring
     {
         const int MaxDepth = 4;
-        static readonly Dictionary<object, HashSet<string>> leftEmpty = new Dictionary<object, HashSet<string>>();
-
-        /// <summary>Names serialized fields of a component the host builds that the editor left empty (the game sets them at run
-        /// time): the wiring leaves them null.</summary>
-        public static void LeaveEmpty(Component component, params string[] fields)
-        {
-            if (!leftEmpty.TryGetValue(component, out HashSet<string> names)) leftEmpty[component] = names = new HashSet<string>();
-            names.UnionWith(fields);
-        }
 
         public static void Fill(IList<GameObject> made, bool sceneToo = true)
         {
@@ -176,15 +167,13 @@ namespace UnityEngine
             var existing = (sceneToo ? EngineLoop.SceneObjects().SelectMany(g => g.components) : Enumerable.Empty<Component>())
                 .Concat(built).Where(c => !(c is Transform)).Distinct().ToList();
             foreach (Component c in built) FillObject(c, c.gameObject, existing, 0);
-            foreach (Component c in built) leftEmpty.Remove(c);
         }
 
         static void FillObject(object target, GameObject owner, List<Component> existing, int depth)
         {
-            leftEmpty.TryGetValue(target, out HashSet<string> empty);
             foreach (FieldInfo fi in SerializedFields.Fields(target.GetType()))
             {
-                if (!SerializedFields.ShownInInspector(fi) || fi.GetValue(target) != null || (empty != null && empty.Contains(fi.Name))) continue;
+                if (!SerializedFields.ShownInInspector(fi) || fi.GetValue(target) != null) continue;
                 object v = Make(fi.FieldType, fi.Name, owner, existing, depth);
                 if (v != null) fi.SetValue(target, v);
             }
