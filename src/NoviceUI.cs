@@ -96,7 +96,7 @@ public class NoviceUI : MonoBehaviour
         //初始資料
         pIns = this;
         Debug.Log("====================== Novice UI ");
-        panel_Actor.DisplayEnergy(PlayerManager.ins().EnergyNow, PlayerManager.ins().EnergyMax);
+        panel_Actor.DisplayEnergy(PlayerManager.ins().EnergyNow, PlayerManager.ins().EnergyMax, 0);
         PlayerManager.ins().ClearAllData();
         UserProtocol.GetIns().getUserSkills();
         ItemProtocol.GetIns().getUserEquips();
@@ -605,7 +605,7 @@ public class NoviceUI : MonoBehaviour
             Steps++;
             btn_Global.gameObject.SetActive(true);
             actorTeacher.SetActive(true);
-            panel_Map.SetMapType(MapUI.FogType.Stage);
+            panel_Map.SetMapType((byte)MapUI.FogType.Stage);
             panel_Town.SetActive(false);
             panel_Map.gameObject.SetActive(true);
             panel_Actor.gameObject.SetActive(false);
