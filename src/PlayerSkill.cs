@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Skill_Expression;
 using DG.Tweening;
 using UnityEngine.UI;
 
