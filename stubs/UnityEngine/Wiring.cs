@@ -169,11 +169,19 @@ namespace UnityEngine
             foreach (Component c in built) FillObject(c, c.gameObject, existing, 0);
         }
 
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> leftEmpty
+            = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
+
+        /// <summary>Marks fields the scene or prefab leaves empty (None in the editor, e.g. filled at run time): Fill keeps them null.</summary>
+        public static void LeaveEmpty(object target, params string[] fieldNames)
+            => leftEmpty.GetOrCreateValue(target).UnionWith(fieldNames);
+
         static void FillObject(object target, GameObject owner, List<Component> existing, int depth)
         {
+            leftEmpty.TryGetValue(target, out HashSet<string> empty);
             foreach (FieldInfo fi in SerializedFields.Fields(target.GetType()))
             {
-                if (!SerializedFields.ShownInInspector(fi) || fi.GetValue(target) != null) continue;
+                if (!SerializedFields.ShownInInspector(fi) || fi.GetValue(target) != null || (empty != null && empty.Contains(fi.Name))) continue;
                 object v = Make(fi.FieldType, fi.Name, owner, existing, depth);
                 if (v != null) fi.SetValue(target, v);
             }
