@@ -91,6 +91,7 @@ namespace UnityEngine
         public void Pause() => playing = false;
         public void Clear() { }
         public void Simulate(float t) { }
+        public void Simulate(float t, bool withChildren, bool restart) { }
         public void Emit(int count) { }
     }
 
