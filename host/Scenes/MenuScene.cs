@@ -1,11 +1,661 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using PathologicalGames;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
+    /// <summary>
+    /// The scene "Menu" (build index 2, SceneList.Game_MainScene). As the committed project's scene, it holds both menu hubs: the
+    /// full game's MenuUI with its panels (root "Canvas_Menu") and the vote edition's MenuExUI (root "Canvas_MenuEx"). Only the hub
+    /// of the edition that runs (ProtocolManager.USE_SFS_SYSTEM) is active, so the other one neither wakes nor answers its ins().
+    /// Beside them are the pools the panels spawn their rows from.
+    /// </summary>
     public static class MenuScene
     {
         public static void Build()
         {
+            bool fullGame = ProtocolManager.USE_SFS_SYSTEM;
+
+            // The pools come first, so they are registered before a panel spawns from them.
+            foreach (string pool in new[] { "Attribute", "Mail", "Friend", "RankingLabel", "TraditionalRanking", "Mission", "VotesRanking" })
+                Pool(pool);
+
+            GameObject menu = FullGameMenu();
+            menu.SetActive(fullGame);
+            GameObject menuEx = VoteEditionMenu();
+            menuEx.SetActive(!fullGame);
+
+            Finish(menu, true);
+            Finish(menuEx, true);
+        }
+
+        // ------------------------------------------------------------------------------------------
+        // The full game: MenuUI and its panels. The town is open, the other panels are closed.
+        // ------------------------------------------------------------------------------------------
+
+        static GameObject FullGameMenu()
+        {
+            GameObject root = Node(null, "Canvas_Menu");
+            root.AddComponent<Canvas>();
+            root.AddComponent<CanvasScaler>();
+            root.AddComponent<GraphicRaycaster>();
+            MenuUI menu = root.AddComponent<MenuUI>();
+            Transform t = root.transform;
+
+            menu.panel_Actor = ActorPanel(t);
+            menu.panel_Town = TownPanel(t, menu);
+            menu.panel_Equip = EquipPanel(t);
+            menu.panel_Map = MapPanel(t);
+            menu.panel_PVP = PVPPanel(t);
+            menu.panelMailBox = MailPanel(t);
+            menu.panel_Social = SocialPanel(t, out menu.panel_Friend);
+            menu.panel_Setting = SettingPanel(t);
+            menu.panel_Mission = MissionPanel(t);
+            menu.panel_CharInfo = CharInfoPanel(t, out menu.panel_ScrollRankInfo);
+            menu.panel_Chat = ChatPanel(t);
+            menu.panel_RankLevelUp = Add<RankLevelUp>(t, "panel_RankLevelUp", false);
+            menu.panel_SkillLevelUp = SkillLevelUpPanel(t);
+            return root;
+        }
+
+        /// <summary>The player's model and info board, beside the town, equipment and PVP panels.</summary>
+        public static ActorUI ActorPanel(Transform parent)
+        {
+            ActorUI actor = Add<ActorUI>(parent, "panel_Actor");
+            Transform t = actor.transform;
+            actor.actorPos = Node(t, "actorPos").transform;
+            RotateObjectBYUI rotate = Add<RotateObjectBYUI>(t, "btn_RotateActor");
+            rotate.target = actor.actorPos;
+            actor.btn_RotateActor = rotate.gameObject;
+            Button self = Btn(t, "btn_SelfInfo");
+            self.onClick.AddPersistentListener(actor, "LoadSelfInfo");
+            return actor;
+        }
+
+        static TownUI TownPanel(Transform parent, MenuUI menu)
+        {
+            TownUI town = Add<TownUI>(parent, "panel_Town");
+            Transform t = town.transform;
+            town.tx_Score = Tmp(t, "tx_Score");
+            town.sprite_TimeChest = Sprites("sprite_TimeChest", 2);
+
+            // Under-buttons, in TownUI.UnderTab order, then the shop; each has its "Text" label.
+            Transform under = Node(t, "panel_UnderButtons").transform;
+            town.panel_UnderButtons = under;
+            var underTabs = new[] { ("btn_Equip", PanelUI.Equip), ("btn_Social", PanelUI.Social), ("btn_Mail", PanelUI.Mail), ("btn_Shop", PanelUI.Shop) };
+            town.img_Exclamation = new Image[3];
+            for (int i = 0; i < underTabs.Length; i++)
+            {
+                Button b = Btn(under, underTabs[i].Item1, true);
+                b.onClick.AddPersistentListener(menu, "OpenPanel", (int)underTabs[i].Item2);
+                if (i < town.img_Exclamation.Length) town.img_Exclamation[i] = Add<Image>(b.transform, "img_Exclamation", false);
+            }
+
+            Button mission = Btn(t, "btn_DailyMission", true);
+            mission.onClick.AddPersistentListener(menu, "OpenPanel", (int)PanelUI.Mission);
+            town.btn_DailyMission = mission.transform;
+            town.img_CanReceive = Add<Image>(mission.transform, "img_CanReceive", false);
+            town.btn_ActivityBulletin = Btn(t, "btn_ActivityBulletin", true).transform;
+
+            // The town's places: the map, the arena and the settings.
+            Btn(t, "btn_Map").onClick.AddPersistentListener(menu, "OpenPanel", (int)PanelUI.Map);
+            Btn(t, "btn_PVP").onClick.AddPersistentListener(menu, "OpenPanel", (int)PanelUI.PVP);
+            Btn(t, "btn_Setting").onClick.AddPersistentListener(menu, "OpenPanel", (int)PanelUI.Setting);
+
+            Button dailyPay = Btn(t, "btn_RankDailyPay");
+            dailyPay.gameObject.AddComponent<Canvas>();
+            dailyPay.onClick.AddPersistentListener(town, "OpenRankDailyReceiveUI");
+            town.btn_RankDailyPay = dailyPay.GetComponent<Image>();
+            town.panel_Gold = Add<Canvas>(t, "panel_Gold");
+            town.tx_Silver = Add<Text>(town.panel_Gold.transform, "tx_Silver");
+            town.tx_Point = Add<Text>(town.panel_Gold.transform, "tx_Point");
+            town.tx_Bonus = Add<Text>(town.panel_Gold.transform, "tx_Bonus");
+
+            town.panel_RankChestReward = Add<RankChestRewardUI>(t, "panel_RankChestReward", false);
+            Btn(town.panel_RankChestReward.transform, "btn_Receive").onClick.AddPersistentListener(town.panel_RankChestReward, "Receive");
+            town.panel_RankDailyPay = Add<RankDailyPayUI>(t, "panel_RankDailyPay", false);
+            return town;
+        }
+
+        /// <summary>The equipment screen: the inventory, the equipped slots, the tooltip and the menus.</summary>
+        public static EquipUI EquipPanel(Transform parent)
+        {
+            EquipUI equip = Add<EquipUI>(parent, "panel_Equip", false);
+            Transform t = equip.transform;
+
+            InventorySys.Inventory inv = Add<InventorySys.Inventory>(t, "mainInv");
+            inv.SlotContainer = Add<GridLayoutGroup>(inv.transform, "SlotContainer").GetComponent<RectTransform>();
+            inv.EquipContainer = Node(inv.transform, "EquipContainer").GetComponent<RectTransform>();
+            // Five equipped slots: a skill set holds five skills, the avatar set four parts.
+            GameObject slot = Resources.Load<GameObject>("Prefabs/Game/Inventory/Slot");
+            for (int i = 0; i < 5; i++)
+            {
+                Slot equipped = UnityEngine.Object.Instantiate(slot, inv.EquipContainer, false).GetComponent<Slot>();
+                equipped.name = "Slot" + i;
+                equipped.Field = Slot.FieldType.Equip;
+            }
+            equip.mainInv = inv;
+
+            InventorySys.Tooltip tip = Add<InventorySys.Tooltip>(t, "toolTip", false);
+            Slot tipSlot = UnityEngine.Object.Instantiate(slot, tip.transform, false).GetComponent<Slot>();
+            tipSlot.name = "obj_Slot";
+            tipSlot.Field = Slot.FieldType.Tooltip;
+            typeof(InventorySys.Tooltip).GetField("obj_Slot", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tip, tipSlot);
+            tip.prefab_Attribute = AttributeLabelPrefab();
+            equip.toolTip = tip;
+
+            equip.btn_Sorting = Btn(t, "btn_Sorting");
+            equip.btn_Sorting.onClick.AddPersistentListener(equip, "OpenSortingOption");
+            equip.ddm_Sorting = Dropdown(t, "ddm_Sorting", equip, "Sorting", Enum.GetValues(typeof(InventorySys.Inventory.SortingType)).Length);
+            equip.ddm_Filter = Dropdown(t, "ddm_Filter", equip, "Filter", 5);
+            Btn(t, "btn_Filter").onClick.AddPersistentListener(equip, "OpenFilterOption");
+
+            var tabs = new[] { ("tabAvatar", EquipUI.TabType.Avatar), ("tabSkill", EquipUI.TabType.Skill), ("tabTool", EquipUI.TabType.Tool), ("tabEmoticon", EquipUI.TabType.Emoticon) };
+            Button[] tabButtons = tabs.Select(tab =>
+            {
+                Button b = Btn(t, tab.Item1);
+                b.onClick.AddPersistentListener(equip, "TabChange", (int)tab.Item2);
+                return b;
+            }).ToArray();
+            equip.tabAvatar = tabButtons[0];
+            equip.tabSkill = tabButtons[1];
+            equip.tabTool = tabButtons[2];
+            equip.tabEmoticon = tabButtons[3];
+
+            equip.img_Group = Add<Image>(t, "img_Group");
+            Tmp(equip.img_Group.transform, "Text");
+            equip.img_Dice = Add<Image>(t, "img_Dice");
+            Btn(equip.img_Dice.transform, "btn_Dice").onClick.AddPersistentListener(equip, "SwitchRandomButton");
+            equip.Panel_RandomContainer = Node(t, "Panel_RandomContainer");
+            foreach (EquipUI.RandomType type in Enum.GetValues(typeof(EquipUI.RandomType)))
+                if (type != EquipUI.RandomType.None)
+                    Btn(equip.Panel_RandomContainer.transform, "btn_" + type).onClick.AddPersistentListener(equip, "SkillRandom", (int)type);
+
+            Btn(t, "btn_Close").onClick.AddPersistentListener(equip, "Close");
+            return equip;
+        }
+
+        /// <summary>A drop-down of option buttons, each calling the screen's handler with its index.</summary>
+        static DropdownMenu Dropdown(Transform parent, string name, MonoBehaviour screen, string handler, int options)
+        {
+            DropdownMenu menu = Add<DropdownMenu>(parent, name);
+            menu.panel_Options = Node(menu.transform, "panel_Options");
+            menu.buttons = new Button[options];
+            for (int i = 0; i < options; i++)
+            {
+                menu.buttons[i] = Btn(menu.panel_Options.transform, "btn_Option" + i);
+                menu.buttons[i].onClick.AddPersistentListener(screen, handler, i);
+            }
+            return menu;
+        }
+
+        /// <summary>The stage map, its quick list and the battle preparation.</summary>
+        public static MapUI MapPanel(Transform parent)
+        {
+            MapUI map = Add<MapUI>(parent, "panel_Map", false);
+            Transform t = map.transform;
+            map.map_ScrollView = Add<ScrollRect>(t, "map_ScrollView");
+            map.stage_Content = Node(map.map_ScrollView.transform, "stage_Content").transform;
+            map.mapActorAnim = Add<Animator>(map.stage_Content, "mapActor");
+            map.mapActorAnim.gameObject.AddComponent<Image>();
+            map.mapActor = map.mapActorAnim.gameObject;
+            map.prefab_Stage = Asset("Stage", () =>
+            {
+                GameObject stage = Node(null, "Stage");
+                stage.AddComponent<Image>();
+                stage.AddComponent<Button>();
+                Tmp(stage.transform, "Text");
+                Add<Image>(stage.transform, "Image").gameObject.AddComponent<ContentSizeFitter>();
+                return stage;
+            });
+            map.panel_QuicklyStage = Node(t, "panel_QuicklyStage");
+            map.quicklyStage_Container = Node(map.panel_QuicklyStage.transform, "quicklyStage_Container").transform;
+            map.prefab_QuicklyStage = Asset("QuicklyStage", () =>
+            {
+                GameObject quick = Node(null, "QuicklyStage");
+                quick.AddComponent<Image>();
+                quick.AddComponent<Button>();
+                Add<Text>(quick.transform, "txt_Name");
+                Add<Text>(Node(quick.transform, "panel_Prompt").transform, "Text");
+                return quick;
+            });
+            map.panel_LevelSelector = Node(t, "panel_LevelSelector", false).transform;
+            map.levelListContent = Node(map.panel_LevelSelector, "levelListContent").GetComponent<RectTransform>();
+            map.obj_Warning = Node(map.panel_LevelSelector, "obj_Warning", false);
+            map.txt_Warning = Add<Text>(map.obj_Warning.transform, "txt_Warning");
+
+            LevelPrepare prepare = Add<LevelPrepare>(t, "panel_LevelPrepare", false);
+            prepare.actorPos = Node(prepare.transform, "actorPos").transform;
+            prepare.rotateObjByUI = Add<RotateObjectBYUI>(prepare.transform, "rotateObjByUI");
+            prepare.rotateObjByUI.target = prepare.actorPos;
+            prepare.prefAttributeLabel = AttributeLabelPrefab();
+            prepare.obj_Warning = Node(prepare.transform, "obj_Warning", false);
+            Add<Text>(prepare.obj_Warning.transform, "Text");
+            prepare.sprite_Book = Sprites("sprite_Book", 2);
+            map.panel_LevelPrepare = prepare;
+
+            Btn(t, "btn_Close").onClick.AddPersistentListener(map, "ClosePanel");
+            return map;
+        }
+
+        /// <summary>The PVP panel and the ranked competition over it.</summary>
+        static PVPUI PVPPanel(Transform parent)
+        {
+            PVPUI pvp = Add<PVPUI>(parent, "panel_PVP", false);
+            Transform t = pvp.transform;
+            Btn(t, "btn_Tradition").onClick.AddPersistentListener(pvp, "OpenTradition");
+
+            TraditionalUI tradition = Add<TraditionalUI>(t, "panel_Tradition", false);
+            Transform tr = tradition.transform;
+            tradition.sprite_RegisterInfo = Sprites("sprite_RegisterInfo", 2);
+            tradition.sprite_FightInfo = Sprites("sprite_FightInfo", 2);
+            tradition.panel_Register = Node(tr, "panel_Register", false);
+            tradition.registerInfo = new TraditionalUI.RegisterButtonClass[2];
+            for (int i = 0; i < 2; i++)
+            {
+                Transform board = Node(tradition.panel_Register.transform, "registerInfo" + i).transform;
+                tradition.registerInfo[i] = new TraditionalUI.RegisterButtonClass
+                {
+                    img_Board = board.gameObject.AddComponent<Image>(),
+                    txt_Title = Tmp(board, "txt_Title"),
+                    btn_Rule = Btn(board, "btn_Rule"),
+                    txt_BasicCondition = Add<Text>(board, "txt_BasicCondition"),
+                    txt_Price = Add<Text>(board, "txt_Price"),
+                    txt_RemainTime = Tmp(board, "txt_RemainTime"),
+                    btn_Main = Btn(board, "btn_Main"),
+                };
+            }
+            tradition.panel_Fight = Node(tr, "panel_Fight", false);
+            Button main = Btn(tradition.panel_Fight.transform, "btn_Main");
+            tradition.fightInfo = new TraditionalUI.ChallengeButtonClass
+            {
+                btn_Main = main,
+                img_Board = Add<Image>(main.transform, "img_Board"),
+                img_Paper = Node(main.transform, "img_Paper").GetComponent<RectTransform>(),
+                txt_Rank = Add<Text>(main.transform, "txt_Rank"),
+                txt_CostEnergy = Add<Text>(main.transform, "txt_CostEnergy"),
+                txt_Progress = Tmp(main.transform, "txt_Progress"),
+                btn_Rule = Btn(main.transform, "btn_Rule"),
+            };
+            tradition.fightInfo.txt_Progress.gameObject.AddComponent<ContentSizeFitter>();
+            tradition.panel_RankingUI = TraditionalRankingPanel(tr);
+            tradition.panel_Dialog = Add<TraditionalDialogueUI>(tr, "panel_Dialog", false);
+            Btn(tradition.panel_Dialog.transform, "btn_Close").onClick.AddPersistentListener(tradition.panel_Dialog, "Close");
+            tradition.panel_RankRule = Node(tr, "panel_RankRule", false);
+            tradition.sizeFitter_RankRule = Add<ContentSizeFitter>(tradition.panel_RankRule.transform, "sizeFitter_RankRule");
+            tradition.sizeFitter_RankUpReward = Add<ContentSizeFitter>(tradition.panel_RankRule.transform, "sizeFitter_RankUpReward");
+            tradition.panel_RankUpReward = tradition.sizeFitter_RankUpReward.transform;
+            tradition.prefab_RewardDetails = Asset("RewardDetails", () =>
+            {
+                GameObject row = Node(null, "RewardDetails");
+                Add<Image>(row.transform, "img_Item");
+                Add<Text>(row.transform, "txt_Name");
+                Add<Text>(row.transform, "txt_Value");
+                return row;
+            });
+            Btn(tradition.panel_RankRule.transform, "btn_Close").onClick.AddPersistentListener(tradition, "CloseRuleUpRule");
+            Btn(tr, "btn_Close").onClick.AddPersistentListener(tradition, "Close");
+            pvp.panel_Tradition = tradition;
+            return pvp;
+        }
+
+        static TraditionalRankingUI TraditionalRankingPanel(Transform parent)
+        {
+            TraditionalRankingUI ranking = Add<TraditionalRankingUI>(parent, "panel_RankingUI", false);
+            Transform t = ranking.transform;
+            ranking.panel_RankContainer = Node(t, "panel_RankContainer").transform;
+            ranking.prefab_RankTab = Asset("RankLevelTab", () =>
+            {
+                GameObject tab = Node(null, "RankLevelTab");
+                tab.AddComponent<Image>();
+                Btn(tab.transform, "Button", true);
+                return tab;
+            });
+            ranking.panel_TypeTab = Node(t, "panel_TypeTab").GetComponent<RectTransform>();
+            ranking.btn_TypeTab = new Button[3];
+            for (int i = 0; i < 3; i++)
+            {
+                ranking.btn_TypeTab[i] = Btn(ranking.panel_TypeTab, "btn_" + (TraditionalRankingUI.RankingType)i, true);
+                ranking.btn_TypeTab[i].onClick.AddPersistentListener(ranking, "ChangeTab", i);
+            }
+            ranking.panel_Container = Node(t, "panel_Container").transform;
+            ranking.img_Ellipsis = Node(ranking.panel_Container, "img_Ellipsis").transform;
+            ranking.prefab_TraditionalRanking = TraditionalRankingRow();
+            ranking.panel_MyBoard = UnityEngine.Object.Instantiate(ranking.prefab_TraditionalRanking, t, false).GetComponent<TraditionalRankingObject>();
+            ranking.panel_MyBoard.name = "panel_MyBoard";
+            ranking.txt_Information = Tmp(t, "txt_Information");
+            return ranking;
+        }
+
+        static GameObject TraditionalRankingRow() => Asset("TraditionalRanking", () =>
+        {
+            TraditionalRankingObject row = Add<TraditionalRankingObject>(null, "TraditionalRanking");
+            return row.gameObject;
+        });
+
+        /// <summary>The mail box: the four tabs, the mail rows (pool "Mail"), the detail and the customer mail.</summary>
+        static MailBoxUI MailPanel(Transform parent)
+        {
+            MailBoxUI box = Add<MailBoxUI>(parent, "panelMailBox", false);
+            Transform t = box.transform;
+            box.tabContainer = Node(t, "tabContainer").transform;
+            foreach (MailBoxUI.MailType type in Enum.GetValues(typeof(MailBoxUI.MailType)))
+                Btn(box.tabContainer, "tab_" + type).onClick.AddPersistentListener(box, "ChangeTab", (int)type);
+            box.content = Node(t, "content").transform;
+            box.mailPrefab = Asset("MailObject", () => Add<MailObject>(null, "MailObject").gameObject);
+            box.btn_AllProcess = Btn(t, "btn_AllProcess").gameObject;
+            box.btn_AllProcess.GetComponent<Button>().onClick.AddPersistentListener(box, "MailAllProcessing");
+            box.img_Tab = Sprites("img_Tab", 2);
+            box.sprite_MailBoard = Sprites("sprite_MailBoard", 2);
+            box.panel_CustomerMail = Add<CustomerMailUI>(t, "panel_CustomerMail", false);
+            box.panel_CustomerMail.themeContainer = Node(box.panel_CustomerMail.transform, "themeContainer").transform;
+            for (int i = 0; i < 3; i++) Add<Toggle>(box.panel_CustomerMail.themeContainer, "theme" + i);
+            box.panel_Detail = Add<MailDetail>(t, "panel_Detail", false);
+            Btn(t, "btn_Close").onClick.AddPersistentListener(box, "ClosePanel");
+            return box;
+        }
+
+        /// <summary>The social panel: the friends (FriendUI, pool "Friend"), the guild and the ranking board (pool "RankingLabel").</summary>
+        static SocialUI SocialPanel(Transform parent, out FriendUI friendUI)
+        {
+            SocialUI social = Add<SocialUI>(parent, "panel_Social", false);
+            Transform t = social.transform;
+            social.obj_Bg = Node(t, "obj_Bg");
+            social.sprite_Pos = Sprites("sprite_Pos", 3);
+            var tabs = new[] { ("btn_Friend", SocialUI.SocialTab.buddy), ("btn_Guild", SocialUI.SocialTab.guild), ("btn_Rank", SocialUI.SocialTab.rank) };
+            Image[] tabImages = tabs.Select(tab =>
+            {
+                Button b = Btn(t, tab.Item1);
+                b.onClick.AddPersistentListener(social, "ShowPanel", (int)tab.Item2);
+                return b.GetComponent<Image>();
+            }).ToArray();
+            social.btn_Friend = tabImages[0];
+            social.btn_Guild = tabImages[1];
+            social.btn_Rank = tabImages[2];
+
+            friendUI = FriendPanel(social.obj_Bg.transform);
+            social.panel_Friend = friendUI.gameObject;
+            social.panel_Guild = Node(social.obj_Bg.transform, "panel_Guild", false);
+            social.panel_Rank = RankingBoardPanel(social.obj_Bg.transform);
+            Btn(t, "btn_Close").onClick.AddPersistentListener(social, "ClosePanel");
+            return social;
+        }
+
+        static FriendUI FriendPanel(Transform parent)
+        {
+            FriendUI friend = Add<FriendUI>(parent, "panel_Friend", false);
+            Transform t = friend.transform;
+            // One tab button per FriendUI.FriendTab after None, in the enum's order, each with its "Text" label.
+            friend.panel_TabContainer = Node(t, "panel_TabContainer").transform;
+            foreach (FriendUI.FriendTab tab in Enum.GetValues(typeof(FriendUI.FriendTab)))
+                if (tab != FriendUI.FriendTab.None)
+                    Btn(friend.panel_TabContainer, "tab_" + tab);
+            friend.sprite_Tab = Sprites("sprite_Tab", 2);
+            friend.prefab_Friend = Asset("FriendObject", () => Add<FriendObject>(null, "FriendObject").gameObject);
+            friend.panel_Friend = Node(t, "panel_Friend");
+            friend.Obj_FriendContainer = Node(friend.panel_Friend.transform, "Obj_FriendContainer").transform;
+            friend.panel_RequestBoard = Node(t, "panel_RequestBoard");
+            return friend;
+        }
+
+        static RankingBoardUI RankingBoardPanel(Transform parent)
+        {
+            RankingBoardUI board = Add<RankingBoardUI>(parent, "panel_Rank", false);
+            Transform t = board.transform;
+            board.sprite_Tab = Sprites("sprite_Tab", 2);
+            board.tabContainer = Node(t, "tabContainer").transform;
+            foreach (RankingBoardUI.BoardTab tab in Enum.GetValues(typeof(RankingBoardUI.BoardTab)))
+                Btn(board.tabContainer, "tab_" + tab).onClick.AddPersistentListener(board, "ChangeTab", (int)tab);
+            board.scrollRanking = Add<ScrollRect>(t, "scrollRanking");
+            board.rankingContainer = Node(board.scrollRanking.transform, "rankingContainer").transform;
+            board.prefab_Ranking = Asset("RankingObject", () => Add<RankingObject>(null, "RankingObject").gameObject);
+            return board;
+        }
+
+        /// <summary>The settings: one "btn_" + ButtonType switch or button per ButtonType in panel_Container.</summary>
+        static PersonalSetting SettingPanel(Transform parent)
+        {
+            PersonalSetting setting = Add<PersonalSetting>(parent, "panel_Setting", false);
+            Transform t = setting.transform;
+            setting.panel_Container = Node(t, "panel_Container").transform;
+            foreach (ButtonType type in Enum.GetValues(typeof(ButtonType)))
+                Btn(setting.panel_Container, "btn_" + type);
+            setting.img_OpenClose = Sprites("img_OpenClose", 2);
+            setting.panel_Rename = Node(t, "panel_Rename", false);
+            setting.ipt_NewName = Add<InputField>(setting.panel_Rename.transform, "ipt_NewName");
+            Btn(setting.panel_Rename.transform, "btn_Confirm").onClick.AddPersistentListener(setting, "Rename");
+            Btn(setting.panel_Rename.transform, "btn_Close").onClick.AddPersistentListener(setting, "CloseRenamePanel");
+            setting.panel_Credit = Add<Credit>(t, "panel_Credit", false).gameObject;
+            setting.panel_Language = Add<LanguageUI>(t, "panel_Language", false).gameObject;
+            Btn(t, "btn_Close").onClick.AddPersistentListener(setting, "ClosePanel");
+            return setting;
+        }
+
+        /// <summary>The daily missions and achievements, rows from pool "Mission".</summary>
+        static MissionUI MissionPanel(Transform parent)
+        {
+            MissionUI mission = Add<MissionUI>(parent, "panel_Mission", false);
+            Transform t = mission.transform;
+            mission.img_Tab = new Image[2];
+            foreach (MissionUI.MissionTab tab in Enum.GetValues(typeof(MissionUI.MissionTab)))
+            {
+                Button b = Btn(t, "tab_" + tab);
+                b.onClick.AddPersistentListener(mission, "ChangeTab", (int)tab);
+                mission.img_Tab[(int)tab] = b.GetComponent<Image>();
+            }
+            mission.panel_Container = Node(t, "panel_Container").transform;
+            mission.prefab_Achievement = Asset("AchievementObject", () =>
+            {
+                AchievementObject row = Add<AchievementObject>(null, "AchievementObject");
+                row.panel_Progress = Node(row.transform, "panel_Progress").transform;
+                row.pos_Progress = Add<Image>(row.panel_Progress, "pos_Progress").transform;
+                Btn(row.transform, "btn_Receive").onClick.AddPersistentListener(row, "RequestReward");
+                return row.gameObject;
+            });
+            Btn(t, "btn_Close").onClick.AddPersistentListener(mission, "Close");
+            return mission;
+        }
+
+        /// <summary>The character info: the character page (ScrollCharInfo) and the rank page (ScrollRankInfo).</summary>
+        static CharInfoUI CharInfoPanel(Transform parent, out ScrollRankInfo rankInfo)
+        {
+            CharInfoUI info = Add<CharInfoUI>(parent, "panel_CharInfo", false);
+            Transform t = info.transform;
+            info.tab_Char = Btn(t, "tab_Char");
+            info.tab_Char.onClick.AddPersistentListener(info, "ChangePanel", 0);
+            info.tab_Rank = Btn(t, "tab_Rank");
+            info.tab_Rank.onClick.AddPersistentListener(info, "ChangePanel", 1);
+            info.ActorPos = Node(t, "ActorPos").GetComponent<RectTransform>();
+            info.btn_Rotate = Add<RotateObjectBYUI>(t, "btn_Rotate");
+
+            ScrollCharInfo character = Add<ScrollCharInfo>(t, "panel_Char", false);
+            character.prefAttributeLabel = AttributeLabelPrefab();
+            info.panel_Char = character.gameObject;
+
+            rankInfo = Add<ScrollRankInfo>(t, "panel_Rank", false);
+            rankInfo.Panel_RankTab_Container = Node(rankInfo.transform, "Panel_RankTab_Container").transform;
+            rankInfo.prefab_RankTab = Asset("RankTab", () =>
+            {
+                GameObject tab = Node(null, "RankTab");
+                tab.AddComponent<Image>();
+                Btn(tab.transform, "Button");
+                return tab;
+            });
+            // Children 1-5 are the detail rows, 6 the "get" header, 7-8 its rows, 9 the "down" header, 10-11 its rows.
+            rankInfo.Panel_Container = Node(rankInfo.transform, "Panel_Container").transform;
+            Node(rankInfo.Panel_Container, "header");
+            for (int i = 1; i <= 11; i++)
+            {
+                Transform row = Node(rankInfo.Panel_Container, "row" + i).transform;
+                if (i == 6 || i == 9)
+                {
+                    row.gameObject.AddComponent<Text>();
+                    continue;
+                }
+                Add<Text>(row, "txt_Name");
+                if (i <= 5)
+                {
+                    Add<Text>(row, "txt_CurrentValue");
+                    Add<Text>(row, "txt_TargetValue");
+                    Node(row, "img_Finish");
+                }
+                else
+                {
+                    Add<Text>(row, "txt_Value");
+                }
+            }
+            info.panel_Rank = rankInfo.gameObject;
+            Btn(t, "btn_Close").onClick.AddPersistentListener(info, "Close");
+            return info;
+        }
+
+        /// <summary>The chat bar and its marquee for broadcasts and loop messages.</summary>
+        static ChatUI ChatPanel(Transform parent)
+        {
+            ChatUI chat = Add<ChatUI>(parent, "panel_Chat");
+            Transform t = chat.transform;
+            chat.panel_Container = Node(t, "panel_Container").transform;
+            chat.prefab_Message = Asset("ChatMessage", () => Add<Text>(null, "ChatMessage").gameObject);
+            chat.ipt_Message = Add<InputField>(t, "ipt_Message");
+            chat.btn_Send = Btn(t, "btn_Send");
+            chat.btn_Send.onClick.AddPersistentListener(chat, "Send");
+            chat.tog_Broadcast = Add<Toggle>(t, "tog_Broadcast");
+            chat.tog_Broadcast.isOn = false;
+            chat.broadcast = Add<BroadcastUI>(t, "broadcast");
+            chat.broadcast.panel_Marquee = Node(chat.broadcast.transform, "panel_Marquee", false);
+            chat.broadcast.marquee = Add<MarqueeUI>(chat.broadcast.panel_Marquee.transform, "marquee");
+            chat.broadcast.marquee.gameObject.AddComponent<Text>();
+            return chat;
+        }
+
+        static SkillLevelUp SkillLevelUpPanel(Transform parent)
+        {
+            SkillLevelUp skill = Add<SkillLevelUp>(parent, "panel_SkillLevelUp", false);
+            skill.prefab_Attr = AttributeLabelPrefab();
+            skill.txt_Lv = Tmp(skill.transform, "txt_Lv");
+            return skill;
+        }
+
+        static GameObject AttributeLabelPrefab() => Asset("AttributeLabel", () => Add<AttributeLabel>(null, "AttributeLabel").gameObject);
+
+        // ------------------------------------------------------------------------------------------
+        // The vote edition: MenuExUI and its three panels. Their fields are left to the wiring.
+        // ------------------------------------------------------------------------------------------
+
+        static GameObject VoteEditionMenu()
+        {
+            GameObject root = Node(null, "Canvas_MenuEx");
+            root.AddComponent<Canvas>();
+            root.AddComponent<CanvasScaler>();
+            root.AddComponent<GraphicRaycaster>();
+            MenuExUI menu = root.AddComponent<MenuExUI>();
+            menu.panel_ChoosePolitician = Add<ChoosePoliticianUI>(root.transform, "panel_ChoosePolitician", false);
+            menu.panel_ChoosePolitician.panel_Votes = Add<VotesUI>(menu.panel_ChoosePolitician.transform, "panel_Votes", false);
+            menu.panel_Introduction = Add<PoliticianIntroductionUI>(root.transform, "panel_Introduction", false);
+            menu.panel_ChooseOpponent = Add<ChooseOpponentUI>(root.transform, "panel_ChooseOpponent", false);
+            return root;
+        }
+
+        // ------------------------------------------------------------------------------------------
+        // Helpers
+        // ------------------------------------------------------------------------------------------
+
+        static GameObject Node(Transform parent, string name, bool active = true)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            go.SetActive(active);
+            return go;
+        }
+
+        static T Add<T>(Transform parent, string name, bool active = true) where T : Component
+            => Node(parent, name, active).AddComponent<T>();
+
+        static TMP_Text Tmp(Transform parent, string name) => Add<TextMeshProUGUI>(parent, name);
+
+        /// <summary>A button with its image and a "Text" label (TextMeshPro when tmp).</summary>
+        static Button Btn(Transform parent, string name, bool tmp = false)
+        {
+            GameObject go = Node(parent, name);
+            go.AddComponent<Image>();
+            Button b = go.AddComponent<Button>();
+            if (tmp) Tmp(go.transform, "Text");
+            else Add<Text>(go.transform, "Text");
+            return b;
+        }
+
+        static Sprite[] Sprites(string name, int count)
+            => Enumerable.Range(0, count).Select(i => Resources.Load<Sprite>("host/menu/" + name + "_" + i)).ToArray();
+
+        static void Pool(string name)
+        {
+            SpawnPool pool = Add<SpawnPool>(null, name);
+            pool.poolName = name;
+        }
+
+        /// <summary>A prefab asset of the menu, built once by the asset registry and wired as the editor would.</summary>
+        static GameObject Asset(string name, Func<GameObject> build)
+        {
+            string path = "host/menu/prefab/" + name;
+            AssetRegistry.RegisterPrefab(path, _ =>
+            {
+                GameObject prefab = build();
+                Finish(prefab, false);
+                return prefab;
+            });
+            return Resources.Load<GameObject>(path);
+        }
+
+        /// <summary>
+        /// Wires the built objects as the editor would, then gives each TextMeshPro field still empty (the wiring leaves the
+        /// abstract TMP_Text alone) a text object named after the field, as the editor's text objects were.
+        /// </summary>
+        static void Finish(GameObject root, bool scene)
+        {
+            List<GameObject> all = Descendants(root.transform).Select(x => x.gameObject).ToList();
+            SceneWiring.Fill(all, scene);
+            foreach (GameObject go in all)
+                foreach (Component c in go.GetComponents<Component>())
+                    if (!(c is Transform) && c.GetType().Assembly == typeof(MenuUI).Assembly)
+                        FillTmp(c, go, 0);
+        }
+
+        static void FillTmp(object target, GameObject owner, int depth)
+        {
+            if (target == null || depth > 3) return;
+            for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(object); type = type.BaseType)
+            {
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
+                    if (f.IsDefined(typeof(HideInInspector), true)) continue;
+                    if (f.FieldType == typeof(TMP_Text))
+                    {
+                        if (f.GetValue(target) == null) f.SetValue(target, Tmp(owner.transform, f.Name));
+                    }
+                    else if (f.FieldType.IsArray && f.FieldType.GetElementType().IsDefined(typeof(SerializableAttribute), false) && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.GetElementType()))
+                    {
+                        if (f.GetValue(target) is Array items) foreach (object item in items) FillTmp(item, owner, depth + 1);
+                    }
+                    else if (!f.FieldType.IsValueType && f.FieldType.IsDefined(typeof(SerializableAttribute), false) && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType) && f.FieldType != typeof(string))
+                    {
+                        FillTmp(f.GetValue(target), owner, depth + 1);
+                    }
+                }
+            }
+        }
+
+        static IEnumerable<Transform> Descendants(Transform t)
+        {
+            yield return t;
+            for (int i = 0; i < t.childCount; i++)
+                foreach (Transform d in Descendants(t.GetChild(i))) yield return d;
         }
     }
 }
