@@ -84,6 +84,10 @@ namespace UnityEngine
         public bool isPlaying => playing;
         public bool isStopped => !playing;
         public float duration { get; set; } = 1f;
+        public float startLifetime { get; set; } = 5f;
+        public float emissionRate { get; set; } = 10f;
+        public MainModule main => new MainModule(this);
+        public EmissionModule emission => new EmissionModule(this);
         public void Play() => playing = true;
         public void Play(bool withChildren) => playing = true;
         public void Stop() => playing = false;
@@ -93,6 +97,29 @@ namespace UnityEngine
         public void Simulate(float t) { }
         public void Simulate(float t, bool withChildren, bool restart) { }
         public void Emit(int count) { }
+
+        /// <summary>A value of a module; only constants are kept.</summary>
+        public struct MinMaxCurve
+        {
+            public float constant;
+            public MinMaxCurve(float constant) { this.constant = constant; }
+            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+        }
+        /// <summary>The main module: reads and writes its system's settings.</summary>
+        public struct MainModule
+        {
+            readonly ParticleSystem system;
+            internal MainModule(ParticleSystem system) { this.system = system; }
+            public float duration { get { return system.duration; } set { system.duration = value; } }
+            public float startLifetimeMultiplier { get { return system.startLifetime; } set { system.startLifetime = value; } }
+        }
+        /// <summary>The emission module: reads and writes its system's rate.</summary>
+        public struct EmissionModule
+        {
+            readonly ParticleSystem system;
+            internal EmissionModule(ParticleSystem system) { this.system = system; }
+            public MinMaxCurve rateOverTime { get { return system.emissionRate; } set { system.emissionRate = value.constant; } }
+        }
     }
 
     public class Camera : Behaviour
