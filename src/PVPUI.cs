@@ -53,6 +53,12 @@ public class PVPUI : MonoBehaviour
         txt_RankName.text = Localization.ins().Get_Text("name_rank_" + PlayerManager.ins().UserRankId);
     }
 
+    public void ClosePanel()
+    {
+        MenuUI.ins().OpenedPanel = PanelUI.PVP;
+        MenuUI.ins().OpenPanel(PanelUI.Town);
+    }
+
     /// <summary>
     /// A ranked match that could not start: the competition's panels slide back in.
     /// </summary>
