@@ -24,11 +24,21 @@ namespace Host
             slot.img_Select = Child<Image>(go, "img_Select");
             slot.img_Equip = Child<Image>(go, "img_Equip");
             slot.img_NewItem = Child<Image>(go, "img_NewItem");
-            slot.slider_LvExp = Child<Slider>(go, "slider_LvExp");
-            slot.img_ExpBar = Child<Image>(slot.slider_LvExp.gameObject, "img_ExpBar");
-            slot.img_LevelUp = Child<Image>(go, "img_LevelUp");
-            slot.txt_Level = Child<TextMeshProUGUI>(go, "txt_Level");
-            slot.txt_Exp = Child<TextMeshProUGUI>(slot.slider_LvExp.gameObject, "txt_Exp");
+            if (field == Slot.FieldType.Props)
+            {
+                slot.slider_LvExp = Child<Slider>(go, "slider_LvExp");
+                slot.img_ExpBar = Child<Image>(slot.slider_LvExp.gameObject, "img_ExpBar");
+                slot.img_LevelUp = Child<Image>(go, "img_LevelUp");
+                slot.txt_Level = Child<TextMeshProUGUI>(go, "txt_Level");
+                slot.txt_Exp = Child<TextMeshProUGUI>(slot.slider_LvExp.gameObject, "txt_Exp");
+            }
+            else
+            {
+                // An equipped slot shows no level or exp (its skill may be an empty place).
+                slot.slider_LvExp = None<Slider>();
+                slot.img_ExpBar = slot.img_LevelUp = None<Image>();
+                slot.txt_Level = slot.txt_Exp = None<TextMeshProUGUI>();
+            }
             slot.BtnContainer = new GameObject("BtnContainer");
             slot.BtnContainer.transform.SetParent(go.transform, false);
             slot.BtnContainer.SetActive(false);
@@ -44,6 +54,17 @@ namespace Host
             b.gameObject.AddComponent<Image>();
             b.onClick.AddPersistentListener(slot, "UseButton", (int)type);
             return b;
+        }
+
+        /// <summary>A reference the editor left empty. The wiring fills only null fields, and a destroyed object is null to the
+        /// game, as a missing reference is in the engine.</summary>
+        internal static T None<T>() where T : Component
+        {
+            var go = new GameObject("None");
+            T c = go.AddComponent<T>();
+            Object.DestroyImmediate(c);
+            Object.DestroyImmediate(go);
+            return c;
         }
 
         static T Child<T>(GameObject parent, string name) where T : Component

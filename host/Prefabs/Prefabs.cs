@@ -8,6 +8,8 @@ namespace Host
         public static void Register()
         {
             RegisterInventory();
+            RegisterActors();
+            RegisterIcons();
         }
     }
 }

@@ -143,7 +143,7 @@ namespace Host
             equip.mainInv = inv;
 
             InventorySys.Tooltip tip = Add<InventorySys.Tooltip>(t, "toolTip", false);
-            Slot tipSlot = UnityEngine.Object.Instantiate(slot, tip.transform, false).GetComponent<Slot>();
+            Slot tipSlot = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Game/Inventory/Slot_Props"), tip.transform, false).GetComponent<Slot>();
             tipSlot.name = "obj_Slot";
             tipSlot.Field = Slot.FieldType.Tooltip;
             typeof(InventorySys.Tooltip).GetField("obj_Slot", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tip, tipSlot);
@@ -250,6 +250,7 @@ namespace Host
             PVPUI pvp = Add<PVPUI>(parent, "panel_PVP", false);
             Transform t = pvp.transform;
             Btn(t, "btn_Tradition").onClick.AddPersistentListener(pvp, "OpenTradition");
+            Btn(t, "btn_Close").onClick.AddPersistentListener(pvp, "ClosePanel");
 
             TraditionalUI tradition = Add<TraditionalUI>(t, "panel_Tradition", false);
             Transform tr = tradition.transform;
