@@ -75,6 +75,9 @@ public class ChatUI : MonoBehaviour
     /// <summary>Rebuilds the lines from the store, reusing the rows already made.</summary>
     void Display()
     {
+        // The store is static: a handler left by a panel already destroyed does nothing.
+        if (this == null)
+            return;
         List<ChatManager.Message> list = ChatManager.GetMessages();
         for (int i = 0; i < list.Count; i++)
         {
