@@ -60,6 +60,7 @@ namespace Host
             menu.panel_CharInfo = CharInfoPanel(t, out menu.panel_ScrollRankInfo);
             menu.panel_Chat = ChatPanel(t);
             menu.panel_RankLevelUp = Add<RankLevelUp>(t, "panel_RankLevelUp", false);
+            menu.panel_RankLevelUp.img_Rank = Add<Image>(menu.panel_RankLevelUp.transform, "img_Rank").rectTransform;
             menu.panel_SkillLevelUp = SkillLevelUpPanel(t);
             return root;
         }
@@ -72,6 +73,8 @@ namespace Host
             actor.actorPos = Node(t, "actorPos").transform;
             RotateObjectBYUI rotate = Add<RotateObjectBYUI>(t, "btn_RotateActor");
             rotate.target = actor.actorPos;
+            // The player's own model has no speech bubble.
+            rotate.panel_Dialog = Prefabs.None<EnemyDialogUI>();
             actor.btn_RotateActor = rotate.gameObject;
             Button self = Btn(t, "btn_SelfInfo");
             self.onClick.AddPersistentListener(actor, "LoadSelfInfo");
@@ -134,6 +137,8 @@ namespace Host
             inv.EquipContainer = Node(inv.transform, "EquipContainer").GetComponent<RectTransform>();
             // Five equipped slots: a skill set holds five skills, the avatar set four parts.
             GameObject slot = Resources.Load<GameObject>("Prefabs/Game/Inventory/Slot");
+            inv.prefabSlot = slot;
+            inv.prefabSlot_Props = Resources.Load<GameObject>("Prefabs/Game/Inventory/Slot_Props");
             for (int i = 0; i < 5; i++)
             {
                 Slot equipped = UnityEngine.Object.Instantiate(slot, inv.EquipContainer, false).GetComponent<Slot>();
@@ -350,6 +355,8 @@ namespace Host
                 Btn(box.tabContainer, "tab_" + type).onClick.AddPersistentListener(box, "ChangeTab", (int)type);
             box.content = Node(t, "content").transform;
             box.mailPrefab = Asset("MailObject", () => Add<MailObject>(null, "MailObject").gameObject);
+            // The mail opened at run time.
+            box.openMail = Prefabs.None<MailObject>();
             box.btn_AllProcess = Btn(t, "btn_AllProcess").gameObject;
             box.btn_AllProcess.GetComponent<Button>().onClick.AddPersistentListener(box, "MailAllProcessing");
             box.img_Tab = Sprites("img_Tab", 2);
@@ -433,7 +440,14 @@ namespace Host
             Btn(setting.panel_Rename.transform, "btn_Confirm").onClick.AddPersistentListener(setting, "Rename");
             Btn(setting.panel_Rename.transform, "btn_Close").onClick.AddPersistentListener(setting, "CloseRenamePanel");
             setting.panel_Credit = Add<Credit>(t, "panel_Credit", false).gameObject;
-            setting.panel_Language = Add<LanguageUI>(t, "panel_Language", false).gameObject;
+            LanguageUI language = Add<LanguageUI>(t, "panel_Language", false);
+            language.prefab_Reel = Asset("LanguageReel", () =>
+            {
+                Button reel = Btn(null, "LanguageReel");
+                return reel.gameObject;
+            });
+            language.sprite_Reel = Sprites("sprite_Reel", 2);
+            setting.panel_Language = language.gameObject;
             Btn(t, "btn_Close").onClick.AddPersistentListener(setting, "ClosePanel");
             return setting;
         }
@@ -474,9 +488,10 @@ namespace Host
             info.tab_Rank.onClick.AddPersistentListener(info, "ChangePanel", 1);
             info.ActorPos = Node(t, "ActorPos").GetComponent<RectTransform>();
             info.btn_Rotate = Add<RotateObjectBYUI>(t, "btn_Rotate");
+            info.btn_Rotate.panel_Dialog = Prefabs.None<EnemyDialogUI>();
 
             ScrollCharInfo character = Add<ScrollCharInfo>(t, "panel_Char", false);
-            character.prefAttributeLabel = AttributeLabelPrefab();
+            character.prefAttributeLabel = character.prefSkillAttributeLabel = AttributeLabelPrefab();
             info.panel_Char = character.gameObject;
 
             rankInfo = Add<ScrollRankInfo>(t, "panel_Rank", false);
