@@ -41,6 +41,7 @@ public class MenuSceneTest
         parts[3].AddComponent<AchieveManager>();
         SceneWiring.Fill(parts, false);
         option.setAudio.BGM_Menu = option.setAudio.BGM_Battle = new[] { Resources.Load<AudioClip>("bgm") };
+        option.setAudio.audioSource_SFX = option.setAudio.audioSource_Voices = new[] { parts[0].AddComponent<AudioSource>() };
         option.sceneTransition.loadArenaPanel.gameObject.SetActive(false);
         foreach (GameObject part in parts) part.SetActive(true);
 
