@@ -23,11 +23,12 @@ public class SceneTransition : MonoBehaviour
 
     private void Awake()
     {
-        // The first instance survives scene loads; a later copy destroys its own object.
+        // The first instance survives scene loads (with the root it sits under); a later copy
+        // destroys its own object.
         if (ins == null)
         {
             ins = this;
-            DontDestroyOnLoad(gameObject);
+            DontDestroyOnLoad(transform.root.gameObject);
         }
         else if (ins != this)
         {
