@@ -68,29 +68,31 @@ public class MenuSceneTest
             Assert.True(EngineLoop.RunUntil(() => SceneTransition.ins.fadeCanvas.alpha == 0f, 5f));
             Assert.True(menu.panel_Town.gameObject.activeSelf);
 
+            // Each town button opens its panel over the closed town; the panel's close button brings the town back.
             var commands = new Host.Commands(TextWriter.Null);
-            foreach (var (button, panel, opened, close) in new (string, PanelUI, Func<GameObject>, Action)[]
+            foreach (var (button, panel, name) in new[]
             {
-                ("panel_UnderButtons/btn_Equip", PanelUI.Equip, () => menu.panel_Equip.gameObject, () => menu.panel_Equip.Close()),
-                ("panel_UnderButtons/btn_Social", PanelUI.Social, () => menu.panel_Social.gameObject, () => menu.panel_Social.ClosePanel()),
-                ("panel_UnderButtons/btn_Mail", PanelUI.Mail, () => menu.panelMailBox.gameObject, () => menu.panelMailBox.ClosePanel()),
-                ("btn_DailyMission", PanelUI.Mission, () => menu.panel_Mission.gameObject, () => menu.panel_Mission.Close()),
-                ("btn_Map", PanelUI.Map, () => menu.panel_Map.gameObject, () => menu.panel_Map.ClosePanel()),
-                ("btn_Setting", PanelUI.Setting, () => menu.panel_Setting.gameObject, () => menu.panel_Setting.ClosePanel()),
-                ("btn_PVP", PanelUI.PVP, () => menu.panel_PVP.gameObject, () => menu.panel_PVP.ClosePanel()),
+                ("panel_UnderButtons/btn_Equip", PanelUI.Equip, "panel_Equip"),
+                ("panel_UnderButtons/btn_Social", PanelUI.Social, "panel_Social"),
+                ("panel_UnderButtons/btn_Mail", PanelUI.Mail, "panelMailBox"),
+                ("btn_DailyMission", PanelUI.Mission, "panel_Mission"),
+                ("btn_Map", PanelUI.Map, "panel_Map"),
+                ("btn_Setting", PanelUI.Setting, "panel_Setting"),
+                ("btn_PVP", PanelUI.PVP, "panel_PVP"),
             })
             {
                 commands.Click("Canvas_Menu/panel_Town/" + button);
                 EngineLoop.Step();
+                GameObject opened = menu.transform.Find(name).gameObject;
                 Assert.Equal(panel, menu.OpenedPanel);
-                Assert.True(opened().activeSelf);
+                Assert.True(opened.activeSelf);
                 Assert.False(menu.panel_Town.gameObject.activeSelf);
 
-                close();
+                commands.Click("Canvas_Menu/" + name + "/btn_Close");
                 EngineLoop.Step();
                 Assert.Equal(PanelUI.Town, menu.OpenedPanel);
                 Assert.Equal(panel, menu.PreviousPanel);
-                Assert.False(opened().activeSelf);
+                Assert.False(opened.activeSelf);
                 Assert.True(menu.panel_Town.gameObject.activeSelf);
             }
             Assert.Empty(EngineLoop.Exceptions);
