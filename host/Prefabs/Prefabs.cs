@@ -7,6 +7,9 @@ namespace Host
     {
         public static void Register()
         {
+            RegisterInventory();
+            RegisterActors();
+            RegisterIcons();
         }
     }
 }
