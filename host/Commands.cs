@@ -61,7 +61,7 @@ namespace Host
             string[] parts = spec.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             int dot = parts[0].LastIndexOf('.');
             string typeName = parts[0].Substring(0, dot), method = parts[0].Substring(dot + 1);
-            Type type = typeof(PreLoad).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName)
+            Type type = typeof(ProtocolManager).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName)
                         ?? throw new ArgumentException("no type " + typeName);
             string[] args = parts.Skip(1).ToArray();
             MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)

@@ -33,9 +33,10 @@ namespace Host
             Application.persistentDataPath = options.DataPath;
             Application.temporaryCachePath = Path.Combine(options.DataPath, "cache");
             Directory.CreateDirectory(options.DataPath);
-            typeof(PreLoad).Assembly.GetType("ProtocolManager")?.GetField("USE_SFS_SYSTEM")?.SetValue(null, options.Online);
+            ProtocolManager.USE_SFS_SYSTEM = options.Online;
             Servers.Start(options);
             BuildList.Register();
+            SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[host] scene " + scene.buildIndex + " \"" + scene.name + "\" loaded");
             SceneManager.LoadScene(options.Arena ? BuildSettings.IndexOf("GamePlatform") : options.SkillTest ? BuildSettings.IndexOf("SkillTest") : 0);
             EngineLoop.Step();
         }

@@ -10,6 +10,7 @@ namespace Host
             RegisterInventory();
             RegisterActors();
             RegisterIcons();
+            RegisterBoot();
         }
     }
 }

@@ -1,11 +1,111 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using VoxelBusters.NativePlugins;
 
 namespace Host
 {
+    /// <summary>
+    /// The scene "InitScene" (build index 1): the patch, the tables and the sign-in. Everything here sits under the root
+    /// "OptionSetting", which OptionSetting keeps across scene loads: the patch and protocol managers, the player, the warnings,
+    /// the scene transition, the sound, the login panel, the shops and the web view, and the event system.
+    /// </summary>
     public static class InitScene
     {
         public static void Build()
         {
+            GameObject root = new GameObject("OptionSetting");
+            OptionSetting option = root.AddComponent<OptionSetting>();
+            Transform t = root.transform;
+
+            // The managers: the patch (CheckUpdate with its AssetLoader) and the protocols, which CheckUpdate enables once the
+            // patch is done; the vote scores, the player, the clock.
+            GameObject manager = Node(t, "Manager");
+            CheckUpdate check = manager.AddComponent<CheckUpdate>();
+            manager.AddComponent<AssetLoader>();
+            manager.AddComponent<ProtocolManager>().enabled = false;
+            manager.AddComponent<ExScoreManager>();
+            manager.AddComponent<PlayerManager>();
+            manager.AddComponent<MimicSysTime>();
+            Add<EventSystem>(t, "EventSystem");
+
+            Transform canvas = Add<Canvas>(t, "Canvas").transform;
+            option.canvas = canvas.GetComponent<Canvas>();
+
+            // The patch panel: its progress bars, the condition line and the button that goes on after a failure.
+            GameObject patch = Node(canvas, "panel_Patch");
+            check.panel_Patch = patch;
+            check.sl_ItemProgressBar = Add<Slider>(patch.transform, "sl_ItemProgressBar");
+            check.sl_MainProgressBar = Add<Slider>(patch.transform, "sl_MainProgressBar");
+            check.btn_UpdateCondition = Add<UpdateConditionBtn>(patch.transform, "btn_UpdateCondition");
+            check.btn_UpdateCondition.tx_Condition = Add<Text>(check.btn_UpdateCondition.transform, "tx_Condition");
+            check.tx_Version = Add<TMPro.TextMeshProUGUI>(patch.transform, "tx_Version");
+            check.btn_UpdatePatch = Node(patch.transform, "btn_UpdatePatch", false);
+            check.btn_UpdatePatch.AddComponent<Button>().onClick.AddPersistentListener(check, "PatchCorrectWarning");
+
+            option.openIdSetting = LoginPanel(canvas);
+            option.sceneTransition = Add<SceneTransition>(canvas, "SceneTransition");
+            option.sceneTransition.fadeCanvas = Add<CanvasGroup>(option.sceneTransition.transform, "fadeCanvas");
+            option.sceneTransition.loadArenaPanel = Add<LoadArenaPanel>(option.sceneTransition.transform, "LoadArenaPanel", false);
+            Add<WarningUI>(canvas, "WarningUI");
+            option.shopUI = Add<ShopUI>(canvas, "ShopUI", false);
+            option.energyUI = Add<EnergyShopUI>(canvas, "EnergyShopUI", false);
+            option.charLvUpUI = Add<CharLevelUp>(canvas, "CharLevelUp", false);
+            option.camera_LevelUp = Add<Camera>(t, "camera_LevelUp", false);
+
+            // The sound: one source per kind and a clip for each list the scenes pick from.
+            option.setAudio = Add<SetAudioSwitch>(t, "SetAudio");
+            option.setAudio.BGM_Menu = Clips("bgm_menu", 2);
+            option.setAudio.BGM_Battle = Clips("bgm_battle", 2);
+            option.setAudio.SFX_Menu = Clips("sfx_menu", 2);
+            option.setAudio.SFX_Battle = Clips("sfx_battle", 4);
+            option.setAudio.Talk_CountDown = Clips("talk_countdown", 4);
+            option.setAudio.audioSource_SFX = new[] { Add<AudioSource>(option.setAudio.transform, "SFX_0"), Add<AudioSource>(option.setAudio.transform, "SFX_1") };
+            option.setAudio.audioSource_Voices = new[] { Add<AudioSource>(option.setAudio.transform, "Voice_0"), Add<AudioSource>(option.setAudio.transform, "Voice_1") };
+
+            option.LoadWeb = Add<LoadWeb>(t, "LoadWeb");
+            option.LoadWeb.webView = Add<WebView>(option.LoadWeb.transform, "WebView");
         }
+
+        /// <summary>The login panel: the two cover characters, the guest button, the terms box, and Start once signed in.</summary>
+        static OpenIdSetting LoginPanel(Transform canvas)
+        {
+            OpenIdSetting login = Add<OpenIdSetting>(canvas, "OpenIdSetting");
+            Transform t = login.transform;
+            login.panel_Character = Node(t, "panel_Character");
+            Add<Image>(login.panel_Character.transform, "character_One");
+            Add<Image>(login.panel_Character.transform, "character_Two");
+            login.panel_OpenId = Node(t, "panel_OpenId");
+            Button guest = Add<Button>(login.panel_OpenId.transform, "btn_Guest");
+            guest.onClick.AddPersistentListener(login, "GuestLogin");
+            login.panel_Service = Add<HorizontalLayoutGroup>(login.panel_OpenId.transform, "panel_Service");
+            login.img_Agree = Add<Image>(login.panel_Service.transform, "img_Agree");
+            login.img_Agree.gameObject.AddComponent<Button>().onClick.AddPersistentListener(login, "AgreeService");
+            Add<Button>(login.panel_Service.transform, "btn_Service").onClick.AddPersistentListener(login, "OpenService");
+            login.sprite_Agree = new[] { Resources.Load<Sprite>("host/init/agree_off"), Resources.Load<Sprite>("host/init/agree_on") };
+            login.panel_Logout = Node(t, "panel_Logout", false);
+            login.tx_loginId = Add<Text>(login.panel_Logout.transform, "tx_loginId");
+            Add<Button>(login.panel_Logout.transform, "btn_Logout").onClick.AddPersistentListener(login, "Logout");
+            login.btn_Start = Node(t, "btn_Start", false);
+            login.btn_Start.AddComponent<Button>().onClick.AddPersistentListener(login, "LoadMenu");
+            return login;
+        }
+
+        static AudioClip[] Clips(string name, int count)
+        {
+            var clips = new AudioClip[count];
+            for (int i = 0; i < count; i++) clips[i] = Resources.Load<AudioClip>("host/audio/" + name + "_" + i);
+            return clips;
+        }
+
+        static GameObject Node(Transform parent, string name, bool active = true)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            go.SetActive(active);
+            return go;
+        }
+
+        static T Add<T>(Transform parent, string name, bool active = true) where T : Component => Node(parent, name, active).AddComponent<T>();
     }
 }

@@ -154,7 +154,8 @@ namespace UnityEngine
 
     /// <summary>Wires what the host builds as the editor would have: every serialized field (public or [SerializeField], not
     /// [HideInInspector] or [NonSerialized]) still null gets a value. An object or component reference gets the one component of that
-    /// game type the host made, or else a new child object named after the field carrying that component; art gets a blank placeholder;
+    /// game type the host made, or else a new child object named after the field carrying that component (a TMP_Text field gets a
+    /// TextMeshProUGUI, as the editor's text objects are); art gets a blank placeholder;
     /// strings become "", arrays and lists empty, [Serializable] classes a new instance. Objects the game makes at run time are never
     /// wired.</summary>
     public static class SceneWiring
@@ -192,6 +193,7 @@ namespace UnityEngine
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (type == typeof(TMPro.TMP_Text)) type = typeof(TMPro.TextMeshProUGUI);
             if (depth >= MaxDepth || type.IsAbstract || type.IsInterface) return null;
             if (type == typeof(GameObject)) return Child(owner, fieldName).gameObject;
             if (typeof(Component).IsAssignableFrom(type))

@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using UnityEngine;
+
+/// <summary>A run of the game from the host's start (build index 0 and its scene builders), with its own save folder; disposing it
+/// stops the server stand-ins.</summary>
+public sealed class HostRun : IDisposable
+{
+    public readonly Host.Commands Commands;
+    public readonly StringWriter Output = new StringWriter();
+
+    public HostRun(bool online = false, Action beforeStart = null)
+    {
+        var options = new Host.Options { Online = online, DataPath = Path.Combine(Path.GetTempPath(), "sumo-test-" + Guid.NewGuid().ToString("N")) };
+        Host.Program.Start(options);
+        beforeStart?.Invoke();
+        Commands = new Host.Commands(Output);
+        Commands.Settle();
+    }
+
+    /// <summary>Runs command lines as typed on the host's standard input.</summary>
+    public void Run(params string[] lines) { foreach (string l in lines) Commands.Run(l); }
+
+    /// <summary>A GET to the web API stand-in, as another device would send it.</summary>
+    public static string Web(string pathAndQuery)
+    {
+        using (var http = new HttpClient())
+            return http.GetStringAsync(Host.Servers.Web.BaseUrl + pathAndQuery).Result;
+    }
+
+    public void Dispose()
+    {
+        Host.Program.Stop();
+        ProtocolManager.USE_SFS_SYSTEM = false;
+    }
+}
