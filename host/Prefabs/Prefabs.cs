@@ -11,6 +11,7 @@ namespace Host
             RegisterActors();
             RegisterIcons();
             RegisterBoot();
+            RegisterNet();
         }
     }
 }
