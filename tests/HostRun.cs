@@ -10,10 +10,11 @@ public sealed class HostRun : IDisposable
     public readonly Host.Commands Commands;
     public readonly StringWriter Output = new StringWriter();
 
+    readonly string dataPath = Path.Combine(Path.GetTempPath(), "sumo-test-" + Guid.NewGuid().ToString("N"));
+
     public HostRun(bool online = false, Action beforeStart = null)
     {
-        var options = new Host.Options { Online = online, DataPath = Path.Combine(Path.GetTempPath(), "sumo-test-" + Guid.NewGuid().ToString("N")) };
-        Host.Program.Start(options);
+        Host.Program.Start(new Host.Options { Online = online, DataPath = dataPath });
         beforeStart?.Invoke();
         Commands = new Host.Commands(Output);
         Commands.Settle();
@@ -33,5 +34,6 @@ public sealed class HostRun : IDisposable
     {
         Host.Program.Stop();
         ProtocolManager.USE_SFS_SYSTEM = false;
+        try { Directory.Delete(dataPath, true); } catch (IOException) { }
     }
 }

@@ -61,7 +61,7 @@ public class MenuSceneTest
             EngineLoop.Run(0.04f);
             MenuUI menu = MenuUI.ins();
             Assert.NotNull(menu);
-            Assert.Null(MenuExUI.ins());
+            Assert.True(MenuExUI.ins() == null);
             // The inventory replies: nothing is equipped, so the costumes are on at once and the fade clears.
             PlayerManager.ins().UserEquipSkills(new[] { "0", "0", "0", "0", "0" });
             PlayerManager.ins().UserEquipAvatars(new long[] { 0, 0, 0, 0, 0 });
