@@ -20,8 +20,7 @@ namespace Host
 
         public static void Build()
         {
-            foreach (string pool in new[] { "PopUpValue", "PopUpText", "LocalBuffUI", "TargetBuffUI", "SkillBIcon" })
-                Add<SpawnPool>(null, pool).poolName = pool;
+            Pools();
 
             Transform[] playerPos, enemyPos;
             GyojiControlUI gyoji = Ring(out playerPos, out enemyPos);
@@ -54,8 +53,15 @@ namespace Host
             SceneWiring.LeaveEmpty(bot, "player");
         }
 
+        /// <summary>The pools the fight's pop-ups, buff and skill icons come from.</summary>
+        internal static void Pools()
+        {
+            foreach (string pool in new[] { "PopUpValue", "PopUpText", "LocalBuffUI", "TargetBuffUI", "SkillBIcon" })
+                Add<SpawnPool>(null, pool).poolName = pool;
+        }
+
         /// <summary>The ring on the ground, the spawn points facing each other across the centre, and the referee.</summary>
-        static GyojiControlUI Ring(out Transform[] playerPos, out Transform[] enemyPos)
+        internal static GyojiControlUI Ring(out Transform[] playerPos, out Transform[] enemyPos)
         {
             Transform env = Node(null, "Environment & Collider").transform;
             BoxCollider ground = Add<BoxCollider>(env, "Ground");
@@ -88,7 +94,7 @@ namespace Host
         }
 
         /// <summary>The fight's canvas: GameUI and its panels.</summary>
-        static GameUI Canvas(out TMP_Text time)
+        internal static GameUI Canvas(out TMP_Text time)
         {
             GameObject root = Node(null, "Canvas_Game");
             Canvas canvas = root.AddComponent<Canvas>();

@@ -14,14 +14,34 @@ namespace Host
     {
         public static void Build()
         {
+            GameObject patch;
+            CheckUpdate check = BootObjects<CheckUpdate>(out patch);
+
+            // The patch panel: its progress bars, the condition line and the button that goes on after a failure.
+            check.panel_Patch = patch;
+            check.sl_ItemProgressBar = Add<Slider>(patch.transform, "sl_ItemProgressBar");
+            check.sl_MainProgressBar = Add<Slider>(patch.transform, "sl_MainProgressBar");
+            check.btn_UpdateCondition = Add<UpdateConditionBtn>(patch.transform, "btn_UpdateCondition");
+            check.btn_UpdateCondition.tx_Condition = Add<Text>(check.btn_UpdateCondition.transform, "tx_Condition");
+            check.tx_Version = Add<TMPro.TextMeshProUGUI>(patch.transform, "tx_Version");
+            check.btn_UpdatePatch = Node(patch.transform, "btn_UpdatePatch", false);
+            check.btn_UpdatePatch.AddComponent<Button>().onClick.AddPersistentListener(check, "PatchCorrectWarning");
+        }
+
+        /// <summary>
+        /// The boot objects under "OptionSetting" with the patcher T on "Manager", whose parts go in the patch panel: CheckUpdate
+        /// here; the skill test scene holds the same objects with its own patcher.
+        /// </summary>
+        internal static T BootObjects<T>(out GameObject patch) where T : Component
+        {
             GameObject root = new GameObject("OptionSetting");
             OptionSetting option = root.AddComponent<OptionSetting>();
             Transform t = root.transform;
 
-            // The managers: the patch (CheckUpdate with its AssetLoader) and the protocols, which CheckUpdate enables once the
+            // The managers: the patch (the patcher with its AssetLoader) and the protocols, which CheckUpdate enables once the
             // patch is done; the vote scores, the player, the clock.
             GameObject manager = Node(t, "Manager");
-            CheckUpdate check = manager.AddComponent<CheckUpdate>();
+            T patcher = manager.AddComponent<T>();
             manager.AddComponent<AssetLoader>();
             manager.AddComponent<ProtocolManager>().enabled = false;
             manager.AddComponent<ExScoreManager>();
@@ -32,16 +52,7 @@ namespace Host
             Transform canvas = Add<Canvas>(t, "Canvas").transform;
             option.canvas = canvas.GetComponent<Canvas>();
 
-            // The patch panel: its progress bars, the condition line and the button that goes on after a failure.
-            GameObject patch = Node(canvas, "panel_Patch");
-            check.panel_Patch = patch;
-            check.sl_ItemProgressBar = Add<Slider>(patch.transform, "sl_ItemProgressBar");
-            check.sl_MainProgressBar = Add<Slider>(patch.transform, "sl_MainProgressBar");
-            check.btn_UpdateCondition = Add<UpdateConditionBtn>(patch.transform, "btn_UpdateCondition");
-            check.btn_UpdateCondition.tx_Condition = Add<Text>(check.btn_UpdateCondition.transform, "tx_Condition");
-            check.tx_Version = Add<TMPro.TextMeshProUGUI>(patch.transform, "tx_Version");
-            check.btn_UpdatePatch = Node(patch.transform, "btn_UpdatePatch", false);
-            check.btn_UpdatePatch.AddComponent<Button>().onClick.AddPersistentListener(check, "PatchCorrectWarning");
+            patch = Node(canvas, "panel_Patch");
 
             option.openIdSetting = LoginPanel(canvas);
             option.sceneTransition = Add<SceneTransition>(canvas, "SceneTransition");
@@ -65,6 +76,7 @@ namespace Host
 
             option.LoadWeb = Add<LoadWeb>(t, "LoadWeb");
             option.LoadWeb.webView = Add<WebView>(option.LoadWeb.transform, "WebView");
+            return patcher;
         }
 
         /// <summary>The login panel: the two cover characters, the guest button, the terms box, and Start once signed in.</summary>
@@ -98,7 +110,7 @@ namespace Host
             return clips;
         }
 
-        static GameObject Node(Transform parent, string name, bool active = true)
+        internal static GameObject Node(Transform parent, string name, bool active = true)
         {
             var go = new GameObject(name);
             if (parent != null) go.transform.SetParent(parent, false);
@@ -106,6 +118,6 @@ namespace Host
             return go;
         }
 
-        static T Add<T>(Transform parent, string name, bool active = true) where T : Component => Node(parent, name, active).AddComponent<T>();
+        internal static T Add<T>(Transform parent, string name, bool active = true) where T : Component => Node(parent, name, active).AddComponent<T>();
     }
 }
