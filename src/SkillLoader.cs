@@ -61,6 +61,7 @@ public class SkillLoader : MonoBehaviour
     public void StartUpdater()
     {
         updater = GameUpdater.instance;
+        GetComponent<AssetLoader>().SetUpdater(updater);
         updater.DoUpdate("publish/vc", url, key);
         updater.OnOneUpdated += OnOneUpdated;
         updater.OnAllUpdated += OnAllUpdated;
