@@ -128,7 +128,9 @@ public class SkillTestManager : MonoBehaviour
 
             //Test
             enemyControl.SetUp(ePos[i], false, tmpEnemys.transform);
-            enemys[i].gameObject.AddComponent<ActorAI>().Init(false, null, "10004", null);
+            enemyControl.targetControl = player.GetComponent<PlayerControl>();
+            player.GetComponent<PlayerControl>().targetControl = enemyControl;
+            enemys[i].gameObject.AddComponent<ActorAI>().Init(false, player, "10004", null);
             enemyControl.hpNRage.enabled = true;
             enemyControl.hpNRage.CurrentHp = 1000;
         }
