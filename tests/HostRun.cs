@@ -3,7 +3,7 @@ using System.IO;
 using System.Net.Http;
 using UnityEngine;
 
-/// <summary>A run of the game from the host's start (build index 0 and its scene builders), with its own save folder; disposing it
+/// <summary>A run of the game from the host's start (build index 0, or the skill test scene, and the scene builders), with its own save folder; disposing it
 /// stops the server stand-ins.</summary>
 public sealed class HostRun : IDisposable
 {
@@ -12,9 +12,9 @@ public sealed class HostRun : IDisposable
 
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "sumo-test-" + Guid.NewGuid().ToString("N"));
 
-    public HostRun(bool online = false, Action beforeStart = null)
+    public HostRun(bool online = false, Action beforeStart = null, bool skillTest = false)
     {
-        Host.Program.Start(new Host.Options { Online = online, DataPath = dataPath });
+        Host.Program.Start(new Host.Options { Online = online, SkillTest = skillTest, DataPath = dataPath });
         beforeStart?.Invoke();
         Commands = new Host.Commands(Output);
         Commands.Settle();
