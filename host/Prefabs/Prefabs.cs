@@ -8,7 +8,6 @@ namespace Host
         public static void Register()
         {
             RegisterInventory();
-            RegisterActors();
             RegisterIcons();
             RegisterBoot();
             RegisterNet();
