@@ -38,8 +38,23 @@ namespace Host
                 }
                 if (options.ServersRunning) return;
                 string whoami = root.GetProperty("WebSetting").EnumerateArray().First(e => e.GetProperty("name").GetString() == "whoami").GetProperty("url").GetString();
-                Web = WebApiServer.Start(new Uri(whoami).Port);
-                if (options.Online) SmartFox = SmartFoxServer.Start(root.GetProperty("SFS2XServer")[0].GetProperty("port").GetInt32());
+                Web = WhenFree(() => WebApiServer.Start(new Uri(whoami).Port));
+                int sfsPort = root.GetProperty("SFS2XServer")[0].GetProperty("port").GetInt32();
+                if (options.Online) SmartFox = WhenFree(() => SmartFoxServer.Start(sfsPort));
+            }
+        }
+
+        /// <summary>Starts a server at its port, waiting while another run on this machine still holds the port.</summary>
+        static T WhenFree<T>(Func<T> start)
+        {
+            DateTime giveUp = DateTime.UtcNow.AddMinutes(2);
+            while (true)
+            {
+                try { return start(); }
+                catch (Exception e) when ((e is System.Net.HttpListenerException || e is System.Net.Sockets.SocketException) && DateTime.UtcNow < giveUp)
+                {
+                    System.Threading.Thread.Sleep(250);
+                }
             }
         }
 
