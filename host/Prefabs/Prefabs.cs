@@ -9,6 +9,7 @@ namespace Host
         {
             RegisterInventory();
             RegisterActors();
+            RegisterAvatars();
             RegisterIcons();
             RegisterBoot();
             RegisterNet();
