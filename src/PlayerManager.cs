@@ -758,6 +758,7 @@ public class PlayerManager : MonoBehaviour
         // maximum.
         EnergyNow = shEnergyNow;
         EnergyMax = shEnergyMax;
+        GetComponent<MimicSysTime>().GetEnergyValue();
         PVF_Win = iPVF_Win;
         PVF_Lose = iPVF_Lose;
         PVE_Win = iPVE_Win;
