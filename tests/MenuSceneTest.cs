@@ -33,12 +33,11 @@ public class MenuSceneTest
         root.AddComponent<ProtocolManager>();
         // No login server answers here: the menu's requests wait in the queue.
         LoginServerManager.GetInstance().addServer("127.0.0.1", 9, "LoginServer");
-        var parts = new GameObject[] { new GameObject("SetAudio"), new GameObject("SceneTransition"), new GameObject("WarningUI"), new GameObject("AchieveManager") };
+        var parts = new GameObject[] { new GameObject("SetAudio"), new GameObject("SceneTransition"), new GameObject("WarningUI") };
         foreach (GameObject part in parts) { part.SetActive(false); part.transform.SetParent(root.transform, false); }
         option.setAudio = parts[0].AddComponent<SetAudioSwitch>();
         option.sceneTransition = parts[1].AddComponent<SceneTransition>();
         parts[2].AddComponent<WarningUI>();
-        parts[3].AddComponent<AchieveManager>();
         SceneWiring.Fill(parts, false);
         option.setAudio.BGM_Menu = option.setAudio.BGM_Battle = new[] { Resources.Load<AudioClip>("bgm") };
         option.setAudio.audioSource_SFX = option.setAudio.audioSource_Voices = new[] { parts[0].AddComponent<AudioSource>() };

@@ -46,6 +46,8 @@ namespace Host
             root.AddComponent<CanvasScaler>();
             root.AddComponent<GraphicRaycaster>();
             MenuUI menu = root.AddComponent<MenuUI>();
+            // The achievements and daily missions, which the menu's panels and replies read.
+            root.AddComponent<AchieveManager>();
             Transform t = root.transform;
 
             menu.panel_Actor = ActorPanel(t);
