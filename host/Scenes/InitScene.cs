@@ -44,10 +44,11 @@ namespace Host
             check.btn_UpdatePatch.AddComponent<Button>().onClick.AddPersistentListener(check, "PatchCorrectWarning");
 
             option.openIdSetting = LoginPanel(canvas);
+            CreateRolePanel(canvas, manager.GetComponent<AssetLoader>(), patch.transform);
             option.sceneTransition = Add<SceneTransition>(canvas, "SceneTransition");
             option.sceneTransition.fadeCanvas = Add<CanvasGroup>(option.sceneTransition.transform, "fadeCanvas");
             option.sceneTransition.loadArenaPanel = Add<LoadArenaPanel>(option.sceneTransition.transform, "LoadArenaPanel", false);
-            Add<WarningUI>(canvas, "WarningUI");
+            WarningBox(Add<WarningUI>(canvas, "WarningUI"));
             option.shopUI = Add<ShopUI>(canvas, "ShopUI", false);
             option.energyUI = Add<EnergyShopUI>(canvas, "EnergyShopUI", false);
             option.charLvUpUI = Add<CharLevelUp>(canvas, "CharLevelUp", false);
@@ -89,6 +90,51 @@ namespace Host
             login.btn_Start = Node(t, "btn_Start", false);
             login.btn_Start.AddComponent<Button>().onClick.AddPersistentListener(login, "LoadMenu");
             return login;
+        }
+
+        /// <summary>The warnings: the fading line, and the box with its message and buttons (cancel, no, confirm, each with its
+        /// "Text" label).</summary>
+        static void WarningBox(WarningUI warning)
+        {
+            warning.WarningPanel = Node(warning.transform, "WarningPanel").transform;
+            warning.tx_OnlyText = Add<Text>(warning.WarningPanel, "tx_OnlyText", false);
+            warning.WarningBox = Node(warning.WarningPanel, "WarningBox", false).transform;
+            warning.txt_BoxWarning = Add<TMPro.TextMeshProUGUI>(warning.WarningBox, "txt_BoxWarning");
+            Transform buttons = Node(warning.WarningBox, "panel_Buttons").transform;
+            warning.btn_Cancel = Add<Button>(buttons, "btn_Cancel");
+            warning.btn_Negation = Add<Button>(buttons, "btn_Negation");
+            warning.btn_Confirm = Add<Button>(buttons, "btn_Confirm");
+            foreach (Button b in new[] { warning.btn_Cancel, warning.btn_Negation, warning.btn_Confirm })
+            {
+                b.gameObject.AddComponent<Image>();
+                Add<Text>(b.transform, "Text");
+            }
+        }
+
+        /// <summary>
+        /// The create-role panel a new account gets in place of the patch panel: the three fighters (the body ids of the character
+        /// table) set round the role selector, one step of its turn apart, the name field and the confirm button.
+        /// </summary>
+        static void CreateRolePanel(Transform canvas, AssetLoader loader, Transform updater)
+        {
+            CreateRoleUI create = Add<CreateRoleUI>(canvas, "panel_CreateActor", false);
+            Transform t = create.transform;
+            loader.panel_Updater = updater;
+            loader.panel_CreateActor = t;
+            create.roleSelector = Add<RoleSelector>(t, "RoleSelector");
+            string[] bodies = { "b1_kappa_00001", "b1_kappa_00002", "b1_kappa_00003" };
+            loader.actors = new GameObject[bodies.Length];
+            for (int i = 0; i < bodies.Length; i++)
+            {
+                GameObject actor = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Game/Actor/" + bodies[i]), create.roleSelector.transform, false);
+                actor.name = bodies[i];
+                actor.transform.localRotation = Quaternion.Euler(0, -360f / bodies.Length * i, 0);
+                loader.actors[i] = actor;
+            }
+            create.roleSelector.btn_RotateArea = Add<Button>(t, "btn_RotateArea");
+            create.roleSelector.btn_RotateArea.gameObject.AddComponent<Image>();
+            create.ipt_Name = Add<InputField>(t, "ipt_Name");
+            Add<Button>(t, "btn_Confirm").onClick.AddPersistentListener(create, "CreateRole");
         }
 
         static AudioClip[] Clips(string name, int count)
