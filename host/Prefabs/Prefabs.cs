@@ -8,11 +8,10 @@ namespace Host
         public static void Register()
         {
             RegisterInventory();
-            RegisterActors();
-            RegisterAvatars();
             RegisterIcons();
             RegisterBoot();
             RegisterNet();
+            RegisterFighters();
         }
     }
 }
