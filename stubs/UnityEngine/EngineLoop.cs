@@ -127,14 +127,15 @@ namespace UnityEngine
         }
 
         /// <summary>Holds back Awake/OnEnable of the objects made until the matching EndDefer, as the engine does while it loads a
-        /// scene or copies a prefab, so that every reference is set before the first message.</summary>
+        /// scene or copies a prefab, so that every reference is set before the first message. A copy (onlyMade) wakes only its own
+        /// objects: an object whose parent is being enabled waits for its turn, as in the engine.</summary>
         internal static void BeginDefer() { deferDepth++; }
-        internal static List<GameObject> EndDefer()
+        internal static List<GameObject> EndDefer(bool onlyMade = false)
         {
             if (--deferDepth > 0) return new List<GameObject>();
             List<GameObject> made = deferred.ToList();
             deferred.Clear();
-            foreach (GameObject go in objects.ToList()) SyncObject(go);
+            foreach (GameObject go in onlyMade ? made : objects.ToList()) SyncObject(go);
             return made;
         }
         internal static List<GameObject> Deferred => deferred;

@@ -59,7 +59,7 @@ namespace UnityEngine
                 if (position.HasValue) copy.transform.position = position.Value;
                 if (rotation.HasValue) copy.transform.rotation = rotation.Value;
             }
-            finally { EngineLoop.EndDefer(); }
+            finally { EngineLoop.EndDefer(true); }
             return original is GameObject ? copy : (Object)map[original];
         }
 
