@@ -12,6 +12,7 @@ namespace Host
             RegisterIcons();
             RegisterBoot();
             RegisterNet();
+            RegisterSumoEx();
         }
     }
 }
