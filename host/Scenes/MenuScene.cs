@@ -561,7 +561,8 @@ namespace Host
         static GameObject AttributeLabelPrefab() => Asset("AttributeLabel", () => Add<AttributeLabel>(null, "AttributeLabel").gameObject);
 
         // ------------------------------------------------------------------------------------------
-        // The vote edition: MenuExUI and its three panels. Their fields are left to the wiring.
+        // The vote edition: MenuExUI and its three panels (the carousel with the votes graph over it, the introduction, the
+        // opponent choice). The hub opens the carousel itself; the panels start closed.
         // ------------------------------------------------------------------------------------------
 
         static GameObject VoteEditionMenu()
@@ -571,11 +572,147 @@ namespace Host
             root.AddComponent<CanvasScaler>();
             root.AddComponent<GraphicRaycaster>();
             MenuExUI menu = root.AddComponent<MenuExUI>();
-            menu.panel_ChoosePolitician = Add<ChoosePoliticianUI>(root.transform, "panel_ChoosePolitician", false);
-            menu.panel_ChoosePolitician.panel_Votes = Add<VotesUI>(menu.panel_ChoosePolitician.transform, "panel_Votes", false);
-            menu.panel_Introduction = Add<PoliticianIntroductionUI>(root.transform, "panel_Introduction", false);
-            menu.panel_ChooseOpponent = Add<ChooseOpponentUI>(root.transform, "panel_ChooseOpponent", false);
+            menu.panel_ChoosePolitician = ChoosePoliticianPanel(root.transform);
+            menu.panel_Introduction = IntroductionPanel(root.transform);
+            menu.panel_ChooseOpponent = ChooseOpponentPanel(root.transform);
             return root;
+        }
+
+        /// <summary>A horizontal scroll view whose content is the role container the carousel lays its roles in.</summary>
+        static ScrollRect RoleScrollView(Transform parent, out Transform container)
+        {
+            ScrollRect view = Add<ScrollRect>(parent, "scrollView");
+            view.gameObject.AddComponent<Image>();
+            view.vertical = false;
+            view.inertia = false;
+            view.movementType = ScrollRect.MovementType.Unrestricted;
+            view.content = Node(view.transform, "panel_RoleContainer").GetComponent<RectTransform>();
+            container = view.content;
+            return view;
+        }
+
+        /// <summary>The politician carousel: the turn buttons, the two graphs, share and the download link.</summary>
+        static ChoosePoliticianUI ChoosePoliticianPanel(Transform parent)
+        {
+            ChoosePoliticianUI choose = Add<ChoosePoliticianUI>(parent, "panel_ChoosePolitician", false);
+            Transform t = choose.transform;
+            // A role slot is twice size_Role wide (the roles are scaled by 2): 500 apart.
+            choose.size_Role = new Vector2(250f, 400f);
+            choose.scrollView = RoleScrollView(t, out choose.panel_RoleContainer);
+            Btn(t, "btn_Left").onClick.AddPersistentListener(choose, "CycleLeftRight", (int)ChoosePoliticianUI.DirectionOption.Left);
+            Btn(t, "btn_Right").onClick.AddPersistentListener(choose, "CycleLeftRight", (int)ChoosePoliticianUI.DirectionOption.Right);
+            Btn(t, "btn_Popularity").onClick.AddPersistentListener(choose, "OpenVotes", (int)VotesUI.VotesType.Popularity);
+            Btn(t, "btn_FightResult").onClick.AddPersistentListener(choose, "OpenVotes", (int)VotesUI.VotesType.FightResult);
+            Btn(t, "btn_Share").onClick.AddPersistentListener(choose, "Share");
+            Btn(t, "btn_Download").onClick.AddPersistentListener(choose, "Download_Sumo");
+            choose.panel_Votes = VotesPanel(t);
+            return choose;
+        }
+
+        /// <summary>The votes graph over the carousel: a ranked row per politician from the "VotesRanking" pool, and the spinner
+        /// shield while the counts load.</summary>
+        static VotesUI VotesPanel(Transform parent)
+        {
+            VotesUI votes = Add<VotesUI>(parent, "panel_Votes", false);
+            Transform t = votes.transform;
+            votes.txt_Title = Add<Text>(t, "txt_Title");
+            votes.txt_Type = Add<Text>(t, "txt_Type");
+            votes.txt_Prompt = Add<Text>(t, "txt_Prompt");
+            ScrollRect scroll = Add<ScrollRect>(t, "scroll_Politician");
+            scroll.horizontal = false;
+            Transform container = Node(scroll.transform, "panel_PoliticianContainer").transform;
+            container.gameObject.AddComponent<VerticalLayoutGroup>();
+            container.gameObject.AddComponent<ContentSizeFitter>();
+            scroll.content = (RectTransform)container;
+            votes.panel_PoliticianContainer = container;
+            votes.prefab_Politician = VotesRow();
+            // Medals for the first three, and the heart off and on.
+            votes.sprite_Pos = Sprites("sprite_VotesPos", 3);
+            votes.sprite_Favorite = Sprites("sprite_Favorite", 2);
+            votes.panel_Shield = Node(t, "panel_Shield", false);
+            votes.panel_Shield.AddComponent<Image>();
+            votes.img_Circle = Add<Image>(votes.panel_Shield.transform, "img_Circle");
+            Btn(t, "btn_Close").onClick.AddPersistentListener(votes, "Close");
+            return votes;
+        }
+
+        /// <summary>A row of the graph: the medal and rank, the name on the party colour, the bars and the heart that votes.</summary>
+        static GameObject VotesRow() => Asset("VotesObject", () =>
+        {
+            VotesObject row = Add<VotesObject>(null, "VotesObject");
+            Transform t = row.transform;
+            row.img_Pos = Add<Image>(t, "img_Pos");
+            row.txt_Ranking = Tmp(row.img_Pos.transform, "txt_Ranking");
+            row.img_NameBg = Add<Image>(t, "img_NameBg");
+            row.txt_Name = Tmp(row.img_NameBg.transform, "txt_Name");
+            row.img_ContainerBoard = Add<Image>(t, "img_ContainerBoard");
+            row.panel_VotesContainer = Node(row.img_ContainerBoard.transform, "panel_VotesContainer").transform;
+            row.panel_VotesContainer.gameObject.AddComponent<VerticalLayoutGroup>();
+            row.prefab_Slider = Resources.Load<GameObject>("Prefabs/Game/SumoExUI/slider_Votes").GetComponent<Slider>();
+            Button favorite = Btn(t, "btn_Favorite");
+            favorite.onClick.AddPersistentListener(row, "VoteForHim");
+            row.btn_Favorite = favorite.gameObject;
+            row.img_Love = Add<Image>(favorite.transform, "img_Love");
+            return row.gameObject;
+        });
+
+        /// <summary>The chosen politician: his model (turned by a drag, with his speech bubble), party board and symbol, name, skill
+        /// and story; back, on to the opponents, and the vote.</summary>
+        static PoliticianIntroductionUI IntroductionPanel(Transform parent)
+        {
+            PoliticianIntroductionUI intro = Add<PoliticianIntroductionUI>(parent, "panel_Introduction", false);
+            Transform t = intro.transform;
+            intro.actorPos = Node(t, "actorPos").transform;
+            RotateObjectBYUI rotate = Add<RotateObjectBYUI>(t, "rotateObjByUI");
+            rotate.gameObject.AddComponent<Image>();
+            rotate.target = intro.actorPos;
+            EnemyDialogUI dialog = Add<EnemyDialogUI>(t, "panel_Dialog", false);
+            dialog.anim = dialog.gameObject.AddComponent<Animator>();
+            dialog.txt_Dialog = Add<Text>(dialog.transform, "txt_Dialog");
+            rotate.panel_Dialog = dialog;
+            intro.rotateObjByUI = rotate;
+
+            intro.img_ActorInfoBoard = Add<Image>(t, "img_ActorInfoBoard");
+            Transform board = intro.img_ActorInfoBoard.transform;
+            intro.img_PoliticialSymbol = Add<Image>(board, "img_PoliticialSymbol");
+            intro.txt_ActorName = Add<Text>(board, "txt_ActorName");
+            intro.img_Skill = Add<Image>(board, "img_Skill");
+            intro.txt_SkillName = Add<Text>(board, "txt_SkillName");
+            intro.txt_SkillInfo = Add<Text>(board, "txt_SkillInfo");
+            ScrollRect story = Add<ScrollRect>(board, "scroll_PoliticianStory");
+            story.horizontal = false;
+            intro.txt_PoliticianStory = Add<Text>(story.transform, "txt_PoliticianStory");
+            intro.rect_PoliticianStory = intro.txt_PoliticianStory.rectTransform;
+            intro.sizeFitter_Politician = intro.txt_PoliticianStory.gameObject.AddComponent<ContentSizeFitter>();
+            story.content = intro.rect_PoliticianStory;
+
+            Btn(t, "btn_Cancel").onClick.AddPersistentListener(intro, "Cancel");
+            Btn(t, "btn_Confirm").onClick.AddPersistentListener(intro, "Confirm");
+            Button vote = Btn(t, "btn_Vote");
+            vote.GetComponentInChildren<Text>(true).text = "投他一票";
+            vote.onClick.AddPersistentListener(intro, "VoteForHim");
+            intro.btn_Vote = vote.gameObject;
+            return intro;
+        }
+
+        /// <summary>The opponents (every politician but the chosen one, each with his fight button) and the two speech bubbles.</summary>
+        static ChooseOpponentUI ChooseOpponentPanel(Transform parent)
+        {
+            ChooseOpponentUI opponent = Add<ChooseOpponentUI>(parent, "panel_ChooseOpponent", false);
+            Transform t = opponent.transform;
+            opponent.scrollView = RoleScrollView(t, out opponent.panel_RoleContainer);
+            opponent.panel_Dialog = new RectTransform[2];
+            opponent.txt_Content = new Text[2];
+            for (int i = 0; i < 2; i++)
+            {
+                opponent.panel_Dialog[i] = (RectTransform)Add<Image>(t, "panel_Dialog" + i, false).transform;
+                opponent.txt_Content[i] = Add<Text>(opponent.panel_Dialog[i], "txt_Content");
+            }
+            opponent.sizeStart = new Vector2(101f, 70f);
+            opponent.sizeEnd = new Vector2(570f, 200f);
+            opponent.resizeDuration = 0.5f;
+            Btn(t, "btn_Cancel").onClick.AddPersistentListener(opponent, "Cancel");
+            return opponent;
         }
 
         // ------------------------------------------------------------------------------------------
