@@ -12,7 +12,7 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>The standard-input commands that stand in for the touch screen:
-    /// call &lt;Type&gt;.&lt;Method&gt; [args], click &lt;path&gt;, type &lt;path&gt; &lt;text&gt;, tilt &lt;x&gt; &lt;y&gt; &lt;z&gt;, wait &lt;seconds&gt;, show, quit.</summary>
+    /// call &lt;Type&gt;.&lt;Method&gt; [args], click &lt;path&gt;, drag &lt;path&gt; &lt;dx&gt; &lt;dy&gt;, type &lt;path&gt; &lt;text&gt;, tilt &lt;x&gt; &lt;y&gt; &lt;z&gt;, wait &lt;seconds&gt;, show, quit.</summary>
     public sealed class Commands
     {
         readonly TextWriter output;
@@ -39,6 +39,11 @@ namespace Host
                         break;
                     case "call": Call(rest); EngineLoop.Step(); break;
                     case "click": Click(rest); EngineLoop.Step(); break;
+                    case "drag":
+                        string[] d = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        Drag(d[0], new Vector2(float.Parse(d[1], CultureInfo.InvariantCulture), float.Parse(d[2], CultureInfo.InvariantCulture)));
+                        EngineLoop.Step();
+                        break;
                     case "type":
                         int space = rest.IndexOf(' ');
                         Type(space < 0 ? rest : rest.Substring(0, space), space < 0 ? "" : rest.Substring(space + 1));
@@ -119,6 +124,26 @@ namespace Host
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
             if (system != null) system.pointerOver = null;
             output.WriteLine("clicked " + PathOf(go));
+        }
+
+        /// <summary>A finger drawn across the object by (dx, dy) screen pixels: begin drag, then a drag of at most 50 pixels a frame,
+        /// then end drag, as the event system sends them to the handlers under the finger.</summary>
+        public void Drag(string path, Vector2 by)
+        {
+            GameObject go = Find(path);
+            var data = new PointerEventData(EventSystem.current) { pointerDrag = go, dragging = true };
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.beginDragHandler);
+            int steps = Math.Max(1, (int)Math.Ceiling(by.magnitude / 50f));
+            for (int i = 0; i < steps; i++)
+            {
+                data.delta = by / steps;
+                data.position += data.delta;
+                ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.dragHandler);
+                EngineLoop.Step();
+            }
+            data.dragging = false;
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.endDragHandler);
+            output.WriteLine("dragged " + PathOf(go));
         }
 
         /// <summary>Types the text into the input field at that path and ends the edit.</summary>
