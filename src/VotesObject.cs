@@ -110,8 +110,8 @@ public class VotesObject : MonoBehaviour
             {
                 case VotesUI.VotesType.Popularity:
                     // sum is the total over every actor, so the text shows this actor's share of
-                    // all votes.
-                    slider.SetText((data.VotesInfo[i].Value / sum).ToString("#0.00%"));
+                    // all votes (0 while nobody has voted).
+                    slider.SetText((sum > 0 ? data.VotesInfo[i].Value / sum : 0).ToString("#0.00%"));
                     break;
 
                 case VotesUI.VotesType.FightResult:
