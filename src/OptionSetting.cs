@@ -405,6 +405,8 @@ public class OptionSetting : MonoBehaviour {
         //使用者本地資料---
         mapPosition = userSetting.mapPosition;
         dt_LastRead_TraditionalRule = userSetting.dt_LastRead_TraditionalRule;
+        selectPoliticianID = userSetting.selectPoliticianID;
+        politicianUseCount = userSetting.politicianUseCount;
     }
     #endregion
 
