@@ -11,12 +11,22 @@ public sealed class HostRun : IDisposable
     public readonly StringWriter Output = new StringWriter();
 
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "sumo-test-" + Guid.NewGuid().ToString("N"));
+    readonly bool online;
 
     public HostRun(bool online = false, Action beforeStart = null)
     {
+        this.online = online;
         Host.Program.Start(new Host.Options { Online = online, DataPath = dataPath });
         beforeStart?.Invoke();
         Commands = new Host.Commands(Output);
+        Commands.Settle();
+    }
+
+    /// <summary>Quits and starts the game again on the same save folder, as the next launch on the same device.</summary>
+    public void Relaunch()
+    {
+        Host.Program.Stop();
+        Host.Program.Start(new Host.Options { Online = online, DataPath = dataPath });
         Commands.Settle();
     }
 
