@@ -3,7 +3,7 @@ using System.IO;
 using System.Net.Http;
 using UnityEngine;
 
-/// <summary>A run of the game from the host's start (build index 0 and its scene builders), with its own save folder; disposing it
+/// <summary>A run of the game from the host's start (build index 0, or the skill test scene, and the scene builders), with its own save folder; disposing it
 /// stops the server stand-ins.</summary>
 public sealed class HostRun : IDisposable
 {
@@ -11,12 +11,12 @@ public sealed class HostRun : IDisposable
     public readonly StringWriter Output = new StringWriter();
 
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "sumo-test-" + Guid.NewGuid().ToString("N"));
-    readonly bool online;
+    readonly Host.Options options;
 
-    public HostRun(bool online = false, Action beforeStart = null)
+    public HostRun(bool online = false, Action beforeStart = null, bool skillTest = false)
     {
-        this.online = online;
-        Host.Program.Start(new Host.Options { Online = online, DataPath = dataPath });
+        options = new Host.Options { Online = online, SkillTest = skillTest, DataPath = dataPath };
+        Host.Program.Start(options);
         beforeStart?.Invoke();
         Commands = new Host.Commands(Output);
         Commands.Settle();
@@ -26,7 +26,7 @@ public sealed class HostRun : IDisposable
     public void Relaunch()
     {
         Host.Program.Stop();
-        Host.Program.Start(new Host.Options { Online = online, DataPath = dataPath });
+        Host.Program.Start(options);
         Commands.Settle();
     }
 

@@ -8,10 +8,10 @@ namespace Host
         public static void Register()
         {
             RegisterInventory();
-            RegisterActors();
             RegisterIcons();
             RegisterBoot();
             RegisterNet();
+            RegisterFighters();
             RegisterSumoEx();
         }
     }
