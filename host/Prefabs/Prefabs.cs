@@ -12,6 +12,7 @@ namespace Host
             RegisterBoot();
             RegisterNet();
             RegisterFighters();
+            RegisterSumoEx();
         }
     }
 }
