@@ -390,6 +390,9 @@ namespace Host
             social.btn_Rank = tabImages[2];
 
             friendUI = FriendPanel(social.obj_Bg.transform);
+            // Opening the social panel from the town, or its friend tab, shows the friend list.
+            social.btn_Friend.GetComponent<Button>().onClick.AddPersistentListener(friendUI, "ChangeTab", (int)FriendUI.FriendTab.Friend);
+            parent.Find("panel_Town/panel_UnderButtons/btn_Social").GetComponent<Button>().onClick.AddPersistentListener(friendUI, "ChangeTab", (int)FriendUI.FriendTab.Friend);
             social.panel_Friend = friendUI.gameObject;
             social.panel_Guild = Node(social.obj_Bg.transform, "panel_Guild", false);
             social.panel_Rank = RankingBoardPanel(social.obj_Bg.transform);
@@ -397,6 +400,11 @@ namespace Host
             return social;
         }
 
+        /// <summary>
+        /// The friends: the tabs (FriendUI.Start wires them), the player's own board and the PvF board with its refresh and
+        /// reward-times actions, the search bar, the scrolled list of rows (pool "Friend"), the share and request buttons with
+        /// the request marker, the sliding request board, and the pay-to-refresh and buy-reward-times windows (closed).
+        /// </summary>
         static FriendUI FriendPanel(Transform parent)
         {
             FriendUI friend = Add<FriendUI>(parent, "panel_Friend", false);
@@ -407,12 +415,95 @@ namespace Host
                 if (tab != FriendUI.FriendTab.None)
                     Btn(friend.panel_TabContainer, "tab_" + tab);
             friend.sprite_Tab = Sprites("sprite_Tab", 2);
-            friend.prefab_Friend = Asset("FriendObject", () => Add<FriendObject>(null, "FriendObject").gameObject);
-            friend.panel_Friend = Node(t, "panel_Friend");
-            friend.Obj_FriendContainer = Node(friend.panel_Friend.transform, "Obj_FriendContainer").transform;
-            friend.panel_RequestBoard = Node(t, "panel_RequestBoard");
+            friend.prefab_Friend = FriendRow();
+
+            friend.panel_PVFBoard = Node(t, "panel_PVFBoard");
+            friend.panel_PVF_FriendInfo = Node(friend.panel_PVFBoard.transform, "panel_PVF_FriendInfo");
+            friend.panel_PVFRule = Node(t, "panel_PVFRule", false);
+            Btn(friend.panel_PVFRule.transform, "btn_Close").onClick.AddPersistentListener(friend.panel_PVFRule, "SetActive", false);
+
+            // The actions under the friend list: share the friend code, and open the requests (with the marker of waiting ones).
+            friend.panel_FriendAction = Node(t, "panel_FriendAction");
+            Btn(friend.panel_FriendAction.transform, "btn_Share").onClick.AddPersistentListener(friend, "ShareFriendFC");
+            Button request = Btn(friend.panel_FriendAction.transform, "btn_Request");
+            request.onClick.AddPersistentListener(friend, "ShowFriendRequest");
+            friend.img_HasRequest = Node(request.transform, "img_HasRequest", false);
+            friend.img_HasRequest.AddComponent<Image>();
+
+            // The global board's actions: the free or paid refresh, the rule, and buying reward times.
+            friend.panel_PVFAction = Node(t, "panel_PVFAction");
+            Transform action = friend.panel_PVFAction.transform;
+            friend.panel_PVF_Refresh = Node(action, "panel_PVF_Refresh");
+            FriendUI.PVF_ActionBoard board = friend.pvf_ActionBoard = new FriendUI.PVF_ActionBoard();
+            board.panel_FreeRefresh = Node(friend.panel_PVF_Refresh.transform, "panel_FreeRefresh");
+            board.btn_FreeRefresh = Btn(board.panel_FreeRefresh.transform, "btn_FreeRefresh");
+            board.btn_FreeRefresh.onClick.AddPersistentListener(friend, "GlobalRefresh");
+            board.txt_FreeCount = Tmp(board.panel_FreeRefresh.transform, "txt_FreeCount");
+            board.img_FreeColddown = Add<Image>(board.panel_FreeRefresh.transform, "img_FreeColddown", false);
+            board.panel_PayRefresh = Node(friend.panel_PVF_Refresh.transform, "panel_PayRefresh", false);
+            board.btn_PayRefresh = Btn(board.panel_PayRefresh.transform, "btn_PayRefresh");
+            board.btn_PayRefresh.onClick.AddPersistentListener(friend, "GlobalRefresh");
+            board.txt_Price = Add<Text>(board.btn_PayRefresh.transform, "txt_Price");
+            board.img_Currency = Add<Image>(board.btn_PayRefresh.transform, "img_Currency");
+            board.img_PayColddown = Add<Image>(board.panel_PayRefresh.transform, "img_PayColddown", false);
+            board.panel_SoldShield = Node(board.panel_PayRefresh.transform, "panel_SoldShield", false);
+            Btn(action, "btn_Rule").onClick.AddPersistentListener(friend, "ShowPVFRule");
+            friend.txt_PVFClearTime = Add<Text>(action, "txt_PVFClearTime");
+            board.txt_ClearColddown = friend.txt_PVFClearTime;
+            board.panel_Buy = Node(action, "panel_Buy", false);
+
+            friend.globalPvFRefresh = Add<GlobalPVFRefresh>(t, "panel_GlobalPVFRefresh", false);
+            Btn(friend.globalPvFRefresh.transform, "btn_Buy").onClick.AddPersistentListener(friend.globalPvFRefresh, "BuyRefresh");
+            Btn(friend.globalPvFRefresh.transform, "btn_Close").onClick.AddPersistentListener(friend.globalPvFRefresh, "Close");
+            friend.globalPvFBuyTimes = Add<GlobalBuyRewardTimesUI>(t, "panel_GlobalBuyRewardTimes", false);
+            Btn(friend.globalPvFBuyTimes.transform, "btn_Buy").onClick.AddPersistentListener(friend.globalPvFBuyTimes, "OnClickBuy");
+            Btn(friend.globalPvFBuyTimes.transform, "btn_Close").onClick.AddPersistentListener(friend.globalPvFBuyTimes, "Close");
+            friend.globalPvFBuyTimes.panel_Loading = Node(friend.globalPvFBuyTimes.transform, "panel_Loading", false);
+            board.panel_BuyRewardTimes = Btn(action, "panel_BuyRewardTimes").gameObject;
+            board.panel_BuyRewardTimes.GetComponent<Button>().onClick.AddPersistentListener(friend.globalPvFBuyTimes.gameObject, "SetActive", true);
+
+            // The search bar: a code or a name, and the random recommendations.
+            friend.panel_SearchBar = Node(t, "panel_SearchBar", false);
+            friend.ipt_Search = Add<InputField>(friend.panel_SearchBar.transform, "ipt_Search");
+            Btn(friend.panel_SearchBar.transform, "btn_Search").onClick.AddPersistentListener(friend, "Search");
+            Btn(friend.panel_SearchBar.transform, "btn_Recommend").onClick.AddPersistentListener(friend, "Recommend");
+
+            // The list scrolls: the rows' container is the content of the scroll view, under its viewport.
+            ScrollRect list = Add<ScrollRect>(t, "panel_Friend");
+            list.horizontal = false;
+            friend.panel_Friend = list.gameObject;
+            friend.Obj_FriendContainer = Node(Node(list.transform, "Viewport").transform, "Obj_FriendContainer").transform;
+            friend.Obj_FriendContainer.gameObject.AddComponent<VerticalLayoutGroup>();
+            list.content = (RectTransform)friend.Obj_FriendContainer;
+
+            // The requests slide up over the list; a tap on the background closes them.
+            friend.panel_Request = Node(t, "panel_Request", false);
+            friend.btn_RequestBg = Btn(friend.panel_Request.transform, "btn_RequestBg");
+            friend.btn_RequestBg.onClick.AddPersistentListener(friend, "CloseFirendRequest");
+            friend.panel_RequestBoard = Node(friend.panel_Request.transform, "panel_RequestBoard");
+            friend.txt_RequestTitle = Add<Text>(friend.panel_RequestBoard.transform, "txt_RequestTitle");
+            friend.obj_RequestContainer = Node(friend.panel_RequestBoard.transform, "obj_RequestContainer").transform;
             return friend;
         }
+
+        /// <summary>A row of the friend list: the banner (a tap shows the player's info), the rank and position, name, level and
+        /// wins, the PvF record and score, and the add, delete, chat, fight and empty buttons.</summary>
+        static GameObject FriendRow() => Asset("FriendObject", () =>
+        {
+            FriendObject row = Add<FriendObject>(null, "FriendObject");
+            row.gameObject.AddComponent<Image>();
+            row.gameObject.AddComponent<Button>().onClick.AddPersistentListener(row, "ShowFriendInfo");
+            Transform t = row.transform;
+            row.addFriend = Btn(t, "btn_Add").gameObject;
+            row.addFriend.GetComponent<Button>().onClick.AddPersistentListener(row, "AddFriend");
+            row.deleteFriend = Btn(t, "btn_Delete").gameObject;
+            row.deleteFriend.GetComponent<Button>().onClick.AddPersistentListener(row, "AskDeleteFriend");
+            row.chat = Btn(t, "btn_Chat").gameObject;
+            row.fight = Btn(t, "btn_Fight").gameObject;
+            row.fight.GetComponent<Button>().onClick.AddPersistentListener(row, "FriendFight");
+            row.btn_Empty = Btn(t, "btn_Empty").gameObject;
+            return row.gameObject;
+        });
 
         static RankingBoardUI RankingBoardPanel(Transform parent)
         {
