@@ -322,6 +322,9 @@ public class CharInfoUI : MonoBehaviour
         for (int j = 0; j < Avatars.Length; j++)
         {
             Debug.Log("Get Actor Equip Avatar ID = " + Avatars[j] + ", Parts = " + (ItemType)(j + 1) + ";");
+            // An empty slot ("0") wears nothing.
+            if (Avatars[j] == "0" || string.IsNullOrEmpty(Avatars[j]))
+                continue;
 
             Dictionary<string, string> avatarInfo = TableManager.ins().get_Avatar_Data(Avatars[j]);
 

@@ -563,8 +563,9 @@ public class GameManagerAdv : MonoBehaviour
         for (int i = 0; i < _avatars.Length; i++)
         {
             // Avatar slot i becomes ItemType i + 1, so the avatars array must follow the ItemType
-            // order starting at 1.
-            allAvatarItems.Add(new AvatarItem((ItemType) i+1, TableManager.ins().get_Avatar_Data(_avatars[i])["model_id"]));
+            // order starting at 1. An empty slot ("0") wears nothing.
+            if (_avatars[i] != "0" && !string.IsNullOrEmpty(_avatars[i]))
+                allAvatarItems.Add(new AvatarItem((ItemType) i+1, TableManager.ins().get_Avatar_Data(_avatars[i])["model_id"]));
         }
 
         // Fallback AI, kept when the friend is special or no simulation row fits.
