@@ -52,6 +52,10 @@ namespace Servers
         public int PvpLoses;
         public int PvfRefresh;
         public int PvfRewardBought;
+        public int PvfRewards;
+        /// <summary>When the current global PvF list was made (ms since 1970), 0 before the first.</summary>
+        public long PvfListStart;
+        public HashSet<int> PvfChallenged = new HashSet<int>();
         public bool RankRegistered;
         public bool DailyPayTaken;
         public byte SkillSet;
@@ -126,7 +130,10 @@ namespace Servers
                 {
                     a.Buddies[data.Num(o, "u")] = (byte)data.Num(o, "buddy");
                     if (o.GetProperty("pvf").GetArrayLength() > 0 && data.Int(o.GetProperty("pvf")[0]) + data.Int(o.GetProperty("pvf")[1]) > 0)
+                    {
                         a.PvfLogs.Add(data.Num(o, "u"));
+                        a.PvfChallenged.Add(data.Num(o, "u"));
+                    }
                 }
                 accounts[name] = a;
                 return a;
@@ -366,6 +373,7 @@ namespace Servers
                 e.PutSFSArray("s", states);
                 e.PutSFSArray("b", buddies);
                 c.D.PutSFSObject("e", e);
+                c.D.PutInt("f", c.Account.PvfRewards);
                 c.D.PutInt("fa", c.Account.PvfRewardBought);
             };
             commands["fbc2z"] = c =>
@@ -374,8 +382,16 @@ namespace Servers
                 string name = Text(c.Params, "n");
                 c.D.PutSFSArray("f", Rows(Players().Where(p => FriendCode(p) == code || (name.Length > 0 && data.Text(p, "n").IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0))));
             };
-            commands["ibc2z"] = c => Buddy(c, c.Params.GetInt("b"), new byte[] { 0 }, 2, "NOT_GET_INVITED");
-            commands["abc2z"] = c => Buddy(c, c.Params.GetInt("b"), new byte[] { 3 }, 1, "NOT_GET_INVITED");
+            commands["ibc2z"] = c =>
+            {
+                if (!BuddyRoom(c)) return;
+                Buddy(c, c.Params.GetInt("b"), new byte[] { 0 }, 2, "NOT_GET_INVITED");
+            };
+            commands["abc2z"] = c =>
+            {
+                if (!BuddyRoom(c)) return;
+                Buddy(c, c.Params.GetInt("b"), new byte[] { 3 }, 1, "NOT_GET_INVITED");
+            };
             commands["dbc2z"] = c => Buddy(c, c.Params.GetInt("b"), new byte[] { 3 }, 0, "NOT_GET_INVITED");
             commands["dlbc2z"] = c => Buddy(c, c.Params.GetInt("b"), new byte[] { 1 }, 0, "NOT_YOUR_FRIEND");
             commands["asbc2z"] = c =>
@@ -403,16 +419,18 @@ namespace Servers
             commands["spfbc2z"] = c =>
             {
                 JsonElement? p = Player(c.Params.GetInt("b"));
+                bool global = c.Params.GetBool("g");
                 if (p == null) Fail(c, "NO_THIS_USER");
-                else if (!c.Params.GetBool("g") && c.Account.Buddies[data.Num(p.Value, "u")] != 1) Fail(c, "PLAYER_NOT_IN_LIST");
+                else if (c.Params.GetBool("r") && !c.Account.PvfLogs.Contains(data.Num(p.Value, "u"))) Fail(c, "NOT_REVENGE_TARGET");
+                else if (global ? !p.Value.GetProperty("global").GetBoolean() : c.Account.Buddies[data.Num(p.Value, "u")] != 1) Fail(c, "PLAYER_NOT_IN_LIST");
                 else c.D.PutSFSObject("d", Detail(p.Value));
             };
             commands["epfbc2z"] = c =>
             {
-                if (Player(c.Params.GetInt("u")) == null) { Fail(c, "NO_THIS_USER"); return; }
-                c.D.PutInt("f", c.Account.PvfRewardBought + 2);
-                if (c.Params.GetSFSObject("b").GetBool("w")) c.D.PutSFSObject("cd", Chest(c.Account, data.Text(c.Entry, "chest")));
-                else c.D.PutShort("ss", 0);
+                int u = c.Params.GetInt("u");
+                if (Player(u) == null) { Fail(c, "NO_THIS_USER"); return; }
+                if (c.Params.GetBool("g")) c.Account.PvfChallenged.Add(u);
+                PvfResult(c, true);
             };
             commands["srbc2z"] = c => c.D.PutSFSArray("a", Rows(Players().Where(p => c.Account.Buddies[data.Num(p, "u")] == 0)));
             commands["grlc2z"] = c =>
@@ -437,24 +455,28 @@ namespace Servers
             commands["gppc2z"] = GlobalPvf;
             commands["rplc2z"] = c =>
             {
-                int cost = data.Num(c.Entry, "silver_cost");
-                if (c.Account.PvfRefresh >= data.Num(c.Entry, "max_refresh")) { Fail(c, "REFRESH_TIMES_MAX"); return; }
-                if (c.Account.Silver < cost) { Fail(c, "SILVER_NOT_ENOUGH"); return; }
-                c.Account.Silver -= cost;
-                c.Account.PvfRefresh++;
-                c.D.PutLong("s", c.Account.Silver);
-                c.D.PutInt("p", c.Account.Point);
+                SfsAccount a = c.Account;
+                bool free = a.PvfRefresh < data.Num(c.Entry, "free_refresh");
+                int cost = free ? 0 : data.Num(c.Entry, "silver_cost");
+                if (a.PvfListStart + data.Num(c.Entry, "cd_seconds") * 1000L > SfsData.Time("$now")) { Fail(c, "REFRESH_CDING"); return; }
+                if (a.PvfRefresh >= data.Num(c.Entry, "max_refresh")) { Fail(c, "REFRESH_TIMES_MAX"); return; }
+                if (a.Silver < cost) { Fail(c, "SILVER_NOT_ENOUGH"); return; }
+                a.Silver -= cost;
+                a.PvfRefresh++;
+                a.PvfListStart = 0;
+                a.PvfChallenged.Clear();
+                c.D.PutLong("s", a.Silver);
+                c.D.PutInt("p", a.Point);
                 GlobalPvf(c);
             };
             commands["spec2z"] = c =>
             {
-                string[] dummies = data.Obj(data.Root.GetProperty("commands").GetProperty("gppc2z").GetProperty("d")).GetUtfStringArray("e");
-                if (Array.IndexOf(dummies, c.Params.GetUtfString("i")) < 0) Fail(c, "NOT_HAVE_PVF_ENEMY");
+                if (Array.IndexOf(Dummies(), c.Params.GetUtfString("i")) < 0) Fail(c, "NOT_HAVE_PVF_ENEMY");
             };
             commands["efec2z"] = c =>
             {
-                c.D.PutInt("f", c.Account.PvfRewardBought + 2);
-                if (c.Params.GetSFSObject("b").GetBool("w")) c.D.PutSFSObject("cd", Chest(c.Account, data.Text(c.Entry, "chest")));
+                if (Array.IndexOf(Dummies(), c.Params.GetUtfString("u")) < 0) { Fail(c, "NOT_HAVE_PVF_ENEMY"); return; }
+                PvfResult(c, false);
             };
             commands["brtc2z"] = c =>
             {
@@ -877,16 +899,56 @@ namespace Servers
             c.Account.Buddies[userNum] = to;
         }
 
+        /// <summary>The global PvF list (gppz2c, also sent by a refresh): the global players, those already challenged on this list,
+        /// the dummies, the refreshes used and when the list clears; a list made more than list_seconds ago is made anew.</summary>
         private void GlobalPvf(Call c)
         {
             JsonElement entry = data.Root.GetProperty("commands").GetProperty("gppc2z");
-            ISFSObject template = data.Obj(entry.GetProperty("d"));
+            long life = data.Num(entry, "list_seconds") * 1000L, now = SfsData.Time("$now");
             IEnumerable<JsonElement> global = Players().Where(p => p.GetProperty("global").GetBoolean());
+            if (c.Account.PvfListStart + life <= now)
+            {
+                if (c.Account.PvfListStart != 0) c.Account.PvfChallenged.Clear();
+                c.Account.PvfListStart = now;
+            }
             c.D.PutInt("c", c.Account.PvfRefresh);
-            c.D.PutLong("t", template.GetLong("t"));
-            c.D.PutIntArray("b", global.Where(p => data.Int(p.GetProperty("pvf")[0]) + data.Int(p.GetProperty("pvf")[1]) > 0).Select(p => data.Num(p, "u")).ToArray());
+            c.D.PutLong("t", c.Account.PvfListStart + life);
+            c.D.PutIntArray("b", global.Select(p => data.Num(p, "u")).Where(c.Account.PvfChallenged.Contains).ToArray());
             c.D.PutSFSArray("a", Rows(global));
-            c.D.PutUtfStringArray("e", template.GetUtfStringArray("e"));
+            c.D.PutUtfStringArray("e", Dummies());
+        }
+
+        private string[] Dummies()
+        {
+            return data.Obj(data.Root.GetProperty("commands").GetProperty("gppc2z").GetProperty("d")).GetUtfStringArray("e");
+        }
+
+        /// <summary>The end of a PvF fight (epfbz2c with its stars, efez2c): a win takes a chest while the prizes of the day and those
+        /// bought last; "f" is the prizes taken.</summary>
+        private void PvfResult(Call c, bool stars)
+        {
+            SfsAccount a = c.Account;
+            bool won = c.Params.GetSFSObject("b").GetBool("w");
+            if (won && a.PvfRewards < data.Num(c.Entry, "prizes") + a.PvfRewardBought)
+            {
+                a.PvfRewards++;
+                c.D.PutSFSObject("cd", Chest(a, data.Text(c.Entry, "chest")));
+            }
+            if (stars)
+            {
+                short ss = (short)(won ? data.Num(c.Entry, "stars") : 0);
+                a.FanCount += ss;
+                c.D.PutShort("ss", ss);
+            }
+            c.D.PutInt("f", a.PvfRewards);
+        }
+
+        /// <summary>Inviting or accepting is refused while the friend list holds max_buddies friends.</summary>
+        private bool BuddyRoom(Call c)
+        {
+            if (c.Account.Buddies.Values.Count(s => s == 1) < data.Num(c.Entry, "max_buddies")) return true;
+            Fail(c, "BUDDIES_SIZE_FULL");
+            return false;
         }
 
         private void MallItems(Call c)
