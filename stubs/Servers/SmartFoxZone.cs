@@ -354,7 +354,8 @@ namespace Servers
                 {
                     int u = data.Num(p, "u");
                     byte s = c.Account.Buddies[u];
-                    if (s == 0) continue;
+                    // The friends and the requests to the player; invitations the player sent wait on the other side.
+                    if (s != 1 && s != 3) continue;
                     SFSArray pair = new SFSArray();
                     pair.AddInt(u);
                     ISFSObject wl = SFSObject.NewInstance();
