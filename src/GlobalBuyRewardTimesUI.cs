@@ -89,9 +89,9 @@ public class GlobalBuyRewardTimesUI : MonoBehaviour
     }
     public void UpdateRewardTimes()
     {
-        // Shows claims used against a fixed 10, then the extra bought claims in red when there are
-        // any.
-        txt_RewardTimes.text = Localization.ins().Get_Text("receivecount") + " : <color=#ffff80ff>" + PlayerManager.ins().PVF_GetRewardCount + " / " + 10 + "</color>";
+        // Shows claims used against the daily prizes, then the extra bought claims in red when
+        // there are any.
+        txt_RewardTimes.text = Localization.ins().Get_Text("receivecount") + " : <color=#ffff80ff>" + PlayerManager.ins().PVF_GetRewardCount + " / " + TableManager.ins().get_Server_Ref_Data("pvf_number_of_prizes")["value"] + "</color>";
         if (PlayerManager.ins().buyPVFRewardTimes != 0)
             txt_RewardTimes.text = txt_RewardTimes.text + "<color=#ff0000ff> +" + PlayerManager.ins().buyPVFRewardTimes + "</color>";
         UpdateSoldState();
