@@ -67,4 +67,40 @@ public class FriendPanelTest
             Assert.Empty(EngineLoop.Exceptions);
         }
     }
+
+    [Fact]
+    public void AfterTheFreeRefreshesARefreshIsPaidAndRewardTimesAreBought()
+    {
+        using (HostRun run = SignedIn())
+        {
+            // The three free refreshes are used, and the list is a minute old.
+            Servers.SfsAccount account = Host.Servers.SmartFox.Account("127.0.0.1");
+            account.PvfRefresh = 3;
+            account.PvfListStart = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 61000;
+            run.Run(Open, "wait 0.3", "click " + Panel + "panel_TabContainer/tab_Global", "wait 0.3");
+            FriendUI ui = MenuUI.ins().panel_Friend;
+            Assert.True(ui.pvf_ActionBoard.panel_PayRefresh.activeSelf);
+            Assert.False(ui.pvf_ActionBoard.panel_FreeRefresh.activeSelf);
+
+            // The paid refresh asks first, with its price in gold.
+            run.Run("click " + Panel + "panel_PVFAction/panel_PVF_Refresh/panel_PayRefresh/btn_PayRefresh");
+            Assert.True(ui.globalPvFRefresh.gameObject.activeSelf);
+            Assert.Equal("100", ui.globalPvFRefresh.txt_Price.text);
+            Assert.Empty(Host.Servers.SmartFox.RequestsOf("rplc2z"));
+            run.Run("click " + Panel + "panel_GlobalPVFRefresh/btn_Buy", "wait 0.3");
+            Assert.False(ui.globalPvFRefresh.gameObject.activeSelf);
+            Assert.Equal(24900, PlayerManager.ins().UserGold);
+            Assert.Equal(4, PlayerManager.ins().PVF_RefreshCount);
+
+            // A reward time bought for gems adds to the day's five prizes.
+            run.Run("click " + Panel + "panel_PVFAction/panel_BuyRewardTimes");
+            Assert.EndsWith("0 / 5</color>", ui.globalPvFBuyTimes.txt_RewardTimes.text);
+            run.Run("click " + Panel + "panel_GlobalBuyRewardTimes/btn_Buy", "wait 0.3");
+            Assert.Equal(290, PlayerManager.ins().UserGem);
+            Assert.EndsWith("0 / 5</color><color=#ff0000ff> +1</color>", ui.globalPvFBuyTimes.txt_RewardTimes.text);
+            Assert.Equal("0 / 6", ui.myself_Board.txt_ReceivedCount.text);
+            Assert.False(ui.globalPvFBuyTimes.panel_Loading.activeSelf);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
 }
