@@ -931,20 +931,28 @@ namespace Servers
             if (!forSale) { Fail(c, "NOT_FOR_SELL"); return; }
             if (typeName == null || typeName != data.Text(price, "type")) { Fail(c, "MALL_TYPE_ERROR"); return; }
             if (typeName == "avatar" && a.Avatars.Any(v => v.Id == id)) { Fail(c, "DUPLICATE_EQUIP"); return; }
-            long cost = (long)data.Num(price, "price") * amount;
+            // The units bought before decide each unit's price: the first "free" cost nothing, the paid ones stop at "limit",
+            // and a "rising" price is the unit price times the units bought before plus one.
+            int before, free = data.Num(price, "free"), limit = data.Num(price, "limit", int.MaxValue);
+            a.Bought.TryGetValue(id, out before);
+            if (before + amount - free > limit) { Fail(c, "AMOUNT_NOT_ENOUGH"); return; }
+            long cost = 0;
+            for (int unit = before; unit < before + amount; unit++)
+                if (unit >= free) cost += (long)data.Num(price, "price") * (price.TryGetProperty("rising", out JsonElement rising) && rising.GetBoolean() ? unit + 1 : 1);
             string currency = data.Text(price, "currency");
             if (currency == "point" && a.Point < cost) { Fail(c, "POINT_NOT_ENOUGH"); return; }
             if (currency == "silver" && a.Silver < cost) { Fail(c, "SILVER_NOT_ENOUGH"); return; }
             if (currency == "point") a.Point -= (int)cost;
             if (currency == "silver") a.Silver -= cost;
             int gain = data.Num(price, "gain") * amount;
-            int before;
-            a.Bought[id] = (a.Bought.TryGetValue(id, out before) ? before : 0) + amount;
+            a.Bought[id] = before + amount;
             switch (typeName)
             {
                 case "skill":
+                    // The skill is learnt if new, its exp kept; "st" is its end time, and a bought skill has none (0).
+                    AddSkillExp(a, id, 0);
                     c.D.PutUtfString(data.Text(mall, "ans_skill"), id);
-                    c.D.PutLong(data.Text(mall, "ans_skill_time"), AddSkillExp(a, id, gain).Exp);
+                    c.D.PutLong(data.Text(mall, "ans_skill_time"), 0);
                     break;
                 case "avatar":
                     c.D.PutSFSObject(data.Text(mall, "ans_avatar"), AvatarObj(AddAvatar(a, id)));
