@@ -90,10 +90,10 @@ public class ShopUI : MonoBehaviour {
     private void OnEnable()
     {
         dt = MimicSysTime.ins().GetSysDate();
-        // Hours and minutes are counted from the next full hour and minute. For example, 22:15
-        // gives h = 2 and m = 45.
-        h = 24 - dt.Hour;
-        m = 60 - dt.Minute;
+        // The time left to midnight in whole hours and minutes. For example, 22:15 gives h = 1 and
+        // m = 44.
+        h = 23 - dt.Hour;
+        m = 59 - dt.Minute;
         tx_ShopInfo.text =  Localization.ins().Get_Text("store_refresh")+" : " + string.Format("{0:00}"+ Localization.ins().Get_Text("hour")+"{1:00}"+ Localization.ins().Get_Text("minute"), h, m);
         MimicSysTime.ins().OnTimeUpdate += OnTimeUpdate;
         PlayerManager.ins().OnGemUpdate += OnGemUpdate;
@@ -196,13 +196,13 @@ public class ShopUI : MonoBehaviour {
 
     void OnTimeUpdate(DateTime dt)
     {
-        h = 24 - dt.Hour;
-        m = 60 - dt.Minute;
+        h = 23 - dt.Hour;
+        m = 59 - dt.Minute;
         s = 60 - dt.Second;
         tx_ShopInfo.text =  Localization.ins().Get_Text("store_refresh") + " : " + string.Format("{0:00}" + Localization.ins().Get_Text("hour") + "{1:00}" + Localization.ins().Get_Text("minute"), h, m);
-        // h, m and s are all 1 only at 23:59:59. The refresh is sent only if a time update lands
-        // on exactly that second.
-        if (h == 1 && m == 1 && s == 1)
+        // This holds only at 23:59:59. The refresh is sent only if a time update lands on exactly
+        // that second.
+        if (h == 0 && m == 0 && s == 1)
         {
             UpdateShopItem();
         }
