@@ -251,4 +251,23 @@ public class MenuUI : MonoBehaviour
         panel_SkillLevelUp.SetSkill(skill);
         panel_SkillLevelUp.gameObject.SetActive(true);
     }
+
+    // ------------------------------------------------------------------------------------------
+    // ===== 寶箱 ===== 寶箱 ===== 寶箱 ===== 寶箱 ===== 寶箱 ===== 寶箱 ===== 寶箱 =====
+    // ------------------------------------------------------------------------------------------
+
+    /// <summary>The town's time chest: the server opens one if one is waiting, and its reply shows it.</summary>
+    public void OpenTimeChest()
+    {
+        UserProtocol.GetIns().OpenTimeChest();
+    }
+
+    /// <summary>The town's fan chest: the chest screen offers three closed chests of that id; the one picked goes to the
+    /// server (UIOpenChest.ClickChest), whose reply fills it.</summary>
+    public void OpenFanChest(string chestId)
+    {
+        PlayerManager.ins().uiOpenChest.Init(UIOpenChest.ChestType.FanChest);
+        PlayerManager.ins().uiOpenChest.SetChestID(chestId);
+        PlayerManager.ins().OpenChest();
+    }
 }

@@ -896,7 +896,8 @@ public class UIOpenChest : MonoBehaviour, IPointerClickHandler
             else
             {
                 Steps += 1;
-                if (IsHaveProps() == false)
+                // A fan chest is picked first; its content comes with the server's reply.
+                if (IsHaveProps() == false && Type != ChestType.FanChest)
                 {
                     Steps = StepType.Ending;
                 }
@@ -938,9 +939,12 @@ public class UIOpenChest : MonoBehaviour, IPointerClickHandler
         }
         if (Steps == StepType.OpenChest)
         {
-            // Opening waits for a tap once the chest is in place.
+            // Opening waits for a tap once the chest is in place. A fan chest's content came with the
+            // reply to the pick, after OnEnable, so it is listed here.
             if (StepsDetails == 1)
             {
+                if (Type == ChestType.FanChest)
+                    CollectResult();
                 Chest[selectChest].GetComponent<Image>().sprite = ChestSprite(SpriteManager.ChestState.Open);
                 OptionSetting.ins().setAudio.PlayChestSFX(SetAudioSwitch.ChestOption.OpenChest);
                 Steps += 1;
