@@ -60,8 +60,7 @@ namespace Host
             option.sceneTransition.fadeCanvas = Add<CanvasGroup>(option.sceneTransition.transform, "fadeCanvas");
             option.sceneTransition.loadArenaPanel = Add<LoadArenaPanel>(option.sceneTransition.transform, "LoadArenaPanel", false);
             WarningBox(Add<WarningUI>(canvas, "WarningUI"));
-            option.shopUI = Add<ShopUI>(canvas, "ShopUI", false);
-            option.energyUI = Add<EnergyShopUI>(canvas, "EnergyShopUI", false);
+            ShopScreens.Build(t, canvas, option, manager.GetComponent<PlayerManager>());
             option.charLvUpUI = Add<CharLevelUp>(canvas, "CharLevelUp", false);
             option.camera_LevelUp = Add<Camera>(t, "camera_LevelUp", false);
 
