@@ -89,6 +89,11 @@ namespace Host
             Transform t = town.transform;
             town.tx_Score = Tmp(t, "tx_Score");
             town.sprite_TimeChest = Sprites("sprite_TimeChest", 2);
+            // The time chest and the fan chest open from their pictures; the fan chest's is the chest table's 50002.
+            town.im_TimeChest = Add<Image>(t, "im_TimeChest");
+            town.im_TimeChest.gameObject.AddComponent<Button>().onClick.AddPersistentListener(menu, "OpenTimeChest");
+            town.im_FanChest = Add<Image>(t, "im_FanChest");
+            town.im_FanChest.gameObject.AddComponent<Button>().onClick.AddPersistentListener(menu, "OpenFanChest", "50002");
 
             // Under-buttons, in TownUI.UnderTab order, then the shop; each has its "Text" label.
             Transform under = Node(t, "panel_UnderButtons").transform;
