@@ -99,7 +99,11 @@ public class MenuUI : MonoBehaviour
         else if (option.needToLoadMail)
             OpenPanel(PanelUI.Mail);
         else if (option.needToLoadSocial)
+        {
             OpenPanel(PanelUI.Social);
+            // Back from a friend fight to the friends, from a global one to the global board.
+            panel_Friend.ChangeTab((int)(option.battleState == BattleState.PVF ? FriendUI.FriendTab.Friend : FriendUI.FriendTab.Global));
+        }
     }
 
     private IEnumerator IWaitingWearComplete()
