@@ -6,7 +6,7 @@
 // from the reply file sfs_replies.json, completed by the command's code in SmartFoxZone.cs.
 // For tests and the host: SetReply overrides one command's reply, SetLoginError makes logins fail, ZoneFull
 // makes the login zone answer CAN_NOT_FIND_EMPTY_ZONE, Requests records what clients sent, Push sends
-// server messages (ssbz2c, udqz2c, ...) on demand.
+// server messages (ssbz2c, udqz2c, ...) on demand (a pushed udqz2c {t, p} becomes the accounts' daily progress).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -147,6 +147,8 @@ namespace Servers
                     d = data.Obj(p);
                 }
                 targets = sessions.Where(s => s.Account != null && (account == null || s.Account.Name == account)).ToArray();
+                // The server pushes the daily progress it keeps, so the accounts reached now hold it.
+                if (command == "udqz2c") foreach (Session s in targets) s.Account.DailyProgress[d.GetInt("t")] = d.GetInt("p");
             }
             foreach (Session s in targets) SendExt(s, command, r, d);
             return targets.Length;

@@ -63,13 +63,26 @@ namespace Servers
         public Dictionary<int, byte> Buddies = new Dictionary<int, byte>();
         public List<int> PvfLogs = new List<int>();
         public HashSet<string> RewardsTaken = new HashSet<string>();
+        public Dictionary<int, int> AchieveProgress = new Dictionary<int, int>();
+        public Dictionary<int, int> DailyProgress = new Dictionary<int, int>();
         public Dictionary<string, int> Bought = new Dictionary<string, int>();
+    }
+
+    /// <summary>An achievement or daily quest as the server knows it (the reply file's "missions").</summary>
+    public sealed class SfsMission
+    {
+        public string Id;
+        public bool Daily;
+        public int Theme;
+        public int Demand;
+        public JsonElement Present;
     }
 
     public sealed partial class SmartFoxServer
     {
         private readonly Dictionary<string, SfsAccount> accounts = new Dictionary<string, SfsAccount>();
         private readonly Dictionary<string, Action<Call>> commands = new Dictionary<string, Action<Call>>();
+        private readonly List<SfsMission> missions = new List<SfsMission>();
         private int nextUserNum;
         private long nextLid = 900000;
 
@@ -128,6 +141,10 @@ namespace Servers
                     if (o.GetProperty("pvf").GetArrayLength() > 0 && data.Int(o.GetProperty("pvf")[0]) + data.Int(o.GetProperty("pvf")[1]) > 0)
                         a.PvfLogs.Add(data.Num(o, "u"));
                 }
+                JsonElement ms = data.Root.GetProperty("missions");
+                foreach (JsonProperty t in data.Entries(ms.GetProperty("achievement_progress"))) a.AchieveProgress[int.Parse(t.Name)] = data.Int(t.Value);
+                foreach (JsonProperty t in data.Entries(ms.GetProperty("daily_progress"))) a.DailyProgress[int.Parse(t.Name)] = data.Int(t.Value);
+                foreach (JsonElement id in ms.GetProperty("claimed").EnumerateArray()) a.RewardsTaken.Add(data.Str(id));
                 accounts[name] = a;
                 return a;
             }
@@ -142,6 +159,9 @@ namespace Servers
         private void InitZone()
         {
             nextUserNum = data.Num(data.Root.GetProperty("player"), "user_num");
+            foreach (string kind in new[] { "achievements", "daily" })
+                foreach (JsonProperty m in data.Entries(data.Root.GetProperty("missions").GetProperty(kind)))
+                    missions.Add(new SfsMission { Id = data.Id(m.Name), Daily = kind == "daily", Theme = data.Num(m.Value, "theme"), Demand = data.Num(m.Value, "demand"), Present = m.Value.GetProperty("present") });
 
             // User
             commands["guic2z"] = UserInfo;
@@ -160,8 +180,14 @@ namespace Servers
                 c.Account.FanGet++;
                 c.D.PutSFSObject("cd", Chest(c.Account, c.D.GetUtfStringArray("c")[c.Params.GetByte("c")]));
             };
-            commands["garc2z"] = c => Reward(c, c.Params.GetUtfString("i"), "IS_GOT_REWARD");
-            commands["gdrc2z"] = c => Reward(c, c.Params.GetUtfString("i"), "IS_GOT_REWARD");
+            commands["gac2z"] = c =>
+            {
+                ISFSObject v = SFSObject.NewInstance();
+                v.PutSFSArray("a", ReachedMissions(c.Account, false, SfsData.Time("$now")));
+                v.PutSFSArray("b", MissionProgress(c.Account.AchieveProgress));
+                c.D.PutSFSObject("v", v);
+            };
+            commands["garc2z"] = c => Reward(c, false, "NOT_COMPLETE_ACHIEVE", "SYSTEM_ERROR");
             commands["boic2z"] = c =>
             {
                 c.D.PutInt("y", c.Params.GetInt("y"));
@@ -391,7 +417,11 @@ namespace Servers
                 if (c.Account.Recommender != 0) Fail(c, "IS_HAVE_RECOMMEND");
                 else if (code == c.Account.FriendCode) Fail(c, "CAN_NOT_SET_SELF");
                 else if (!Players().Any(p => FriendCode(p) == code)) Fail(c, "NO_THIS_USER");
-                else c.Account.Recommender = code;
+                else
+                {
+                    c.Account.Recommender = code;
+                    c.Account.AchieveProgress[data.Num(c.Entry, "theme")] = 1;
+                }
             };
             commands["gbdc2z"] = c =>
             {
@@ -470,6 +500,18 @@ namespace Servers
             // Mall: the command names of MallCmd.MallItems and MallCmd.BuyMallItem
             commands["gmic2z"] = MallItems;
             commands["bmic2z"] = BuyMallItem;
+
+            // Daily quests: every daily theme is open; a quest is reached when its theme's progress is at its demand
+            commands["gdqc2z"] = c =>
+            {
+                ISFSObject v = SFSObject.NewInstance();
+                v.PutIntArray("t", missions.Where(m => m.Daily).Select(m => m.Theme).Distinct().ToArray());
+                v.PutSFSArray("b", ReachedMissions(c.Account, true, new DateTimeOffset(DateTime.UtcNow.Date.AddDays(1)).ToUnixTimeMilliseconds()));
+                v.PutSFSArray("a", MissionProgress(c.Account.DailyProgress));
+                c.D.PutSFSObject("v", v);
+            };
+            commands["gdrc2z"] = c => Reward(c, true, "NOT_COMPLETE_QUEST", "NO_THIS_DAILY_QUEST");
+            commands["ccqc2z"] = c => c.D.PutBool("b", missions.Any(m => m.Daily && Reached(c.Account, m) && !c.Account.RewardsTaken.Contains(m.Id)));
 
             // Rank game
             commands["rrgc2z"] = c =>
@@ -617,14 +659,54 @@ namespace Servers
             c.D.PutSFSObject("cd", Chest(c.Account, data.Text(c.Entry, "chest")));
         }
 
-        /// <summary>An achievement or daily-quest reward: once per id, the entry's present.</summary>
-        private void Reward(Call c, string id, string taken)
+        /// <summary>An achievement or daily-quest reward (request key i): once per reached mission, the mission's present.</summary>
+        private void Reward(Call c, bool daily, string notReached, string unknown)
         {
-            if (!c.Account.RewardsTaken.Add(id)) { Fail(c, taken); return; }
-            JsonElement present = c.Entry.GetProperty("present");
-            int type = PresentType(present.GetProperty("t"));
+            string id = c.Params.GetUtfString("i");
+            SfsMission m = missions.FirstOrDefault(x => x.Daily == daily && x.Id == id);
+            if (m == null) { Fail(c, unknown); return; }
+            if (c.Account.RewardsTaken.Contains(id)) { Fail(c, "IS_GOT_REWARD"); return; }
+            if (!Reached(c.Account, m)) { Fail(c, notReached); return; }
+            c.Account.RewardsTaken.Add(id);
+            int type = PresentType(m.Present.GetProperty("t"));
             c.D.PutByte("t", (byte)type);
-            c.D.PutSFSObject("p", Present(c.Account, type, data.Text(present, "i"), data.Num(present, "a")));
+            c.D.PutSFSObject("p", Present(c.Account, type, data.Text(m.Present, "i"), data.Num(m.Present, "a")));
+        }
+
+        private static bool Reached(SfsAccount a, SfsMission m)
+        {
+            int progress;
+            (m.Daily ? a.DailyProgress : a.AchieveProgress).TryGetValue(m.Theme, out progress);
+            return progress >= m.Demand;
+        }
+
+        /// <summary>The reached missions of one kind, {i id, t time, g claimed}.</summary>
+        private SFSArray ReachedMissions(SfsAccount a, bool daily, long time)
+        {
+            SFSArray list = new SFSArray();
+            foreach (SfsMission m in missions.Where(x => x.Daily == daily && Reached(a, x)))
+            {
+                ISFSObject o = SFSObject.NewInstance();
+                o.PutUtfString("i", m.Id);
+                o.PutLong("t", time);
+                o.PutBool("g", a.RewardsTaken.Contains(m.Id));
+                list.AddSFSObject(o);
+            }
+            return list;
+        }
+
+        /// <summary>The progress of each theme, {t theme, p progress}.</summary>
+        private static SFSArray MissionProgress(Dictionary<int, int> progress)
+        {
+            SFSArray list = new SFSArray();
+            foreach (KeyValuePair<int, int> t in progress)
+            {
+                ISFSObject o = SFSObject.NewInstance();
+                o.PutInt("t", t.Key);
+                o.PutInt("p", t.Value);
+                list.AddSFSObject(o);
+            }
+            return list;
         }
 
         private int PresentType(JsonElement t)
