@@ -624,7 +624,7 @@ public class AchieveManager : MonoBehaviour
 				return SpriteManager.ins().LoadChestPackage(chestData["icon_id_close"], int.Parse(chestData["package"]), SpriteManager.ChestState.Close);
 			case RewardType.Avatar:
 				Dictionary<string, string> avatarData = TableManager.ins().get_Avatar_Data(Reward.Object_ID);
-				return SpriteManager.ins().LoadAvatarIcon(avatarData["id"], (ItemType)byte.Parse(avatarData["type"]));
+				return SpriteManager.ins().LoadAvatarIcon(avatarData["icon_id"], (ItemType)byte.Parse(avatarData["type"]));
 			case RewardType.Tool:
 				// Tool, Emoticon and None fall through to null.
 				break;
