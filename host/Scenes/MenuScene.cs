@@ -57,6 +57,7 @@ namespace Host
             menu.panel_PVP = PVPPanel(t);
             menu.panelMailBox = MailPanel(t);
             menu.panel_Social = SocialPanel(t, out menu.panel_Friend);
+            InvitationPanel(menu.panel_Social.transform);
             menu.panel_Setting = SettingPanel(t);
             menu.panel_Mission = MissionPanel(t);
             menu.panel_CharInfo = CharInfoPanel(t, out menu.panel_ScrollRankInfo);
@@ -64,6 +65,7 @@ namespace Host
             menu.panel_RankLevelUp = Add<RankLevelUp>(t, "panel_RankLevelUp", false);
             menu.panel_RankLevelUp.img_Rank = Add<Image>(menu.panel_RankLevelUp.transform, "img_Rank").rectTransform;
             menu.panel_SkillLevelUp = SkillLevelUpPanel(t);
+            RewardTooltipPanel(t);
             return root;
         }
 
@@ -477,6 +479,74 @@ namespace Host
             });
             Btn(t, "btn_Close").onClick.AddPersistentListener(mission, "Close");
             return mission;
+        }
+
+        /// <summary>
+        /// The invitation code page over the social panel, opened by its btn_InvitationCode: the friend code, the milestone rewards
+        /// (one "InvitationBonus" button per invitation achievement), the enter-a-code reward and the recommender's code.
+        /// </summary>
+        static InvitationCodeUI InvitationPanel(Transform parent)
+        {
+            InvitationCodeUI invitation = Add<InvitationCodeUI>(parent, "panel_InvitationCode", false);
+            Transform t = invitation.transform;
+            Btn(parent, "btn_InvitationCode").onClick.AddPersistentListener(invitation.gameObject, "SetActive", true);
+            invitation.prefab_Bonus = Asset("InvitationBonus", () =>
+            {
+                Button bonus = BonusButton(null, "InvitationBonus");
+                Add<Text>(bonus.transform, "txt_InvitationNumber");
+                return bonus.gameObject;
+            });
+            invitation.BonusContainer = Node(t, "BonusContainer");
+            invitation.obj_WriteBonus = BonusButton(t, "obj_WriteBonus").gameObject;
+            invitation.slider_Invitation = Node(t, "slider_Invitation");
+            foreach (string mark in new[] { "PosStart", "PosEnd", "Progress" })
+                Node(invitation.slider_Invitation.transform, mark);
+            invitation.txt_InputInvitationCode = Add<TMP_InputField>(t, "txt_InputInvitationCode");
+            invitation.btn_Share = Btn(t, "btn_Share");
+            invitation.btn_Share.onClick.AddPersistentListener(invitation, "Share");
+            invitation.btn_Copy = Btn(t, "btn_Copy");
+            invitation.btn_Copy.onClick.AddPersistentListener(invitation, "Copy");
+            invitation.btn_Enter = Btn(t, "btn_Enter");
+            invitation.btn_Enter.onClick.AddPersistentListener(invitation, "SetRecommend");
+            Btn(t, "btn_Close").onClick.AddPersistentListener(invitation.gameObject, "SetActive", false);
+            return invitation;
+        }
+
+        /// <summary>A reward button of the invitation page, with the children InvitationCodeUI looks up.</summary>
+        static Button BonusButton(Transform parent, string name)
+        {
+            Button bonus = Btn(parent, name);
+            Add<Image>(bonus.transform, "img_Bonus");
+            Add<Image>(bonus.transform, "img_Receive", false);
+            Add<Text>(bonus.transform, "txt_BonusNumber");
+            return bonus;
+        }
+
+        /// <summary>
+        /// The menu's reward board (RewardTooltip.ins(), which the presents of claims fill): its background and reel hidden until
+        /// shown, five item slots (img_Icon, txt_Count) in ItemContainer, and btn_Confirm.
+        /// </summary>
+        static RewardTooltip RewardTooltipPanel(Transform parent)
+        {
+            RewardTooltip tooltip = Add<RewardTooltip>(parent, "RewardTooltip");
+            Transform t = tooltip.transform;
+            tooltip.panel_Bg = Node(t, "panel_Bg", false);
+            tooltip.panel_Reel = Node(t, "panel_Reel", false);
+            Transform reel = tooltip.panel_Reel.transform;
+            tooltip.txt_Name = Add<Text>(reel, "txt_Name");
+            // The slots are read from ItemContainer's first five children when the list is left empty, as it was.
+            SceneWiring.LeaveEmpty(tooltip, "obj_Items");
+            tooltip.ItemContainer = Node(reel, "ItemContainer").transform;
+            for (int i = 0; i < 5; i++)
+            {
+                GameObject slot = Node(tooltip.ItemContainer, "Item" + i, false);
+                Add<Image>(slot.transform, "img_Icon");
+                Add<Text>(slot.transform, "txt_Count");
+            }
+            tooltip.Img_Bonus = Resources.Load<Sprite>("host/menu/img_Bonus");
+            tooltip.Img_RiceBall = Resources.Load<Sprite>("host/menu/img_RiceBall");
+            Btn(reel, "btn_Confirm").onClick.AddPersistentListener(tooltip, "Confirm");
+            return tooltip;
         }
 
         /// <summary>The character info: the character page (ScrollCharInfo) and the rank page (ScrollRankInfo).</summary>
