@@ -65,7 +65,6 @@ namespace Host
             menu.panel_RankLevelUp = Add<RankLevelUp>(t, "panel_RankLevelUp", false);
             menu.panel_RankLevelUp.img_Rank = Add<Image>(menu.panel_RankLevelUp.transform, "img_Rank").rectTransform;
             menu.panel_SkillLevelUp = SkillLevelUpPanel(t);
-            RewardTooltipPanel(t);
             return root;
         }
 
@@ -525,33 +524,6 @@ namespace Host
             Add<Image>(bonus.transform, "img_Receive", false);
             Add<Text>(bonus.transform, "txt_BonusNumber");
             return bonus;
-        }
-
-        /// <summary>
-        /// The menu's reward board (RewardTooltip.ins(), which the presents of claims fill): its background and reel hidden until
-        /// shown, five item slots (img_Icon, txt_Count) in ItemContainer, and btn_Confirm.
-        /// </summary>
-        static RewardTooltip RewardTooltipPanel(Transform parent)
-        {
-            RewardTooltip tooltip = Add<RewardTooltip>(parent, "RewardTooltip");
-            Transform t = tooltip.transform;
-            tooltip.panel_Bg = Node(t, "panel_Bg", false);
-            tooltip.panel_Reel = Node(t, "panel_Reel", false);
-            Transform reel = tooltip.panel_Reel.transform;
-            tooltip.txt_Name = Add<Text>(reel, "txt_Name");
-            // The slots are read from ItemContainer's first five children when the list is left empty, as it was.
-            SceneWiring.LeaveEmpty(tooltip, "obj_Items");
-            tooltip.ItemContainer = Node(reel, "ItemContainer").transform;
-            for (int i = 0; i < 5; i++)
-            {
-                GameObject slot = Node(tooltip.ItemContainer, "Item" + i, false);
-                Add<Image>(slot.transform, "img_Icon");
-                Add<Text>(slot.transform, "txt_Count");
-            }
-            tooltip.Img_Bonus = Resources.Load<Sprite>("host/menu/img_Bonus");
-            tooltip.Img_RiceBall = Resources.Load<Sprite>("host/menu/img_RiceBall");
-            Btn(reel, "btn_Confirm").onClick.AddPersistentListener(tooltip, "Confirm");
-            return tooltip;
         }
 
         /// <summary>The character info: the character page (ScrollCharInfo) and the rank page (ScrollRankInfo).</summary>

@@ -37,6 +37,17 @@ namespace UnityEngine
         }
 
         public static bool ShownInInspector(FieldInfo fi) => !fi.IsDefined(typeof(HideInInspector), true);
+
+        /// <summary>A type whose values the engine serializes: a primitive, an enum, a string, an engine object, or a [Serializable]
+        /// type; an array or a List of such.</summary>
+        public static bool Serializable(Type t)
+        {
+            if (t.IsArray) return t.GetArrayRank() == 1 && Element(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Element(t.GetGenericArguments()[0]);
+            return Element(t);
+        }
+        static bool Element(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+            || (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsArray && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)));
     }
 
     internal static class Cloner
@@ -191,6 +202,7 @@ namespace UnityEngine
         static object Make(Type type, string fieldName, GameObject owner, List<Component> existing, int depth)
         {
             if (type == typeof(string)) return "";
+            if (!SerializedFields.Serializable(type)) return null;
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (type == typeof(TMPro.TMP_Text)) type = typeof(TMPro.TextMeshProUGUI);
