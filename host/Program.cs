@@ -37,7 +37,18 @@ namespace Host
             Servers.Start(options);
             BuildList.Register();
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[host] scene " + scene.buildIndex + " \"" + scene.name + "\" loaded");
-            SceneManager.LoadScene(options.Arena ? BuildSettings.IndexOf("GamePlatform") : options.SkillTest ? BuildSettings.IndexOf("SkillTest") : 0);
+            if (options.Arena)
+            {
+                // The arena server and the player's game share this process: the arena scene is loaded first, as its own
+                // process would run it, and its server objects are kept while the player's game boots and changes scenes. Its
+                // view (BattleSetup with the start positions, the camera) is the player's scene's own; in one process a
+                // networked scene object exists once, so the player's PvP scene uses the arena's (see ClientPlatformScene).
+                SceneManager.LoadScene(BuildSettings.IndexOf("GamePlatform"));
+                EngineLoop.Step();
+                foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+                    if (root.GetComponent<BattleSetup>() == null && root.GetComponent<Camera>() == null) UnityEngine.Object.DontDestroyOnLoad(root);
+            }
+            SceneManager.LoadScene(options.SkillTest ? BuildSettings.IndexOf("SkillTest") : 0);
             EngineLoop.Step();
         }
 

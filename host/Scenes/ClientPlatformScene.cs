@@ -14,6 +14,10 @@ namespace Host
     /// MSFServerManager plays the match phases the arena sends, with the referee, the round messages and the clock, and GameUI
     /// holds the HUD, the fight screen (UINetFight: B skills, name banners, emotes), the result board and the joystick. BattleSetup
     /// has the two start positions and the camera; ConnectionToMaster holds the master's address for JoinPVPNew.
+    /// When the arena server runs in this process (the host's --arena), its server objects are kept, and a networked scene object
+    /// exists once: the scene's UNet manager and MSFServerManager are the arena's (the player's client joins through the arena's
+    /// manager, as the UNet host's local client), and the scene puts its fight screen, texts, referee and stand on that
+    /// MSFServerManager instead of building a twin.
     /// </summary>
     public static class ClientPlatformScene
     {
@@ -23,9 +27,13 @@ namespace Host
             master.ServerIp = Servers.PvpMasterIp;
             master.ServerPort = Servers.PvpMasterPort;
 
-            NetGameServer manager = Node(null, "NetGameServer").AddComponent<NetGameServer>();
-            manager.autoCreatePlayer = false;
-            SceneWiring.LeaveEmpty(manager, "GameRoom");
+            MSFServerManager arena = Object.FindObjectOfType<MSFServerManager>();
+            if (arena == null)
+            {
+                NetGameServer manager = Node(null, "NetGameServer").AddComponent<NetGameServer>();
+                manager.autoCreatePlayer = false;
+                SceneWiring.LeaveEmpty(manager, "GameRoom");
+            }
             Node(null, "PlayerNetworkState").AddComponent<PlayerNetworkState>();
 
             foreach (string pool in new[] { "SkillBIcon", "LocalBuffUI", "TargetBuffUI", "PopUpValue" })
@@ -35,9 +43,13 @@ namespace Host
             UINetFight fight = GameCanvas();
 
             GameObject managerObject = Node(null, "MSFServerManager");
-            managerObject.AddComponent<NetworkIdentity>();
-            MSFServerManager msf = managerObject.AddComponent<MSFServerManager>();
-            SceneWiring.LeaveEmpty(msf, "localPlayer");
+            MSFServerManager msf = arena;
+            if (msf == null)
+            {
+                managerObject.AddComponent<NetworkIdentity>();
+                msf = managerObject.AddComponent<MSFServerManager>();
+                SceneWiring.LeaveEmpty(msf, "localPlayer");
+            }
             msf.uiNetFight = fight;
             msf.m_MessageText = Tmp(managerObject.transform, "tx_Message");
             msf.tx_Time = Tmp(managerObject.transform, "tx_Time");
