@@ -33,6 +33,9 @@ namespace Host
 
             Finish(menu, true);
             Finish(menuEx, true);
+
+            // The persistent link to the PvP master (it keeps itself from here on; a later copy removes itself).
+            Add<InitMGConnection>(null, "InitMGConnection");
         }
 
         // ------------------------------------------------------------------------------------------
