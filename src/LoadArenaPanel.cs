@@ -1,9 +1,11 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The panel over the screen while an arena match is looked for (SceneTransition.loadArenaPanel).
-/// Its cancel button gives up the search and returns to the menu.
+/// Its cancel button gives up the search and returns to the menu. When no opponent is found in
+/// botWaitTime seconds, the player goes to fight the bot.
 /// </summary>
 public class LoadArenaPanel : MonoBehaviour
 {
@@ -13,6 +15,8 @@ public class LoadArenaPanel : MonoBehaviour
     public bool isPressCancel;
     [HideInInspector]
     public BattleState battleState;
+    /// <summary>Seconds the search waits for an opponent before the arena is asked for the bot.</summary>
+    public float botWaitTime = 10f;
 
     public void Open(BattleState battleState)
     {
@@ -20,6 +24,18 @@ public class LoadArenaPanel : MonoBehaviour
         isPressCancel = false;
         btn_Cancel.interactable = true;
         gameObject.SetActive(true);
+        StartCoroutine(WaitForOpponent());
+    }
+
+    /// <summary>
+    /// The panel closes when the fight starts, which ends the wait; otherwise the arena is asked to
+    /// let the player fight the bot (MSFServerManager.TryToFightBot).
+    /// </summary>
+    IEnumerator WaitForOpponent()
+    {
+        yield return new WaitForSeconds(botWaitTime);
+        if (!isPressCancel && MSFServerManager.ins() != null)
+            MSFServerManager.ins().TryToFightBot();
     }
 
     public void OnClickCancel()

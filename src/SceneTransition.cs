@@ -160,8 +160,9 @@ public class SceneTransition : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves the arena for the menu. Only the first call of a trip loads the menu, so a cancel and
-    /// the disconnect it causes do not load it twice.
+    /// Leaves the arena for the menu, or, when the arena let the player go to fight the bot
+    /// (RemoveMatchType.pvbot), for the bot fight of the searched mode. Only the first call of a
+    /// trip loads a scene, so a cancel and the disconnect it causes do not load the menu twice.
     /// </summary>
     public void ExitArena()
     {
@@ -169,6 +170,14 @@ public class SceneTransition : MonoBehaviour
         if (isExitingArena)
             return;
         isExitingArena = true;
+        if (BattleSetup.ins() != null && BattleSetup.ins().removeMatchType == RemoveMatchType.pvbot)
+        {
+            MSFServerManager.ins().ClientDisconnect();
+            OptionSetting.ins().battleState = BattleState.PVPBot;
+            OptionSetting.ins().pvpbotBattleState = loadArenaPanel.battleState;
+            OptionSetting.ins().LoadBattle();
+            return;
+        }
         OptionSetting.ins().LoadMenu();
     }
     #endregion
