@@ -34,6 +34,7 @@ namespace Host
             Application.temporaryCachePath = Path.Combine(options.DataPath, "cache");
             Directory.CreateDirectory(options.DataPath);
             ProtocolManager.USE_SFS_SYSTEM = options.Online;
+            Weaver.Apply();
             Servers.Start(options);
             BuildList.Register();
             SceneManager.sceneLoaded += (scene, mode) => Console.WriteLine("[host] scene " + scene.buildIndex + " \"" + scene.name + "\" loaded");
