@@ -1,7 +1,8 @@
 // Stand-in for UNet's attributes (UnityEngine.Networking): SyncVar (with its hook), Command, ClientRpc, TargetRpc, Server,
 // ServerCallback, Client, ClientCallback and NetworkSettings. In the engine a code weaver rewrote the marked members; here there
 // is no weaver: as the one-process host runs it, a [Command], [ClientRpc] or [TargetRpc] method runs where it is called and a
-// [SyncVar] is a plain field (its hook is not called), so the attributes only mark the code.
+// [SyncVar] is a plain field (its hook is not called), so the attributes only mark the code. The host plays the weaver's part for
+// [TargetRpc] only (host/Weaver.cs): such a method runs when its target is the local client.
 using System;
 
 namespace UnityEngine.Networking

@@ -4,7 +4,9 @@
 // it, isClient once a ready client started it, isLocalPlayer when it is the player of the local client (ClientScene.localClient, see
 // Transport.cs). SendCommandInternal, SendRPCInternal and SendTargetRPCInternal read the message the weaver code wrote (size, type,
 // method hash, netId, arguments) and run the registered method on the object at once, as a [Command] or [ClientRpc] runs where it
-// is called. SyncVars are plain fields: SetSyncVar sets the field and its dirty bit, and nothing copies them elsewhere.
+// is called (the host's weaver lets a [TargetRpc] run only for the local client, and so does SendTargetRPCInternal). SyncVars are plain fields: SetSyncVar sets the field and
+// its dirty bit, and nothing copies them elsewhere. NetworkProximityChecker's forceHidden keeps another client's object from starting
+// on the local client (its OnStartClient) until the server shows it.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -60,9 +62,16 @@ namespace UnityEngine.Networking
             foreach (NetworkBehaviour b in Behaviours()) Call(b, x => x.OnStartServer());
         }
 
+        /// <summary>Hidden from the local client: another client's object that its proximity checker hides.</summary>
+        bool HiddenFromLocal()
+        {
+            NetworkProximityChecker checker = GetComponent<NetworkProximityChecker>();
+            return checker != null && checker.forceHidden && !(owner != null && ClientScene.IsLocal(owner));
+        }
+
         internal void StartOnClient()
         {
-            if (clientStarted || !NetworkClient.active) return;
+            if (clientStarted || !NetworkClient.active || HiddenFromLocal()) return;
             clientStarted = true;
             foreach (NetworkBehaviour b in Behaviours()) Call(b, x => x.OnStartClient());
             if (isLocalPlayer) foreach (NetworkBehaviour b in Behaviours()) Call(b, x => x.OnStartLocalPlayer());
@@ -176,6 +185,7 @@ namespace UnityEngine.Networking
                 Debug.LogWarning("TargetRpc " + rpcName + " to a closed connection");
                 return;
             }
+            if (!ClientScene.IsLocal(conn)) return;
             Run(rpcs, MsgType.Rpc, writer, rpcName);
         }
 
@@ -207,7 +217,8 @@ namespace UnityEngine.Networking
         }
     }
 
-    /// <summary>Visibility by distance. One process shows every object to every client, so the settings are only kept.</summary>
+    /// <summary>Visibility. forceHidden hides another client's object from the local client; once the server clears it, the object
+    /// starts there during the next frame. Range is not checked: one process shows the rest to every client.</summary>
     public class NetworkProximityChecker : NetworkBehaviour
     {
         public enum CheckMethod { Physics3D, Physics2D }
@@ -215,5 +226,10 @@ namespace UnityEngine.Networking
         public float visUpdateInterval = 1f;
         public CheckMethod checkMethod = CheckMethod.Physics3D;
         public bool forceHidden;
+
+        void Update()
+        {
+            if (!forceHidden && !netId.IsEmpty() && ClientScene.ready) NetworkIdentity.Of(gameObject).StartOnClient();
+        }
     }
 }
