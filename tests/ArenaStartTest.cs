@@ -7,14 +7,14 @@ using Xunit;
 
 public class ArenaStartTest
 {
-    /// <summary>The host's --arena: GamePlatform loads, its UNet server starts and the room is listed by the in-process master.</summary>
+    /// <summary>The host's --arena: GamePlatform loads beside the game, its UNet server starts and the room is listed by the in-process master.</summary>
     [Fact]
     public void TheArenaRegistersItsRoomWithTheMaster()
     {
         Host.Program.Start(new Host.Options { Arena = true, DataPath = Path.Combine(Path.GetTempPath(), "sumo-arena-test") });
         try
         {
-            Assert.Equal("GamePlatform", SceneManager.GetActiveScene().name);
+            Assert.NotNull(SpawnArena.ins());
             var client = new MsfClient(new ClientSocket());
             client.Connection.Connect(Host.Servers.PvpMasterIp, Host.Servers.PvpMasterPort);
             Assert.True(EngineLoop.RunUntil(() => NetGameServer.ins().GameRoom.IsRegistered && client.Connection.IsConnected, 5));

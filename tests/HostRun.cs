@@ -12,9 +12,9 @@ public sealed class HostRun : IDisposable
 
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "sumo-test-" + Guid.NewGuid().ToString("N"));
 
-    public HostRun(bool online = false, Action beforeStart = null)
+    public HostRun(bool online = false, Action beforeStart = null, bool arena = false)
     {
-        Host.Program.Start(new Host.Options { Online = online, DataPath = dataPath });
+        Host.Program.Start(new Host.Options { Online = online, Arena = arena, DataPath = dataPath });
         beforeStart?.Invoke();
         Commands = new Host.Commands(Output);
         Commands.Settle();

@@ -1,0 +1,116 @@
+using System.Linq;
+using Barebones.MasterServer;
+using Barebones.Networking;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+
+/// <summary>The vote edition's PvP from the opponent's Fight button: a match in the arena the host runs (--arena), the bot when
+/// nobody else is there, and the warning when there is no arena.</summary>
+public class PvpTest
+{
+    const string Fight = "call ChooseOpponentUI.OnClickFight 10003";
+
+    /// <summary>Signed in, in the vote menu as politician 10001, at the opponents; with the arena, signed in with its master.</summary>
+    static void ToOpponents(HostRun run, bool arena = true)
+    {
+        run.Run("click OptionSetting/Canvas/OpenIdSetting/btn_Start", "wait 1");
+        PlayerManager.ins().selectPoliticianID = 10001;
+        run.Run("call MenuExUI.OpenPanel 3", "wait 0.5");
+        if (arena) Assert.True(EngineLoop.RunUntil(() => Msf.Client.Auth.IsLoggedIn, 10f));
+    }
+
+    /// <summary>
+    /// Nobody else searches: the search gives up waiting, the arena lets the player go (TryToFightBot), and the bot fight of the
+    /// searched mode starts. The player tilts toward the bot until one leaves the ring; the result board opens and the result
+    /// goes to the web log.
+    /// </summary>
+    [Fact]
+    public void WithNoOpponentThePlayerFightsTheBot()
+    {
+        using (var run = new HostRun(arena: true))
+        {
+            ToOpponents(run);
+            run.Run(Fight);
+            Assert.True(EngineLoop.RunUntil(() => BattleSetup.ins() != null && BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_PLAYING, 30f));
+            Assert.Equal(BattleState.PVPBot, OptionSetting.ins().battleState);
+            Assert.Equal(BattleState.UNet, OptionSetting.ins().pvpbotBattleState);
+            PlayerControl me = MSFPVPBotManager.ins().playerControl, bot = MSFPVPBotManager.ins().enemys[0].GetComponent<PlayerControl>();
+            // The camera looks along +z: tilting forward goes +z, sideways +x.
+            Assert.True(EngineLoop.RunUntil(() =>
+            {
+                Vector3 way = (bot.transform.position - me.transform.position).normalized;
+                Input.acceleration = new Vector3(way.x, way.z, -1f);
+                return BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_END;
+            }, 150f));
+
+            PlayerControl loser = me.anim.anim.GetInteger("Result") == 2 ? me : bot;
+            Assert.True(PhysicalCalculation.Distance(me.movement.placeCenter.position, loser.transform.position) > Host.BattleScene.RingRadius);
+            Assert.True(GameUI.ins().panel_ResultEx.gameObject.activeSelf);
+            Assert.True(EngineLoop.RunUntil(() => Host.Servers.Web.Logs.Count == 1, 5f));
+            Assert.Equal(loser == me ? 10003 : 10001, Host.Servers.Web.Logs[0].Winner);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+
+    /// <summary>
+    /// A second player, who chose 10003 against 10001, joins the arena as another device would: it signs in with the master,
+    /// gets a place in the room and joins it over UNet, then its game sends its fighter and, once the pair is placed, tells the
+    /// point it sees the opponent. The arena pairs the two and runs the match to one winner.
+    /// </summary>
+    [Fact]
+    public void TwoPlayersWhoChoseEachOtherFightToOneWinner()
+    {
+        using (var run = new HostRun(arena: true))
+        {
+            ToOpponents(run);
+            run.Run(Fight);
+
+            var other = new MsfClient(new ClientSocket());
+            other.Connection.Connect(Host.Servers.PvpMasterIp, Host.Servers.PvpMasterPort);
+            Assert.True(EngineLoop.RunUntil(() => other.Connection.IsConnected, 2f));
+            other.Auth.LogInAsGuest((account, error) => { });
+            GameInfoPacket game = null;
+            Assert.True(EngineLoop.RunUntil(() => other.Auth.IsLoggedIn, 2f));
+            other.Matchmaker.FindGames(games => game = games.Single());
+            Assert.True(EngineLoop.RunUntil(() => game != null, 2f));
+            IClientSocket socket = other.Rooms.GetAccess(game.Id, (access, error) => { });
+            Assert.True(EngineLoop.RunUntil(() => socket.IsConnected && MSFServerManager.ins().netPlayers.Count == 2, 5f));
+
+            NetPlayerController me = MSFServerManager.ins().netPlayers[0], second = MSFServerManager.ins().netPlayers[1];
+            var enemy = TableManager.ins().get_Enemy(10003);
+            second.m_Setup.CmdSetup(10003, "", 0, 0, Enumerable.Range(1, 5).Select(i => enemy["s_id_" + i]).ToArray(),
+                Enumerable.Range(1, 5).Select(i => int.Parse(enemy["s_" + i + "_lv"])).ToArray());
+            second.CmdSetPlayerInfo(enemy["name"], 2, 0, 10003, 10001);
+            Assert.True(EngineLoop.RunUntil(() => second.pointId >= 0, 5f));
+            second.TalkToPoint();
+
+            Assert.True(EngineLoop.RunUntil(() =>
+            {
+                Vector3 way = (second.transform.position - me.transform.position).normalized;
+                Input.acceleration = new Vector3(way.x, way.z, -1f);
+                return BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_END;
+            }, 90f));
+            System.Console.WriteLine("LOGS " + Host.Servers.Web.Logs.Count);
+            Assert.True(GameUI.ins().panel_ResultEx.gameObject.activeSelf);
+            int mine = me.anim.animator.GetInteger("Result"), his = second.anim.animator.GetInteger("Result");
+            System.Console.WriteLine("RESULT " + mine + " " + his);
+            Assert.Equal(3, mine + his);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+
+    /// <summary>No arena runs: the master never answers, and the Fight button shows the server-not-ready warning.</summary>
+    [Fact]
+    public void WithoutTheArenaTheFightButtonWarns()
+    {
+        using (var run = new HostRun())
+        {
+            ToOpponents(run, arena: false);
+            run.Run(Fight, "wait 0.5");
+            Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(Localization.ins().Get_Text("warn_gsnotready"), WarningUI.Ins().txt_BoxWarning.text);
+            Assert.True(WarningUI.Ins().txt_BoxWarning.gameObject.activeInHierarchy);
+        }
+    }
+}
