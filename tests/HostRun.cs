@@ -3,7 +3,7 @@ using System.IO;
 using System.Net.Http;
 using UnityEngine;
 
-/// <summary>A run of the game from the host's start (build index 0 and its scene builders), with its own save folder; disposing it
+/// <summary>A run of the game from the host's start (build index 0, or the skill test scene, and the scene builders), with its own save folder; disposing it
 /// stops the server stand-ins.</summary>
 public sealed class HostRun : IDisposable
 {
@@ -11,12 +11,22 @@ public sealed class HostRun : IDisposable
     public readonly StringWriter Output = new StringWriter();
 
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "sumo-test-" + Guid.NewGuid().ToString("N"));
+    readonly Host.Options options;
 
-    public HostRun(bool online = false, Action beforeStart = null, bool arena = false)
+    public HostRun(bool online = false, Action beforeStart = null, bool skillTest = false, bool arena = false)
     {
-        Host.Program.Start(new Host.Options { Online = online, Arena = arena, DataPath = dataPath });
+        options = new Host.Options { Online = online, SkillTest = skillTest, Arena = arena, DataPath = dataPath };
+        Host.Program.Start(options);
         beforeStart?.Invoke();
         Commands = new Host.Commands(Output);
+        Commands.Settle();
+    }
+
+    /// <summary>Quits and starts the game again on the same save folder, as the next launch on the same device.</summary>
+    public void Relaunch()
+    {
+        Host.Program.Stop();
+        Host.Program.Start(options);
         Commands.Settle();
     }
 

@@ -9,7 +9,7 @@ using Xunit;
 /// nobody else is there, and the warning when there is no arena.</summary>
 public class PvpTest
 {
-    const string Fight = "call ChooseOpponentUI.OnClickFight 10003";
+    const string Fight = "click Canvas_MenuEx/panel_ChooseOpponent/scrollView/panel_RoleContainer/10003/btn_Fight(Clone)";
 
     /// <summary>Signed in, in the vote menu as politician 10001, at the opponents; with the arena, signed in with its master.</summary>
     static void ToOpponents(HostRun run, bool arena = true)

@@ -14,14 +14,34 @@ namespace Host
     {
         public static void Build()
         {
+            GameObject patch;
+            CheckUpdate check = BootObjects<CheckUpdate>(out patch);
+
+            // The patch panel: its progress bars, the condition line and the button that goes on after a failure.
+            check.panel_Patch = patch;
+            check.sl_ItemProgressBar = Add<Slider>(patch.transform, "sl_ItemProgressBar");
+            check.sl_MainProgressBar = Add<Slider>(patch.transform, "sl_MainProgressBar");
+            check.btn_UpdateCondition = Add<UpdateConditionBtn>(patch.transform, "btn_UpdateCondition");
+            check.btn_UpdateCondition.tx_Condition = Add<Text>(check.btn_UpdateCondition.transform, "tx_Condition");
+            check.tx_Version = Add<TMPro.TextMeshProUGUI>(patch.transform, "tx_Version");
+            check.btn_UpdatePatch = Node(patch.transform, "btn_UpdatePatch", false);
+            check.btn_UpdatePatch.AddComponent<Button>().onClick.AddPersistentListener(check, "PatchCorrectWarning");
+        }
+
+        /// <summary>
+        /// The boot objects under "OptionSetting" with the patcher T on "Manager", whose parts go in the patch panel: CheckUpdate
+        /// here; the skill test scene holds the same objects with its own patcher.
+        /// </summary>
+        internal static T BootObjects<T>(out GameObject patch) where T : Component
+        {
             GameObject root = new GameObject("OptionSetting");
             OptionSetting option = root.AddComponent<OptionSetting>();
             Transform t = root.transform;
 
-            // The managers: the patch (CheckUpdate with its AssetLoader) and the protocols, which CheckUpdate enables once the
+            // The managers: the patch (the patcher with its AssetLoader) and the protocols, which CheckUpdate enables once the
             // patch is done; the vote scores, the player, the clock.
             GameObject manager = Node(t, "Manager");
-            CheckUpdate check = manager.AddComponent<CheckUpdate>();
+            T patcher = manager.AddComponent<T>();
             manager.AddComponent<AssetLoader>();
             manager.AddComponent<ProtocolManager>().enabled = false;
             manager.AddComponent<ExScoreManager>();
@@ -32,22 +52,14 @@ namespace Host
             Transform canvas = Add<Canvas>(t, "Canvas").transform;
             option.canvas = canvas.GetComponent<Canvas>();
 
-            // The patch panel: its progress bars, the condition line and the button that goes on after a failure.
-            GameObject patch = Node(canvas, "panel_Patch");
-            check.panel_Patch = patch;
-            check.sl_ItemProgressBar = Add<Slider>(patch.transform, "sl_ItemProgressBar");
-            check.sl_MainProgressBar = Add<Slider>(patch.transform, "sl_MainProgressBar");
-            check.btn_UpdateCondition = Add<UpdateConditionBtn>(patch.transform, "btn_UpdateCondition");
-            check.btn_UpdateCondition.tx_Condition = Add<Text>(check.btn_UpdateCondition.transform, "tx_Condition");
-            check.tx_Version = Add<TMPro.TextMeshProUGUI>(patch.transform, "tx_Version");
-            check.btn_UpdatePatch = Node(patch.transform, "btn_UpdatePatch", false);
-            check.btn_UpdatePatch.AddComponent<Button>().onClick.AddPersistentListener(check, "PatchCorrectWarning");
+            patch = Node(canvas, "panel_Patch");
 
             option.openIdSetting = LoginPanel(canvas);
+            CreateRolePanel(canvas, manager.GetComponent<AssetLoader>(), patch.transform);
             option.sceneTransition = Add<SceneTransition>(canvas, "SceneTransition");
             option.sceneTransition.fadeCanvas = Add<CanvasGroup>(option.sceneTransition.transform, "fadeCanvas");
             option.sceneTransition.loadArenaPanel = Add<LoadArenaPanel>(option.sceneTransition.transform, "LoadArenaPanel", false);
-            Add<WarningUI>(canvas, "WarningUI");
+            WarningBox(Add<WarningUI>(canvas, "WarningUI"));
             option.shopUI = Add<ShopUI>(canvas, "ShopUI", false);
             option.energyUI = Add<EnergyShopUI>(canvas, "EnergyShopUI", false);
             option.charLvUpUI = Add<CharLevelUp>(canvas, "CharLevelUp", false);
@@ -65,6 +77,7 @@ namespace Host
 
             option.LoadWeb = Add<LoadWeb>(t, "LoadWeb");
             option.LoadWeb.webView = Add<WebView>(option.LoadWeb.transform, "WebView");
+            return patcher;
         }
 
         /// <summary>The login panel: the two cover characters, the guest button, the terms box, and Start once signed in.</summary>
@@ -91,6 +104,51 @@ namespace Host
             return login;
         }
 
+        /// <summary>The warnings: the fading line, and the box with its message and buttons (cancel, no, confirm, each with its
+        /// "Text" label).</summary>
+        static void WarningBox(WarningUI warning)
+        {
+            warning.WarningPanel = Node(warning.transform, "WarningPanel").transform;
+            warning.tx_OnlyText = Add<Text>(warning.WarningPanel, "tx_OnlyText", false);
+            warning.WarningBox = Node(warning.WarningPanel, "WarningBox", false).transform;
+            warning.txt_BoxWarning = Add<TMPro.TextMeshProUGUI>(warning.WarningBox, "txt_BoxWarning");
+            Transform buttons = Node(warning.WarningBox, "panel_Buttons").transform;
+            warning.btn_Cancel = Add<Button>(buttons, "btn_Cancel");
+            warning.btn_Negation = Add<Button>(buttons, "btn_Negation");
+            warning.btn_Confirm = Add<Button>(buttons, "btn_Confirm");
+            foreach (Button b in new[] { warning.btn_Cancel, warning.btn_Negation, warning.btn_Confirm })
+            {
+                b.gameObject.AddComponent<Image>();
+                Add<Text>(b.transform, "Text");
+            }
+        }
+
+        /// <summary>
+        /// The create-role panel a new account gets in place of the patch panel: the three fighters (the body ids of the character
+        /// table) set round the role selector, one step of its turn apart, the name field and the confirm button.
+        /// </summary>
+        static void CreateRolePanel(Transform canvas, AssetLoader loader, Transform updater)
+        {
+            CreateRoleUI create = Add<CreateRoleUI>(canvas, "panel_CreateActor", false);
+            Transform t = create.transform;
+            loader.panel_Updater = updater;
+            loader.panel_CreateActor = t;
+            create.roleSelector = Add<RoleSelector>(t, "RoleSelector");
+            string[] bodies = { "b1_kappa_00001", "b1_kappa_00002", "b1_kappa_00003" };
+            loader.actors = new GameObject[bodies.Length];
+            for (int i = 0; i < bodies.Length; i++)
+            {
+                GameObject actor = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Game/Actor/" + bodies[i]), create.roleSelector.transform, false);
+                actor.name = bodies[i];
+                actor.transform.localRotation = Quaternion.Euler(0, -360f / bodies.Length * i, 0);
+                loader.actors[i] = actor;
+            }
+            create.roleSelector.btn_RotateArea = Add<Button>(t, "btn_RotateArea");
+            create.roleSelector.btn_RotateArea.gameObject.AddComponent<Image>();
+            create.ipt_Name = Add<InputField>(t, "ipt_Name");
+            Add<Button>(t, "btn_Confirm").onClick.AddPersistentListener(create, "CreateRole");
+        }
+
         static AudioClip[] Clips(string name, int count)
         {
             var clips = new AudioClip[count];
@@ -98,7 +156,7 @@ namespace Host
             return clips;
         }
 
-        static GameObject Node(Transform parent, string name, bool active = true)
+        internal static GameObject Node(Transform parent, string name, bool active = true)
         {
             var go = new GameObject(name);
             if (parent != null) go.transform.SetParent(parent, false);
@@ -106,6 +164,6 @@ namespace Host
             return go;
         }
 
-        static T Add<T>(Transform parent, string name, bool active = true) where T : Component => Node(parent, name, active).AddComponent<T>();
+        internal static T Add<T>(Transform parent, string name, bool active = true) where T : Component => Node(parent, name, active).AddComponent<T>();
     }
 }
