@@ -351,7 +351,11 @@ public class SpawnArena : MonoBehaviour
     /// <param name="player"></param>
     public void RemoveMatchmakerPlayer(UnetMsfPlayer player)
     {
-        var match = FindMatchWatingPlayer(player.PeerId).matchID;
+        // A player who leaves before sending its fighter was never queued.
+        MatchWatingPlayer waiting = FindMatchWatingPlayer(player.PeerId);
+        if (waiting == null)
+            return;
+        var match = waiting.matchID;
         lock (politiciansWaiting[match])
         {
             for (int i = 0; i < politiciansWaiting[match].Count; i++)
