@@ -11,12 +11,15 @@ public class PvpTest
 {
     const string Fight = "click Canvas_MenuEx/panel_ChooseOpponent/scrollView/panel_RoleContainer/10003/btn_Fight(Clone)";
 
-    /// <summary>Signed in, in the vote menu as politician 10001, at the opponents; with the arena, signed in with its master.</summary>
+    /// <summary>Signed in, in the vote menu: politician 10001 tapped to the middle of the carousel and chosen, his introduction
+    /// confirmed, at the opponents; with the arena, signed in with its master.</summary>
     static void ToOpponents(HostRun run, bool arena = true)
     {
-        run.Run("click OptionSetting/Canvas/OpenIdSetting/btn_Start", "wait 1");
-        PlayerManager.ins().selectPoliticianID = 10001;
-        run.Run("call MenuExUI.OpenPanel 3", "wait 0.5");
+        run.Run("click OptionSetting/Canvas/OpenIdSetting/btn_Start", "wait 2");
+        for (int i = 0; i < 2 && MenuExUI.ins().OpenedPanel == MenuExUI.PanelOption.ChoosePolitician; i++)
+            run.Run("click Canvas_MenuEx/panel_ChoosePolitician/scrollView/panel_RoleContainer/10001/button", "wait 0.5");
+        Assert.Equal(10001, PlayerManager.ins().selectPoliticianID);
+        run.Run("click Canvas_MenuEx/panel_Introduction/btn_Confirm", "wait 0.5");
         if (arena) Assert.True(EngineLoop.RunUntil(() => Msf.Client.Auth.IsLoggedIn, 10f));
     }
 
