@@ -69,6 +69,7 @@ public class NetPlayerController : NetworkBehaviour
         movement.playerControl = this;
         skill.playerControl = this;
         m_Setup.playerControl = this;
+        hpNRage.netPlayerControl = this;
     }
 
     public int NetworkpointId

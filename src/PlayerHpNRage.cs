@@ -2,9 +2,10 @@ using UnityEngine;
 using Skill_Expression;
 
 /// <summary>
-/// Health and rage of one fighter. Changes go to the HUD (the local side for the player and the
-/// tutorial's "Teacher", the target side otherwise) and are announced through the events. Health
-/// reaching zero knocks the fighter out, which the movement reports to the fight.
+/// Health and rage of one fighter, a PlayerControl or a networked NetPlayerController. Changes go to
+/// the HUD (the local side for the player, the tutorial's "Teacher" and the local client's net
+/// fighter, the target side otherwise) and are announced through the events. Health reaching zero
+/// knocks the fighter out, which the movement reports to the fight (the arena reads it itself).
 /// </summary>
 public class PlayerHpNRage : MonoBehaviour
 {
@@ -23,6 +24,8 @@ public class PlayerHpNRage : MonoBehaviour
     public PlayerControl playerControl;
     [HideInInspector]
     public PlayerMovement playerMove;
+    [HideInInspector]
+    public NetPlayerController netPlayerControl;
 
     public float maxHealth = 1000;
     public int health;
@@ -56,8 +59,9 @@ public class PlayerHpNRage : MonoBehaviour
     public void UpdateHpValues(int value, int atkCount, HitType hitType = HitType.Normal, bool popUp = false)
     {
         health = Mathf.Clamp(health + value, 0, (int)maxHealth);
-        if (popUp && playerControl != null)
-            playerControl.popUpState.PopUpText(value, hitType);
+        PopUpState popUpState = playerControl != null ? playerControl.popUpState : netPlayerControl != null ? netPlayerControl.popUpState : null;
+        if (popUp && popUpState != null)
+            popUpState.PopUpText(value, hitType);
         ShowHp();
 
         if (OnHpVariety != null)
@@ -72,7 +76,7 @@ public class PlayerHpNRage : MonoBehaviour
     /// </summary>
     public void UpdateRgValues(int value)
     {
-        int maxRage = playerControl != null ? playerControl.data.maxRage : int.MaxValue;
+        int maxRage = playerControl != null ? playerControl.data.maxRage : netPlayerControl != null ? netPlayerControl.m_Setup.maxRage : int.MaxValue;
         ragePoint = Mathf.Clamp(ragePoint + value, 0, maxRage);
         ShowRage();
 
@@ -137,12 +141,14 @@ public class PlayerHpNRage : MonoBehaviour
 
     bool LocalSide()
     {
+        if (playerControl == null)
+            return netPlayerControl.isLocalPlayer;
         return playerControl.isPlayer || playerControl.gameObject.name == "Teacher";
     }
 
     void ShowHp()
     {
-        if (playerControl == null || GameUI.ins() == null)
+        if ((playerControl == null && netPlayerControl == null) || GameUI.ins() == null)
             return;
 
         HUDUI hud = GameUI.ins().Panel_HUD;
@@ -159,7 +165,7 @@ public class PlayerHpNRage : MonoBehaviour
 
     void ShowRage()
     {
-        if (playerControl == null || GameUI.ins() == null)
+        if ((playerControl == null && netPlayerControl == null) || GameUI.ins() == null)
             return;
 
         if (LocalSide())
