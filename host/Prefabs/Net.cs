@@ -28,7 +28,7 @@ namespace Host
             var anim = go.AddComponent<NetPlayerAnim>();
             var combo = go.AddComponent<NetASkillCombo>();
             go.AddComponent<PlayerHpNRage>();
-            go.AddComponent<PopUpState>();
+            go.AddComponent<PopUpState>().popUpValuePref = Resources.Load<GameObject>(PopUpValuePath);
             // The jelly effect's bones of the model (BattleSetup.InstantiateActor), off until the setting asks for it.
             go.AddComponent<DynamicBone>().enabled = false;
             anim.animator = go.AddComponent<Animator>();
