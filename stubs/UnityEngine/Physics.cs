@@ -512,7 +512,8 @@ namespace UnityEngine
                 if (t > max || (hp - ClosestOnSegment(s.a, s.b, hp)).magnitude - s.radius > 1e-3f) return false;
                 normal = (hp - ClosestOnSegment(s.a, s.b, hp)).normalized;
             }
-            if (t > max) return false;
+            // A ray that starts on a collider's surface does not hit it, as one that starts inside.
+            if (t > max || t < 1e-4f) return false;
             hit = new RaycastHit { point = ray.GetPoint(t), normal = normal, distance = t, collider = c };
             return true;
         }
