@@ -94,11 +94,17 @@ public class PvpTest
                 Input.acceleration = new Vector3(way.x, way.z, -1f);
                 return BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_END;
             }, 90f));
-            System.Console.WriteLine("LOGS " + Host.Servers.Web.Logs.Count);
             Assert.True(GameUI.ins().panel_ResultEx.gameObject.activeSelf);
-            int mine = me.anim.animator.GetInteger("Result"), his = second.anim.animator.GetInteger("Result");
-            System.Console.WriteLine("RESULT " + mine + " " + his);
-            Assert.Equal(3, mine + his);
+            // The local player pushed the other out of the ring (only the local client's fighter attacks in this process); the
+            // HUD showed the blows he took and the rage the local player gathered.
+            Assert.Equal(1, me.anim.animator.GetInteger("Result"));
+            Assert.Equal(2, second.anim.animator.GetInteger("Result"));
+            HUDUI hud = GameUI.ins().Panel_HUD;
+            Assert.True(second.hpNRage.health < second.hpNRage.maxHealth);
+            Assert.Equal(second.hpNRage.health, hud.targetHp.value);
+            Assert.Equal(me.hpNRage.ragePoint, hud.localRage.value);
+            Assert.Single(Host.Servers.Web.Logs);
+            Assert.Equal(10001, Host.Servers.Web.Logs[0].Winner);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }
