@@ -58,7 +58,9 @@ namespace Host
             CreateRolePanel(canvas, manager.GetComponent<AssetLoader>(), patch.transform);
             option.sceneTransition = Add<SceneTransition>(canvas, "SceneTransition");
             option.sceneTransition.fadeCanvas = Add<CanvasGroup>(option.sceneTransition.transform, "fadeCanvas");
-            option.sceneTransition.loadArenaPanel = Add<LoadArenaPanel>(option.sceneTransition.transform, "LoadArenaPanel", false);
+            LoadArenaPanel arenaPanel = option.sceneTransition.loadArenaPanel = Add<LoadArenaPanel>(option.sceneTransition.transform, "LoadArenaPanel", false);
+            arenaPanel.btn_Cancel = Add<Button>(arenaPanel.transform, "btn_Cancel");
+            arenaPanel.btn_Cancel.onClick.AddPersistentListener(arenaPanel, "OnClickCancel");
             WarningBox(Add<WarningUI>(canvas, "WarningUI"));
             option.shopUI = Add<ShopUI>(canvas, "ShopUI", false);
             option.energyUI = Add<EnergyShopUI>(canvas, "EnergyShopUI", false);
