@@ -2,7 +2,6 @@ using System.Linq;
 using Barebones.MasterServer;
 using Barebones.Networking;
 using UnityEngine;
-using UnityEngine.Networking;
 using Xunit;
 
 /// <summary>The vote edition's PvP from the opponent's Fight button: a match in the arena the host runs (--arena), the bot when
@@ -105,6 +104,25 @@ public class PvpTest
             Assert.Equal(me.hpNRage.ragePoint, hud.localRage.value);
             Assert.Single(Host.Servers.Web.Logs);
             Assert.Equal(10001, Host.Servers.Web.Logs[0].Winner);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+
+    /// <summary>
+    /// The player gives up the search: the arena drops him and the menu comes back; the search's wait for an opponent ends with
+    /// it, so no bot fight follows.
+    /// </summary>
+    [Fact]
+    public void CancellingTheSearchReturnsToTheMenuWithoutTheBot()
+    {
+        using (var run = new HostRun(arena: true))
+        {
+            ToOpponents(run);
+            run.Run(Fight, "wait 1");
+            Assert.Single(MSFServerManager.ins().netPlayers);
+            run.Run("click OptionSetting/Canvas/SceneTransition/LoadArenaPanel/btn_Cancel", "wait 12");
+            Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Empty(MSFServerManager.ins().netPlayers);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }
