@@ -4,9 +4,9 @@
 // it, isClient once a ready client started it, isLocalPlayer when it is the player of the local client (ClientScene.localClient, see
 // Transport.cs). SendCommandInternal, SendRPCInternal and SendTargetRPCInternal read the message the weaver code wrote (size, type,
 // method hash, netId, arguments) and run the registered method on the object at once, as a [Command] or [ClientRpc] runs where it
-// is called (the host's weaver lets a [TargetRpc] run only for the local client, and so does SendTargetRPCInternal). SyncVars are plain fields: SetSyncVar sets the field and
-// its dirty bit, and nothing copies them elsewhere. NetworkProximityChecker's forceHidden keeps another client's object from starting
-// on the local client (its OnStartClient) until the server shows it.
+// is called (the host's weaver lets a [TargetRpc] run only for the local client, and so does SendTargetRPCInternal). SyncVars are
+// plain fields: SetSyncVar sets the field and its dirty bit, and nothing copies them elsewhere. NetworkProximityChecker's forceHidden
+// keeps another client's object from starting on the local client (its OnStartClient) until the server shows it.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
