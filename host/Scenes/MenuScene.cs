@@ -33,6 +33,9 @@ namespace Host
 
             Finish(menu, true);
             Finish(menuEx, true);
+
+            // The persistent link to the PvP master (it keeps itself from here on; a later copy removes itself).
+            Add<InitMGConnection>(null, "InitMGConnection");
         }
 
         // ------------------------------------------------------------------------------------------
@@ -57,6 +60,7 @@ namespace Host
             menu.panel_PVP = PVPPanel(t);
             menu.panelMailBox = MailPanel(t);
             menu.panel_Social = SocialPanel(t, out menu.panel_Friend);
+            InvitationPanel(menu.panel_Social.transform);
             menu.panel_Setting = SettingPanel(t);
             menu.panel_Mission = MissionPanel(t);
             menu.panel_CharInfo = CharInfoPanel(t, out menu.panel_ScrollRankInfo);
@@ -573,6 +577,47 @@ namespace Host
             });
             Btn(t, "btn_Close").onClick.AddPersistentListener(mission, "Close");
             return mission;
+        }
+
+        /// <summary>
+        /// The invitation code page over the social panel, opened by its btn_InvitationCode: the friend code, the milestone rewards
+        /// (one "InvitationBonus" button per invitation achievement), the enter-a-code reward and the recommender's code.
+        /// </summary>
+        static InvitationCodeUI InvitationPanel(Transform parent)
+        {
+            InvitationCodeUI invitation = Add<InvitationCodeUI>(parent, "panel_InvitationCode", false);
+            Transform t = invitation.transform;
+            Btn(parent, "btn_InvitationCode").onClick.AddPersistentListener(invitation.gameObject, "SetActive", true);
+            invitation.prefab_Bonus = Asset("InvitationBonus", () =>
+            {
+                Button bonus = BonusButton(null, "InvitationBonus");
+                Add<Text>(bonus.transform, "txt_InvitationNumber");
+                return bonus.gameObject;
+            });
+            invitation.BonusContainer = Node(t, "BonusContainer");
+            invitation.obj_WriteBonus = BonusButton(t, "obj_WriteBonus").gameObject;
+            invitation.slider_Invitation = Node(t, "slider_Invitation");
+            foreach (string mark in new[] { "PosStart", "PosEnd", "Progress" })
+                Node(invitation.slider_Invitation.transform, mark);
+            invitation.txt_InputInvitationCode = Add<TMP_InputField>(t, "txt_InputInvitationCode");
+            invitation.btn_Share = Btn(t, "btn_Share");
+            invitation.btn_Share.onClick.AddPersistentListener(invitation, "Share");
+            invitation.btn_Copy = Btn(t, "btn_Copy");
+            invitation.btn_Copy.onClick.AddPersistentListener(invitation, "Copy");
+            invitation.btn_Enter = Btn(t, "btn_Enter");
+            invitation.btn_Enter.onClick.AddPersistentListener(invitation, "SetRecommend");
+            Btn(t, "btn_Close").onClick.AddPersistentListener(invitation.gameObject, "SetActive", false);
+            return invitation;
+        }
+
+        /// <summary>A reward button of the invitation page, with the children InvitationCodeUI looks up.</summary>
+        static Button BonusButton(Transform parent, string name)
+        {
+            Button bonus = Btn(parent, name);
+            Add<Image>(bonus.transform, "img_Bonus");
+            Add<Image>(bonus.transform, "img_Receive", false);
+            Add<Text>(bonus.transform, "txt_BonusNumber");
+            return bonus;
         }
 
         /// <summary>The character info: the character page (ScrollCharInfo) and the rank page (ScrollRankInfo).</summary>
