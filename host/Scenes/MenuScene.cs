@@ -64,7 +64,32 @@ namespace Host
             menu.panel_RankLevelUp = Add<RankLevelUp>(t, "panel_RankLevelUp", false);
             menu.panel_RankLevelUp.img_Rank = Add<Image>(menu.panel_RankLevelUp.transform, "img_Rank").rectTransform;
             menu.panel_SkillLevelUp = SkillLevelUpPanel(t);
+            RewardTooltipPanel(t);
             return root;
+        }
+
+        /// <summary>The rewards received (mail presents and other gifts): the shade, the reel with its five item slots, its text
+        /// and the confirm button.</summary>
+        static RewardTooltip RewardTooltipPanel(Transform parent)
+        {
+            RewardTooltip tip = Add<RewardTooltip>(parent, "panel_RewardTooltip");
+            Transform t = tip.transform;
+            tip.panel_Bg = Add<Image>(t, "panel_Bg", false).gameObject;
+            tip.panel_Reel = Add<Image>(t, "panel_Reel", false).gameObject;
+            tip.txt_Name = Add<Text>(tip.panel_Reel.transform, "txt_Name");
+            tip.ItemContainer = Add<HorizontalLayoutGroup>(tip.panel_Reel.transform, "ItemContainer").transform;
+            for (int i = 0; i < 5; i++)
+            {
+                Transform slot = Add<Image>(tip.ItemContainer, "Item" + i).transform;
+                Add<Image>(slot, "img_Icon");
+                Add<Text>(slot, "txt_Count");
+            }
+            Btn(tip.panel_Reel.transform, "btn_Confirm").onClick.AddPersistentListener(tip, "Confirm");
+            tip.Img_Bonus = Resources.Load<Sprite>("host/menu/img_Bonus");
+            tip.Img_RiceBall = Resources.Load<Sprite>("host/menu/img_RiceBall");
+            // The slots' list is not serialized (its element type is not): the first AddReward reads them from ItemContainer.
+            SceneWiring.LeaveEmpty(tip, "obj_Items");
+            return tip;
         }
 
         /// <summary>The player's model and info board, beside the town, equipment and PVP panels.</summary>
@@ -356,19 +381,74 @@ namespace Host
             foreach (MailBoxUI.MailType type in Enum.GetValues(typeof(MailBoxUI.MailType)))
                 Btn(box.tabContainer, "tab_" + type).onClick.AddPersistentListener(box, "ChangeTab", (int)type);
             box.content = Node(t, "content").transform;
-            box.mailPrefab = Asset("MailObject", () => Add<MailObject>(null, "MailObject").gameObject);
+            box.mailPrefab = MailRow();
             // The mail opened at run time.
             box.openMail = Prefabs.None<MailObject>();
             box.btn_AllProcess = Btn(t, "btn_AllProcess").gameObject;
             box.btn_AllProcess.GetComponent<Button>().onClick.AddPersistentListener(box, "MailAllProcessing");
             box.img_Tab = Sprites("img_Tab", 2);
             box.sprite_MailBoard = Sprites("sprite_MailBoard", 2);
-            box.panel_CustomerMail = Add<CustomerMailUI>(t, "panel_CustomerMail", false);
-            box.panel_CustomerMail.themeContainer = Node(box.panel_CustomerMail.transform, "themeContainer").transform;
-            for (int i = 0; i < 3; i++) Add<Toggle>(box.panel_CustomerMail.themeContainer, "theme" + i);
-            box.panel_Detail = Add<MailDetail>(t, "panel_Detail", false);
+            Btn(t, "btn_CustomerMail").onClick.AddPersistentListener(box, "OpenCustomerMail");
+            box.panel_CustomerMail = CustomerMailPanel(t);
+            box.panel_Detail = MailDetailPanel(t);
             Btn(t, "btn_Close").onClick.AddPersistentListener(box, "ClosePanel");
             return box;
+        }
+
+        /// <summary>A mail row: the board image, the new badge, the item icon with its amount bar, the title and text, the time left,
+        /// and the receive (or revenge) and delete buttons.</summary>
+        static GameObject MailRow() => Asset("MailObject", () =>
+        {
+            MailObject row = Add<MailObject>(null, "MailObject");
+            row.gameObject.AddComponent<Image>();
+            Transform t = row.transform;
+            row.obj_NewMail = Add<Image>(t, "obj_NewMail").gameObject;
+            row.img_Item = Add<Image>(t, "img_Item");
+            row.obj_AmountBar = Add<Image>(row.img_Item.transform, "obj_AmountBar").gameObject;
+            row.txt_Amount = Add<Text>(row.obj_AmountBar.transform, "txt_Amount");
+            row.obj_Content = Node(t, "obj_Content");
+            row.txt_Title = Add<Text>(row.obj_Content.transform, "txt_Title");
+            row.txt_Content = Add<Text>(row.obj_Content.transform, "txt_Content");
+            row.txt_RemainingTime = Add<Text>(t, "txt_RemainingTime");
+            row.btn_Receive = Btn(t, "btn_Receive");
+            row.btn_Receive.onClick.AddPersistentListener(row, "GetItem");
+            row.txt_Receive = row.btn_Receive.transform.Find("Text").GetComponent<Text>();
+            row.btn_Delete = Btn(t, "btn_Delete");
+            row.btn_Delete.onClick.AddPersistentListener(row, "DeleteMail");
+            return row.gameObject;
+        });
+
+        /// <summary>One mail opened: title, text, the item with its amount, the time left, receive (or delete) and close.</summary>
+        static MailDetail MailDetailPanel(Transform parent)
+        {
+            MailDetail detail = Add<MailDetail>(parent, "panel_Detail", false);
+            Transform t = detail.transform;
+            detail.txt_Title = Add<Text>(t, "txt_Title");
+            detail.txt_Content = Add<Text>(Add<ScrollRect>(t, "scroll_Content").transform, "txt_Content");
+            detail.obj_Item = Node(t, "obj_Item");
+            detail.img_Item = Add<Image>(detail.obj_Item.transform, "img_Item");
+            detail.txt_Amount = Tmp(detail.obj_Item.transform, "txt_Amount");
+            detail.obj_RemainingBar = Add<VerticalLayoutGroup>(t, "obj_RemainingBar").gameObject;
+            detail.txt_Remaining = Add<Text>(detail.obj_RemainingBar.transform, "txt_Remaining");
+            Button receive = Btn(t, "btn_Receive");
+            receive.onClick.AddPersistentListener(detail, "GetItem");
+            detail.txt_Receive = receive.transform.Find("Text").GetComponent<Text>();
+            Btn(t, "btn_Close").onClick.AddPersistentListener(detail, "Close");
+            return detail;
+        }
+
+        /// <summary>The contact-developer form: one toggle per theme, the message, send and close.</summary>
+        static CustomerMailUI CustomerMailPanel(Transform parent)
+        {
+            CustomerMailUI form = Add<CustomerMailUI>(parent, "panel_CustomerMail", false);
+            Transform t = form.transform;
+            form.themeContainer = Node(t, "themeContainer").transform;
+            ToggleGroup themes = form.themeContainer.gameObject.AddComponent<ToggleGroup>();
+            for (int i = 0; i < 3; i++) Add<Toggle>(form.themeContainer, "theme" + i).group = themes;
+            form.txt_Content = Add<InputField>(t, "txt_Content");
+            Btn(t, "btn_Confirm").onClick.AddPersistentListener(form, "Confirm");
+            Btn(t, "btn_Close").onClick.AddPersistentListener(form, "Close");
+            return form;
         }
 
         /// <summary>The social panel: the friends (FriendUI, pool "Friend"), the guild and the ranking board (pool "RankingLabel").</summary>
