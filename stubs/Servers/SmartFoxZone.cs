@@ -310,7 +310,7 @@ namespace Servers
                 if (c.Params.GetInt("u") == c.Account.UserNum) Fail(c, "CAN_NOT_SEND_SELF");
                 else if (Player(c.Params.GetInt("u")) == null) Fail(c, "NO_THIS_USER");
             };
-            commands["chmc2z"] = c => c.D.PutBool("c", c.Account.Mails.Any(m => m.GetByte("ms") == 0));
+            commands["chmc2z"] = c => c.D.PutBool("c", c.Account.Mails.Any(m => m.GetByte("ms") == 0 && !Expired(m)));
             commands["gplc2z"] = c =>
             {
                 SFSArray logs = new SFSArray();
@@ -321,7 +321,7 @@ namespace Servers
                     record.PutInt("w", data.Int(p.GetProperty("pvf")[0]));
                     record.PutInt("l", data.Int(p.GetProperty("pvf")[1]));
                     PutText(record, "m", data.Text(p, "n"));
-                    record.PutLong("t", SfsData.Time("$now-5h"));
+                    record.PutLong("t", SfsData.Time(data.Text(p, "pvf_time")));
                     record.PutBool("d", data.Int(p.GetProperty("pvf")[0]) < data.Int(p.GetProperty("pvf")[1]));
                     SFSArray pair = new SFSArray();
                     pair.AddInt(u);
@@ -405,6 +405,7 @@ namespace Servers
                 JsonElement? p = Player(c.Params.GetInt("b"));
                 if (p == null) Fail(c, "NO_THIS_USER");
                 else if (!c.Params.GetBool("g") && c.Account.Buddies[data.Num(p.Value, "u")] != 1) Fail(c, "PLAYER_NOT_IN_LIST");
+                else if (c.Params.GetBool("r") && !c.Account.PvfLogs.Contains(data.Num(p.Value, "u"))) Fail(c, "NOT_REVENGE_TARGET");
                 else c.D.PutSFSObject("d", Detail(p.Value));
             };
             commands["epfbc2z"] = c =>
@@ -773,7 +774,9 @@ namespace Servers
             if (id == -1)
             {
                 SFSArray ps = new SFSArray();
-                foreach (ISFSObject m in mails.Where(m => m.GetByte("it") != 0 && !Expired(m)).ToList())
+                List<ISFSObject> rewards = mails.Where(m => m.GetByte("it") != 0 && !Expired(m)).ToList();
+                if (rewards.Count == 0) { Fail(c, "MAIL_NOT_HAVE_ITEM"); return; }
+                foreach (ISFSObject m in rewards)
                 {
                     ISFSObject one = SFSObject.NewInstance();
                     one.PutByte("t", m.GetByte("it"));
@@ -791,7 +794,7 @@ namespace Servers
             }
             ISFSObject mail = mails.FirstOrDefault(m => m.GetLong("m") == id);
             if (mail == null || Expired(mail)) { Fail(c, "NOT_HAVE_THIS_MAIL"); return; }
-            if (mail.GetByte("it") == 0) { Fail(c, "MAIL_NOT_HAVE_ITEM"); return; }
+            // A mail without an attachment is deleted by the same request, with nothing to give.
             c.D.PutByte("t", mail.GetByte("it"));
             c.D.PutSFSObject("p", Present(c.Account, mail.GetByte("it"), mail.GetUtfString("ii"), mail.GetInt("ia")));
             mails.Remove(mail);
