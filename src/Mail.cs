@@ -340,8 +340,8 @@ public class MailBoxUI : MonoBehaviour
 
     public void DeleteTabMails()
     {
-        myMailList.Remove(openMail.mail);
-        PoolManager.Pools["Mail"].Despawn(openMail.transform);
+        myMailList.RemoveAll(mail => mail.mailType == mailTab);
+        LoadMails();
     }
 
     /// <summary>

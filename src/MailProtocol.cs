@@ -255,8 +255,11 @@ public class MailProtocol : BaseProtocol
         save.SavePVFDatas();
     }
 
+	private int deletingPVFLog;
+
 	public void deletePVFLog(int userNum)
 	{
+		deletingPVFLog = userNum;
 		ISFSObject obj = SFSObject.NewInstance();
 		obj.PutInt("u", userNum);
 		send("dplc2z",
@@ -271,7 +274,8 @@ public class MailProtocol : BaseProtocol
 		switch(rs)
         {
             case Result.OK:
-            MenuUI.ins().panelMailBox.DeleteTabMails();
+            if (deletingPVFLog == -1) MenuUI.ins().panelMailBox.DeleteTabMails();
+            else MenuUI.ins().panelMailBox.DeleteMail();
             break;
         
             case Result.NO_THIS_PVF_LOG:
