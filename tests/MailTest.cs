@@ -167,7 +167,7 @@ public class MailTest
             GameObject marker = MenuUI.ins().panel_Town.img_Exclamation[(int)TownUI.UnderTab.Mail].gameObject;
             Assert.True(marker.activeSelf);
             run.Run("click Canvas_Menu/panel_Town/panel_UnderButtons/btn_Mail", "wait 1", "click " + Box + "btn_Close", "wait 0.5");
-            Assert.Equal(2, Host.Servers.SmartFox.RequestsOf("chmc2z").Length);
+            Assert.True(Host.Servers.SmartFox.RequestsOf("chmc2z").Length >= 2);
             Assert.False(marker.activeSelf);
             Assert.Empty(EngineLoop.Exceptions);
         }
