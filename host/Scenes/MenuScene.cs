@@ -68,32 +68,7 @@ namespace Host
             menu.panel_RankLevelUp = Add<RankLevelUp>(t, "panel_RankLevelUp", false);
             menu.panel_RankLevelUp.img_Rank = Add<Image>(menu.panel_RankLevelUp.transform, "img_Rank").rectTransform;
             menu.panel_SkillLevelUp = SkillLevelUpPanel(t);
-            RewardTooltipPanel(t);
             return root;
-        }
-
-        /// <summary>The rewards received (mail presents and other gifts): the shade, the reel with its five item slots, its text
-        /// and the confirm button.</summary>
-        static RewardTooltip RewardTooltipPanel(Transform parent)
-        {
-            RewardTooltip tip = Add<RewardTooltip>(parent, "panel_RewardTooltip");
-            Transform t = tip.transform;
-            tip.panel_Bg = Add<Image>(t, "panel_Bg", false).gameObject;
-            tip.panel_Reel = Add<Image>(t, "panel_Reel", false).gameObject;
-            tip.txt_Name = Add<Text>(tip.panel_Reel.transform, "txt_Name");
-            tip.ItemContainer = Add<HorizontalLayoutGroup>(tip.panel_Reel.transform, "ItemContainer").transform;
-            for (int i = 0; i < 5; i++)
-            {
-                Transform slot = Add<Image>(tip.ItemContainer, "Item" + i).transform;
-                Add<Image>(slot, "img_Icon");
-                Add<Text>(slot, "txt_Count");
-            }
-            Btn(tip.panel_Reel.transform, "btn_Confirm").onClick.AddPersistentListener(tip, "Confirm");
-            tip.Img_Bonus = Resources.Load<Sprite>("host/menu/img_Bonus");
-            tip.Img_RiceBall = Resources.Load<Sprite>("host/menu/img_RiceBall");
-            // The slots' list is not serialized (its element type is not): the first AddReward reads them from ItemContainer.
-            SceneWiring.LeaveEmpty(tip, "obj_Items");
-            return tip;
         }
 
         /// <summary>The player's model and info board, beside the town, equipment and PVP panels.</summary>
