@@ -1,6 +1,7 @@
 // Stand-in for what the engine draws or plays, reduced to kept state: Camera (plain perspective/orthographic projections), Animator
-// (parameters and current state, no animation plays), AudioSource/AudioClip (play state over virtual time, no sound), renderers,
-// materials, textures, sprites, meshes, particle systems and fonts (blank), and the Android bridge (calls recorded, default answers).
+// (parameters, current state and the clips' events, no animation plays), AudioSource/AudioClip (play state over virtual time, no
+// sound), renderers, materials, textures, sprites, meshes, particle systems and fonts (blank), and the Android bridge (calls recorded,
+// default answers).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -173,7 +174,19 @@ namespace UnityEngine
         }
     }
 
-    public class RuntimeAnimatorController : Object { }
+    public class RuntimeAnimatorController : Object
+    {
+        /// <summary>The events of the controller's clips (editor data the host gives): entering a state calls each event's method on
+        /// the animated object's scripts that many seconds later.</summary>
+        public readonly List<AnimationEvent> events = new List<AnimationEvent>();
+    }
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        /// <summary>The state (or trigger) whose clip holds the event.</summary>
+        public string stateName;
+    }
     public class AnimatorOverrideController : RuntimeAnimatorController { }
     public class Avatar : Object { }
     public class AnimationClip : Object { public float length { get; set; } = 1f; }
@@ -191,7 +204,8 @@ namespace UnityEngine
         public bool IsTag(string tag) => false;
     }
 
-    /// <summary>Keeps its parameters and the state last played (Play/CrossFade or a trigger set); no animation is played.</summary>
+    /// <summary>Keeps its parameters and the state last played (Play/CrossFade or a trigger set); no animation is played, but the
+    /// controller's events of the state entered are called on time.</summary>
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -226,7 +240,16 @@ namespace UnityEngine
         public void CrossFadeInFixedTime(string stateName, float transitionDuration) => Enter(stateName);
         public void Rebind() { parameters.Clear(); state = "Idle"; }
         public void Update(float deltaTime) { }
-        void Enter(string s) { state = s; stateStart = Time.time; }
+        void Enter(string s)
+        {
+            state = s;
+            stateStart = Time.time;
+            if (runtimeAnimatorController == null) return;
+            foreach (AnimationEvent e in runtimeAnimatorController.events.Where(e => e.stateName == s))
+                foreach (MonoBehaviour m in gameObject.GetComponents<MonoBehaviour>())
+                    if (m.GetType().GetMethod(e.functionName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)
+                        Invoker.Add(m, e.functionName, e.time, -1);
+        }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { stateName = state, started = stateStart };
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { stateName = state, started = stateStart };
         public bool IsInTransition(int layerIndex) => false;
