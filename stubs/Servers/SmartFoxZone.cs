@@ -242,13 +242,23 @@ namespace Servers
             {
                 SfsAccount a = c.Account;
                 SfsSkill skill = Skill(a, c.Params.GetUtfString("s"));
-                int cost = data.Num(c.Entry, "silver_cost");
+                JsonElement levels = c.Entry.GetProperty("skill_levels");
                 if (skill == null) { Fail(c, "NOT_HAVE_THIS_SKILL"); return; }
-                if (skill.Lv >= data.Num(data.Root.GetProperty("player"), "max_skill_level")) { Fail(c, "IS_MAX_LEVEL"); return; }
-                if (a.Silver < cost) { Fail(c, "SILVER_NOT_ENOUGH"); return; }
-                a.Silver -= cost;
+                if (skill.Lv > levels.GetArrayLength()) { Fail(c, "IS_MAX_LEVEL"); return; }
+                JsonElement step = levels[skill.Lv - 1];
+                if (skill.Exp < data.Num(step, "exp")) { Fail(c, "EXP_NOT_ENOUGH"); return; }
+                if (a.Silver < data.Num(step, "silver")) { Fail(c, "SILVER_NOT_ENOUGH"); return; }
+                a.Silver -= data.Num(step, "silver");
+                skill.Exp -= data.Num(step, "exp");
                 skill.Lv++;
-                a.Exp += data.Num(c.Entry, "exp_gain");
+                // The character's exp counts within its level; a full level's worth raises the level.
+                a.Exp += data.Num(step, "user_exp");
+                JsonElement charLevels = c.Entry.GetProperty("char_levels");
+                while (a.Level > 0 && a.Level <= charLevels.GetArrayLength() && a.Exp >= data.Int(charLevels[a.Level - 1]))
+                {
+                    a.Exp -= data.Int(charLevels[a.Level - 1]);
+                    a.Level++;
+                }
                 c.D.PutSFSObject("s", SkillObj(skill));
                 c.D.PutShort("l", a.Level);
                 c.D.PutLong("e", a.Exp);
@@ -284,7 +294,8 @@ namespace Servers
             commands["cuec2z"] = c =>
             {
                 long lid = c.Params.GetLong("e");
-                int pos = c.Params.GetShort("p");
+                // The place is the avatar's part (ItemType head 1 .. pants 4); the list holds the parts from the head on.
+                int pos = c.Params.GetShort("p") - 1;
                 long[] using_ = c.Account.EquippedAvatars;
                 if (pos < 0 || pos >= using_.Length) { Fail(c, "USING_INDEX_ERROR"); return; }
                 if (lid != 0 && !c.Account.Avatars.Any(v => v.Lid == lid)) { Fail(c, "NO_THIS_EQUIP"); return; }
