@@ -12,6 +12,21 @@ namespace Host
         {
             AssetRegistry.RegisterPrefab("Prefabs/Game/Inventory/Slot", path => InventorySlot("Slot", Slot.FieldType.Equip));
             AssetRegistry.RegisterPrefab("Prefabs/Game/Inventory/Slot_Props", path => InventorySlot("Slot_Props", Slot.FieldType.Props));
+            AssetRegistry.RegisterPrefab(LevelAttributeLabel, path => LevelUpRow());
+        }
+
+        /// <summary>A stat row of the skill and character level-up pop-ups: the stat's icon, name and old value, and its animator, whose
+        /// "Play" clip appends the gain (AttributeLabel.ShowUpdateValue) as it ends.</summary>
+        internal const string LevelAttributeLabel = "host/prefab/LvAttributeLabel";
+
+        static GameObject LevelUpRow()
+        {
+            var go = new GameObject("LvAttributeLabel");
+            go.AddComponent<AttributeLabel>();
+            Animator animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController { name = "LvAttributeLabel" };
+            animator.runtimeAnimatorController.events.Add(new AnimationEvent { stateName = "Play", time = 0.5f, functionName = "ShowUpdateValue" });
+            return go;
         }
 
         static GameObject InventorySlot(string name, Slot.FieldType field)
@@ -29,7 +44,8 @@ namespace Host
                 slot.slider_LvExp = Child<Slider>(go, "slider_LvExp");
                 slot.img_ExpBar = Child<Image>(slot.slider_LvExp.gameObject, "img_ExpBar");
                 slot.img_LevelUp = Child<Image>(go, "img_LevelUp");
-                slot.txt_Level = Child<TextMeshProUGUI>(go, "txt_Level");
+                // The level is written on the exp bar, and hides with it when the slot holds no skill.
+                slot.txt_Level = Child<TextMeshProUGUI>(slot.slider_LvExp.gameObject, "txt_Level");
                 slot.txt_Exp = Child<TextMeshProUGUI>(slot.slider_LvExp.gameObject, "txt_Exp");
             }
             else

@@ -62,7 +62,9 @@ namespace Host
             WarningBox(Add<WarningUI>(canvas, "WarningUI"));
             option.shopUI = Add<ShopUI>(canvas, "ShopUI", false);
             option.energyUI = Add<EnergyShopUI>(canvas, "EnergyShopUI", false);
-            option.charLvUpUI = Add<CharLevelUp>(canvas, "CharLevelUp", false);
+            option.charLvUpUI = CharLevelUpPanel(canvas);
+            // The pool of its stat rows, kept with it.
+            Add<PathologicalGames.SpawnPool>(t, "LvAttributeLabel");
             option.camera_LevelUp = Add<Camera>(t, "camera_LevelUp", false);
 
             // The sound: one source per kind and a clip for each list the scenes pick from.
@@ -78,6 +80,17 @@ namespace Host
             option.LoadWeb = Add<LoadWeb>(t, "LoadWeb");
             option.LoadWeb.webView = Add<WebView>(option.LoadWeb.transform, "WebView");
             return patcher;
+        }
+
+        /// <summary>The character's level-up: the image that takes the taps, the place of the actor's copy and the stat rows.</summary>
+        static CharLevelUp CharLevelUpPanel(Transform canvas)
+        {
+            CharLevelUp up = Add<CharLevelUp>(canvas, "CharLevelUp", false);
+            up.gameObject.AddComponent<Image>();
+            up.actorPos = Node(up.transform, "actorPos").transform;
+            up.panel_Detail = Node(up.transform, "panel_Detail").transform;
+            up.prefab_Attr = Resources.Load<GameObject>(Prefabs.LevelAttributeLabel);
+            return up;
         }
 
         /// <summary>The login panel: the two cover characters, the guest button, the terms box, and Start once signed in.</summary>

@@ -131,16 +131,25 @@ namespace Host
         /// <summary>The equipment screen: the inventory, the equipped slots, the tooltip and the menus.</summary>
         public static EquipUI EquipPanel(Transform parent)
         {
-            EquipUI equip = Add<EquipUI>(parent, "panel_Equip", false);
+            // The inventory sits on the panel itself, ahead of the screen: on the first opening its lists point at the player's
+            // before the screen's OnEnable fills the slots from them.
+            GameObject panel = Node(parent, "panel_Equip", false);
+            InventorySys.Inventory inv = panel.AddComponent<InventorySys.Inventory>();
+            EquipUI equip = panel.AddComponent<EquipUI>();
             Transform t = equip.transform;
 
-            InventorySys.Inventory inv = Add<InventorySys.Inventory>(t, "mainInv");
-            inv.SlotContainer = Add<GridLayoutGroup>(inv.transform, "SlotContainer").GetComponent<RectTransform>();
-            inv.EquipContainer = Node(inv.transform, "EquipContainer").GetComponent<RectTransform>();
-            // Five equipped slots: a skill set holds five skills, the avatar set four parts.
+            // The owned items scroll in a grid; the equipped row has five slots: a skill set holds five skills, the avatar set
+            // four parts.
+            inv.inventoryScrollRect = Add<ScrollRect>(t, "inventoryScrollRect");
+            inv.SlotContainer = Add<GridLayoutGroup>(inv.inventoryScrollRect.transform, "SlotContainer").GetComponent<RectTransform>();
+            inv.inventoryScrollRect.content = inv.SlotContainer;
+            inv.EquipContainer = Node(t, "EquipContainer").GetComponent<RectTransform>();
             GameObject slot = Resources.Load<GameObject>("Prefabs/Game/Inventory/Slot");
             inv.prefabSlot = slot;
             inv.prefabSlot_Props = Resources.Load<GameObject>("Prefabs/Game/Inventory/Slot_Props");
+            // The grid holds three rows of three slots; the inventory adds slots past them as it needs.
+            for (int i = 0; i < 9; i++)
+                UnityEngine.Object.Instantiate(inv.prefabSlot_Props, inv.SlotContainer, false).name = "Slot" + i;
             for (int i = 0; i < 5; i++)
             {
                 Slot equipped = UnityEngine.Object.Instantiate(slot, inv.EquipContainer, false).GetComponent<Slot>();
@@ -149,17 +158,16 @@ namespace Host
             }
             equip.mainInv = inv;
 
-            InventorySys.Tooltip tip = Add<InventorySys.Tooltip>(t, "toolTip", false);
-            Slot tipSlot = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Game/Inventory/Slot_Props"), tip.transform, false).GetComponent<Slot>();
-            tipSlot.name = "obj_Slot";
-            tipSlot.Field = Slot.FieldType.Tooltip;
-            typeof(InventorySys.Tooltip).GetField("obj_Slot", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tip, tipSlot);
-            tip.prefab_Attribute = AttributeLabelPrefab();
-            equip.toolTip = tip;
+            equip.toolTip = EquipTooltip(t);
+            SlotFocus focus = inv.SlotContainer.gameObject.AddComponent<SlotFocus>();
+            focus.tooltip = equip.toolTip;
+            focus.scroll = inv.inventoryScrollRect;
 
             equip.btn_Sorting = Btn(t, "btn_Sorting");
             equip.btn_Sorting.onClick.AddPersistentListener(equip, "OpenSortingOption");
             equip.ddm_Sorting = Dropdown(t, "ddm_Sorting", equip, "Sorting", Enum.GetValues(typeof(InventorySys.Inventory.SortingType)).Length);
+            foreach (InventorySys.Inventory.SortingType sorting in Enum.GetValues(typeof(InventorySys.Inventory.SortingType)))
+                equip.ddm_Sorting.buttons[(int)sorting].transform.Find("Text").GetComponent<Text>().text = sorting.ToString();
             equip.ddm_Filter = Dropdown(t, "ddm_Filter", equip, "Filter", 5);
             Btn(t, "btn_Filter").onClick.AddPersistentListener(equip, "OpenFilterOption");
 
@@ -175,17 +183,62 @@ namespace Host
             equip.tabTool = tabButtons[2];
             equip.tabEmoticon = tabButtons[3];
 
-            equip.img_Group = Add<Image>(t, "img_Group");
+            // The skill groups: one button per group of five, and the marker over the current one.
+            equip.skillGroup = Node(t, "skillGroup");
+            for (int i = 0; i < 3; i++)
+                Btn(equip.skillGroup.transform, "btn_Group" + i).onClick.AddPersistentListener(equip, "SkillGroupChange", i);
+            equip.img_Group = Add<Image>(equip.skillGroup.transform, "img_Group");
             Tmp(equip.img_Group.transform, "Text");
             equip.img_Dice = Add<Image>(t, "img_Dice");
             Btn(equip.img_Dice.transform, "btn_Dice").onClick.AddPersistentListener(equip, "SwitchRandomButton");
             equip.Panel_RandomContainer = Node(t, "Panel_RandomContainer");
+            equip.Panel_RandomContainer.AddComponent<RectTransform>().sizeDelta = new Vector2(100f, 250f);
             foreach (EquipUI.RandomType type in Enum.GetValues(typeof(EquipUI.RandomType)))
                 if (type != EquipUI.RandomType.None)
                     Btn(equip.Panel_RandomContainer.transform, "btn_" + type).onClick.AddPersistentListener(equip, "SkillRandom", (int)type);
 
+            // The stars that fly from a levelled skill to the actor's exp bar.
+            equip.expStarEffect = Add<ExpEffect>(t, "expStarEffect", false);
+            equip.expStarEffect.gameObject.AddComponent<ParticleSystem>();
+            equip.expStarEffect.duration = 0.5f;
+            equip.updateFund = Add<UpdateFund>(t, "updateFund");
+
             Btn(t, "btn_Close").onClick.AddPersistentListener(equip, "Close");
             return equip;
+        }
+
+        /// <summary>The item's tooltip: its slot copy, the stats of a skill with their next-level gains, the sign of its trigger
+        /// or status effect, the "?" panel, and the use, remove and level-up buttons.</summary>
+        static InventorySys.Tooltip EquipTooltip(Transform parent)
+        {
+            InventorySys.Tooltip tip = Add<InventorySys.Tooltip>(parent, "toolTip", false);
+            Transform t = tip.transform;
+            Slot tipSlot = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/Game/Inventory/Slot_Props"), t, false).GetComponent<Slot>();
+            tipSlot.name = "obj_Slot";
+            tipSlot.Field = Slot.FieldType.Tooltip;
+            typeof(InventorySys.Tooltip).GetField("obj_Slot", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tip, tipSlot);
+            tip.prefab_Attribute = AttributeLabelPrefab();
+            tip.btn_Close = Btn(t, "btn_Close");
+            tip.btn_Close.onClick.AddPersistentListener(tip, "DeactivateTooltip", 0);
+            tip.btn_Doubts = Btn(t, "btn_Doubts");
+            tip.btn_Doubts.onClick.AddPersistentListener(tip, "ShowDoubts");
+            tip.panel_Doubts = Add<InventorySys.TooltipDoubts>(t, "panel_Doubts", false).gameObject;
+            tip.btn_LevelUp = Btn(t, "btn_LevelUp");
+            tip.btn_LevelUp.onClick.AddPersistentListener(tip, "ButtonClick", (int)InventorySys.Tooltip.ButtonType.LevelUp);
+            tip.btn_Equip = Btn(t, "btn_Equip");
+            tip.btn_Equip.onClick.AddPersistentListener(tip, "ButtonClick", (int)InventorySys.Tooltip.ButtonType.Use);
+            tip.btn_Remove = Btn(t, "btn_Remove");
+            tip.btn_Remove.onClick.AddPersistentListener(tip, "ButtonClick", (int)InventorySys.Tooltip.ButtonType.Remove);
+            // The trigger arcs are filled images.
+            tip.panel_PictureSign = Node(t, "panel_PictureSign");
+            Transform sign = tip.panel_PictureSign.transform;
+            tip.panel_SkillTriggerSchematic = Node(sign, "panel_SkillTriggerSchematic");
+            tip.panel_FloatDirection = Node(tip.panel_SkillTriggerSchematic.transform, "panel_FloatDirection");
+            tip.obj_FloatTriggerPosition = Add<Image>(tip.panel_FloatDirection.transform, "obj_FloatTriggerPosition").gameObject;
+            tip.panel_FixedDirection = Node(tip.panel_SkillTriggerSchematic.transform, "panel_FixedDirection");
+            tip.obj_FixedTriggerPosition = Add<Image>(tip.panel_FixedDirection.transform, "obj_FixedTriggerPosition").gameObject;
+            tip.obj_FixedPointer = Add<Image>(tip.panel_FixedDirection.transform, "obj_FixedPointer").gameObject;
+            return tip;
         }
 
         /// <summary>A drop-down of option buttons, each calling the screen's handler with its index.</summary>
@@ -555,7 +608,7 @@ namespace Host
         static SkillLevelUp SkillLevelUpPanel(Transform parent)
         {
             SkillLevelUp skill = Add<SkillLevelUp>(parent, "panel_SkillLevelUp", false);
-            skill.prefab_Attr = AttributeLabelPrefab();
+            skill.prefab_Attr = Resources.Load<GameObject>(Prefabs.LevelAttributeLabel);
             skill.txt_Lv = Tmp(skill.transform, "txt_Lv");
             return skill;
         }
