@@ -36,7 +36,7 @@ public class DropdownMenu : MonoBehaviour
             buttons[i].gameObject.SetActive(used);
             if (used)
             {
-                Text label = buttons[i].GetComponentInChildren<Text>();
+                Text label = buttons[i].GetComponentInChildren<Text>(true);
                 if (label != null) label.text = Localization.ins().Get_Text(localisationKeys[i]);
             }
         }
