@@ -563,7 +563,7 @@ namespace InventorySys
                     // Slots are matched by id, not by reference, and only the first slot with that
                     // id is refreshed. Reset runs before the new skill is assigned, and Init then
                     // draws it.
-                    if (slot.skillItem.id == skillItem.id)
+                    if (slot.skillItem != null && slot.skillItem.id == skillItem.id)
                     {
                         slot.Reset();
                         slot.skillItem = skillItem;
