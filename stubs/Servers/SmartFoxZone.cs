@@ -275,13 +275,23 @@ namespace Servers
             {
                 SfsAccount a = c.Account;
                 SfsSkill skill = Skill(a, c.Params.GetUtfString("s"));
-                int cost = data.Num(c.Entry, "silver_cost");
+                JsonElement levels = c.Entry.GetProperty("skill_levels");
                 if (skill == null) { Fail(c, "NOT_HAVE_THIS_SKILL"); return; }
-                if (skill.Lv >= data.Num(data.Root.GetProperty("player"), "max_skill_level")) { Fail(c, "IS_MAX_LEVEL"); return; }
-                if (a.Silver < cost) { Fail(c, "SILVER_NOT_ENOUGH"); return; }
-                a.Silver -= cost;
+                if (skill.Lv > levels.GetArrayLength()) { Fail(c, "IS_MAX_LEVEL"); return; }
+                JsonElement step = levels[skill.Lv - 1];
+                if (skill.Exp < data.Num(step, "exp")) { Fail(c, "EXP_NOT_ENOUGH"); return; }
+                if (a.Silver < data.Num(step, "silver")) { Fail(c, "SILVER_NOT_ENOUGH"); return; }
+                a.Silver -= data.Num(step, "silver");
+                skill.Exp -= data.Num(step, "exp");
                 skill.Lv++;
-                a.Exp += data.Num(c.Entry, "exp_gain");
+                // The character's exp counts within its level; a full level's worth raises the level.
+                a.Exp += data.Num(step, "user_exp");
+                JsonElement charLevels = c.Entry.GetProperty("char_levels");
+                while (a.Level > 0 && a.Level <= charLevels.GetArrayLength() && a.Exp >= data.Int(charLevels[a.Level - 1]))
+                {
+                    a.Exp -= data.Int(charLevels[a.Level - 1]);
+                    a.Level++;
+                }
                 c.D.PutSFSObject("s", SkillObj(skill));
                 c.D.PutShort("l", a.Level);
                 c.D.PutLong("e", a.Exp);
@@ -317,7 +327,8 @@ namespace Servers
             commands["cuec2z"] = c =>
             {
                 long lid = c.Params.GetLong("e");
-                int pos = c.Params.GetShort("p");
+                // The place is the avatar's part (ItemType head 1 .. pants 4); the list holds the parts from the head on.
+                int pos = c.Params.GetShort("p") - 1;
                 long[] using_ = c.Account.EquippedAvatars;
                 if (pos < 0 || pos >= using_.Length) { Fail(c, "USING_INDEX_ERROR"); return; }
                 if (lid != 0 && !c.Account.Avatars.Any(v => v.Lid == lid)) { Fail(c, "NO_THIS_EQUIP"); return; }
@@ -343,7 +354,7 @@ namespace Servers
                 if (c.Params.GetInt("u") == c.Account.UserNum) Fail(c, "CAN_NOT_SEND_SELF");
                 else if (Player(c.Params.GetInt("u")) == null) Fail(c, "NO_THIS_USER");
             };
-            commands["chmc2z"] = c => c.D.PutBool("c", c.Account.Mails.Any(m => m.GetByte("ms") == 0));
+            commands["chmc2z"] = c => c.D.PutBool("c", c.Account.Mails.Any(m => m.GetByte("ms") == 0 && !Expired(m)));
             commands["gplc2z"] = c =>
             {
                 SFSArray logs = new SFSArray();
@@ -354,7 +365,7 @@ namespace Servers
                     record.PutInt("w", data.Int(p.GetProperty("pvf")[0]));
                     record.PutInt("l", data.Int(p.GetProperty("pvf")[1]));
                     PutText(record, "m", data.Text(p, "n"));
-                    record.PutLong("t", SfsData.Time("$now-5h"));
+                    record.PutLong("t", SfsData.Time(data.Text(p, "pvf_time")));
                     record.PutBool("d", data.Int(p.GetProperty("pvf")[0]) < data.Int(p.GetProperty("pvf")[1]));
                     SFSArray pair = new SFSArray();
                     pair.AddInt(u);
@@ -453,7 +464,7 @@ namespace Servers
                 bool global = c.Params.GetBool("g");
                 if (p == null) Fail(c, "NO_THIS_USER");
                 else if (c.Params.GetBool("r") && !c.Account.PvfLogs.Contains(data.Num(p.Value, "u"))) Fail(c, "NOT_REVENGE_TARGET");
-                else if (global ? !p.Value.GetProperty("global").GetBoolean() : c.Account.Buddies[data.Num(p.Value, "u")] != 1) Fail(c, "PLAYER_NOT_IN_LIST");
+                else if (!c.Params.GetBool("r") && (global ? !p.Value.GetProperty("global").GetBoolean() : c.Account.Buddies[data.Num(p.Value, "u")] != 1)) Fail(c, "PLAYER_NOT_IN_LIST");
                 else c.D.PutSFSObject("d", Detail(p.Value));
             };
             commands["epfbc2z"] = c =>
@@ -878,7 +889,9 @@ namespace Servers
             if (id == -1)
             {
                 SFSArray ps = new SFSArray();
-                foreach (ISFSObject m in mails.Where(m => m.GetByte("it") != 0 && !Expired(m)).ToList())
+                List<ISFSObject> rewards = mails.Where(m => m.GetByte("it") != 0 && !Expired(m)).ToList();
+                if (rewards.Count == 0) { Fail(c, "MAIL_NOT_HAVE_ITEM"); return; }
+                foreach (ISFSObject m in rewards)
                 {
                     ISFSObject one = SFSObject.NewInstance();
                     one.PutByte("t", m.GetByte("it"));
@@ -896,7 +909,7 @@ namespace Servers
             }
             ISFSObject mail = mails.FirstOrDefault(m => m.GetLong("m") == id);
             if (mail == null || Expired(mail)) { Fail(c, "NOT_HAVE_THIS_MAIL"); return; }
-            if (mail.GetByte("it") == 0) { Fail(c, "MAIL_NOT_HAVE_ITEM"); return; }
+            // A mail without an attachment is deleted by the same request, with nothing to give.
             c.D.PutByte("t", mail.GetByte("it"));
             c.D.PutSFSObject("p", Present(c.Account, mail.GetByte("it"), mail.GetUtfString("ii"), mail.GetInt("ia")));
             mails.Remove(mail);
