@@ -206,6 +206,7 @@ namespace Host
         {
             FightOptionUI option = Add<FightOptionUI>(parent, "panel_FOption");
             Transform t = option.transform;
+            option.gameObject.AddComponent<Image>();
             option.txt_Energy = Tmp(t, "txt_Energy");
             option.txt_ReplyTime = Tmp(t, "txt_ReplyTime");
             option.btn_PauseResume = Btn(t, "btn_PauseResume");
