@@ -9,19 +9,21 @@ public class FriendFightTest
     [Theory]
     [InlineData("Friend", "Takeru", "epfbc2z", BattleState.PVF)]
     [InlineData("Global", "Oyama", "epfbc2z", BattleState.PVG)]
-    [InlineData("Global", "幽靈力士", "efec2z", BattleState.PVGA)]
+    [InlineData("Global", null, "efec2z", BattleState.PVGA)]
     public void AFightRunsToARingOutItsResultComesBackAndLeavingReturnsToTheBoard(string tab, string name, string end, BattleState state)
     {
         using (HostRun run = FriendPanelTest.SignedIn())
         {
             run.Run(FriendPanelTest.Open, "wait 0.3", "click " + FriendPanelTest.Panel + "panel_TabContainer/tab_" + tab, "wait 0.3");
-            string row = MenuUI.ins().panel_Friend.Obj_FriendContainer.GetComponentsInChildren<FriendObject>().Single(f => f.friend.strChaName == name).name;
+            // A board dummy's row shows its name in the player's language.
+            string shown = name ?? Localization.ins().Get_Text("name_pvf_enemy_f1");
+            string row = MenuUI.ins().panel_Friend.Obj_FriendContainer.GetComponentsInChildren<FriendObject>().Single(f => f.friend.strChaName == shown).name;
             run.Run("click " + FriendPanelTest.Panel + "panel_Friend/Viewport/Obj_FriendContainer/" + row + "/btn_Fight");
             Assert.True(EngineLoop.RunUntil(() => BattleSetup.ins() != null && BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_PLAYING, 20f));
             Assert.Equal(state, OptionSetting.ins().battleState);
             PlayerControl me = GameManagerAdv.ins().playerControl, foe = GameManagerAdv.ins().enemys[0].GetComponent<PlayerControl>();
             // A friend or global player fights as himself; a dummy as its table row.
-            Assert.Equal(state == BattleState.PVGA ? TableManager.ins().get_PVG_Enemy("f1")["name"] : name, foe.data.name);
+            Assert.Equal(name ?? TableManager.ins().get_PVG_Enemy("f1")["name"], foe.data.name);
             Assert.True(EngineLoop.RunUntil(() =>
             {
                 Vector3 way = (foe.transform.position - me.transform.position).normalized;
@@ -51,7 +53,7 @@ public class FriendFightTest
             run.Run("click Canvas_Game/panel_FOption/btn_Map", "wait 3");
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);
             Assert.True(MenuUI.ins().panel_Social.gameObject.activeSelf);
-            Assert.Contains(name, FriendPanelTest.Names(MenuUI.ins().panel_Friend.Obj_FriendContainer));
+            Assert.Contains(shown, FriendPanelTest.Names(MenuUI.ins().panel_Friend.Obj_FriendContainer));
             Assert.False(OptionSetting.ins().needToLoadSocial);
             Assert.Empty(EngineLoop.Exceptions);
         }

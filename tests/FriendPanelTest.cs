@@ -52,7 +52,9 @@ public class FriendPanelTest
 
             // The global board: the global players and the two dummies. A refresh within a minute of the list is refused.
             run.Run("click " + Panel + "panel_TabContainer/tab_Global", "wait 0.3");
-            Assert.Equal(new[] { "Ikazuchi", "Oyama", "Takeru", "幽靈力士", "影之橫綱" }, Names(ui.Obj_FriendContainer).OrderBy(n => n, System.StringComparer.Ordinal));
+            string[] dummies = { Localization.ins().Get_Text("name_pvf_enemy_f1"), Localization.ins().Get_Text("name_pvf_enemy_f2") };
+            Assert.Equal(new[] { "Ikazuchi", "Oyama", "Takeru" }.Concat(dummies).OrderBy(n => n, System.StringComparer.Ordinal),
+                         Names(ui.Obj_FriendContainer).OrderBy(n => n, System.StringComparer.Ordinal));
             run.Run("click " + Panel + "panel_PVFAction/panel_PVF_Refresh/panel_FreeRefresh/btn_FreeRefresh");
             Assert.Equal(Localization.ins().Get_Text("warn_pvfrefreshcd"), WarningUI.Ins().tx_OnlyText.text);
             Assert.Empty(Host.Servers.SmartFox.RequestsOf("rplc2z"));
