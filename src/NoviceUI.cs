@@ -130,7 +130,6 @@ public class NoviceUI : MonoBehaviour
         GameObject teacherResource = (GameObject)Resources.Load("Prefabs/Game/Actor/" + dataArray["body_id"], typeof(GameObject));
         actorTeacher = Instantiate(teacherResource, pos_Teacher, false);
         actorTeacher.transform.localScale =Vector3.one;
-        actorTeacher.SetActive(false);
         obj_NamePlate.transform.Find("Text").GetComponent<Text>().text =
             Localization.ins().Get_Text("teacher") + "  "
             + Localization.ins().Get_Text("name_enemy_" + 10061);
@@ -150,6 +149,8 @@ public class NoviceUI : MonoBehaviour
         }
         actorTeacher.GetComponent<Animator>().runtimeAnimatorController =
             (RuntimeAnimatorController)Resources.Load("Prefabs/Game/Anim/StandBy", typeof(RuntimeAnimatorController));
+        // Hidden once dressed: the dressing finds the body only on an active model.
+        actorTeacher.SetActive(false);
     }
     /// <summary>
     /// 導師開始說話
