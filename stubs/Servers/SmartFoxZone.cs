@@ -54,6 +54,8 @@ namespace Servers
         public int PvfRewardBought;
         public bool RankRegistered;
         public bool DailyPayTaken;
+        /// <summary>When the account finished the tutorial (ms since 1970), 0 before.</summary>
+        public long NoviceDone;
         public byte SkillSet;
         public List<SfsSkill> Skills = new List<SfsSkill>();
         public List<string[]> SkillSets = new List<string[]>();
@@ -114,6 +116,7 @@ namespace Servers
                 a.TimeChests = (byte)data.Num(p, "time_chests");
                 a.FanCount = (short)data.Num(p, "fan_count");
                 a.FanGet = (byte)data.Num(p, "fan_get");
+                a.NoviceDone = withRole ? data.Long(p.GetProperty("novice_done")) : 0;
                 foreach (JsonElement s in p.GetProperty("skills").EnumerateArray())
                     a.Skills.Add(new SfsSkill { Id = data.Text(s, "id"), Lv = (byte)data.Num(s, "lv"), Exp = data.Num(s, "exp") });
                 foreach (JsonElement set in p.GetProperty("skill_sets").EnumerateArray())
@@ -160,7 +163,16 @@ namespace Servers
                 c.Account.FanGet++;
                 c.D.PutSFSObject("cd", Chest(c.Account, c.D.GetUtfStringArray("c")[c.Params.GetByte("c")]));
             };
+            commands["gac2z"] = UserAchievements;
             commands["garc2z"] = c => Reward(c, c.Params.GetUtfString("i"), "IS_GOT_REWARD");
+            commands["cfc2z"] = c =>
+            {
+                if (c.Account.NoviceDone != 0) { Fail(c, "IS_GOT_ACHIEVE"); return; }
+                c.Account.NoviceDone = SfsData.Time("$now");
+                SFSArray done = new SFSArray();
+                done.AddSFSObject(Achieved(c.Account, data.Text(c.Entry, "achievement"), c.Account.NoviceDone));
+                c.D.PutSFSArray("c", done);
+            };
             commands["gdrc2z"] = c => Reward(c, c.Params.GetUtfString("i"), "IS_GOT_REWARD");
             commands["boic2z"] = c =>
             {
@@ -583,6 +595,44 @@ namespace Servers
             u.PutShort("fc", a.FanCount);
             u.PutByte("fg", a.FanGet);
             o.PutLong("n", SfsData.Time("$now"));
+        }
+
+        /// <summary>The account's achievements (gaz2c): the reply file's records, with the tutorial's achievement and its
+        /// condition type's progress from the account, and each reward the account took shown as received.</summary>
+        private void UserAchievements(Call c)
+        {
+            JsonElement novice = data.Root.GetProperty("commands").GetProperty("cfc2z");
+            string noviceId = data.Text(novice, "achievement");
+            int noviceTheme = data.Num(novice, "theme");
+            ISFSObject v = c.D.GetSFSObject("v");
+            ISFSArray fileDone = v.GetSFSArray("a"), fileProgress = v.GetSFSArray("b");
+            SFSArray done = new SFSArray(), progress = new SFSArray();
+            for (int i = 0; i < fileDone.Size(); i++)
+            {
+                ISFSObject one = fileDone.GetSFSObject(i);
+                if (one.GetUtfString("i") == noviceId) continue;
+                one.PutBool("g", one.GetBool("g") || c.Account.RewardsTaken.Contains(one.GetUtfString("i")));
+                done.AddSFSObject(one);
+            }
+            if (c.Account.NoviceDone != 0) done.AddSFSObject(Achieved(c.Account, noviceId, c.Account.NoviceDone));
+            for (int i = 0; i < fileProgress.Size(); i++)
+                if (fileProgress.GetSFSObject(i).GetInt("t") != noviceTheme) progress.AddSFSObject(fileProgress.GetSFSObject(i));
+            ISFSObject theme = SFSObject.NewInstance();
+            theme.PutInt("t", noviceTheme);
+            theme.PutInt("p", c.Account.NoviceDone != 0 ? 1 : 0);
+            progress.AddSFSObject(theme);
+            v.PutSFSArray("a", done);
+            v.PutSFSArray("b", progress);
+        }
+
+        /// <summary>A reached achievement ({i, t, g}): g is whether the account has taken its reward.</summary>
+        private static ISFSObject Achieved(SfsAccount a, string id, long time)
+        {
+            ISFSObject o = SFSObject.NewInstance();
+            o.PutUtfString("i", id);
+            o.PutLong("t", time);
+            o.PutBool("g", a.RewardsTaken.Contains(id));
+            return o;
         }
 
         private void CreateRole(Call c)
