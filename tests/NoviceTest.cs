@@ -126,7 +126,7 @@ public class NoviceTest
             run.Run(Global);
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Menu", 10));
             Servers.SfsAccount account = Host.Servers.SmartFox.Account("127.0.0.1");
-            Assert.NotEqual(0, account.NoviceDone);
+            Assert.Equal(1, account.AchieveProgress[12]);
             Assert.Contains("achievement_10002", account.RewardsTaken);
             Assert.Empty(EngineLoop.Exceptions);
         }
