@@ -54,8 +54,8 @@ public class ResultUI : MonoBehaviour
         }
         if (NoviceUI.ins() == null)
             Debug.Log("!!!???");
-        // GameEnding runs once the reward chest is closed.
-        if (PlayerManager.ins() != null)
+        // GameEnding runs once the reward chest is closed; the tutorial's teacher takes over instead.
+        if (PlayerManager.ins() != null && NoviceUI.ins() == null)
             PlayerManager.ins().uiOpenChest.OnCloseChest += OnCloseChest;
     }
 

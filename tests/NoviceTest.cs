@@ -118,10 +118,11 @@ public class NoviceTest
             }
             Assert.Equal(Localization.ins().Get_Text("victory"), Novice.panel_Fight.panel_Result.tx_Result.text);
 
-            // The lesson's completion is sent once; its reward is shown, then the teacher comes back and sends the player on.
-            Assert.True(EngineLoop.RunUntil(() => RewardTooltip.ins().panel_Reel.activeSelf, 5));
+            // The lesson's completion is sent once; its reward, a time chest, is opened, then the teacher comes back and sends the player on.
+            Assert.True(EngineLoop.RunUntil(() => PlayerManager.ins().uiOpenChest.gameObject.activeSelf, 5));
             Assert.Single(Host.Servers.SmartFox.RequestsOf("cfc2z"));
-            run.Run("click " + Canvas + "RewardTooltip/panel_Reel/btn_Confirm");
+            for (int i = 0; i < 20 && PlayerManager.ins().uiOpenChest.gameObject.activeSelf; i++) run.Run("click OptionSetting/Canvas/UIOpenChest", "wait 1.2");
+            Assert.Equal("+ 300", PlayerManager.ins().uiOpenChest.tx_Gold.text);
             Assert.Equal(Dialog(18), Novice.txt_Dialog.text);
             run.Run(Global);
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Menu", 10));

@@ -103,32 +103,6 @@ namespace Host
             novice.btn_Skip = Btn(t, "btn_Skip");
             novice.btn_Skip.gameObject.SetActive(false);
             novice.btn_Skip.onClick.AddPersistentListener(novice, "Skip");
-
-            RewardTooltipPanel(t);
-        }
-
-        /// <summary>
-        /// The reward board the lesson's reward is shown on (RewardTooltip.ins()): its background and reel hidden until shown, five
-        /// item slots (img_Icon, txt_Count) in ItemContainer, and btn_Confirm.
-        /// </summary>
-        static void RewardTooltipPanel(Transform parent)
-        {
-            RewardTooltip tooltip = Add<RewardTooltip>(parent, "RewardTooltip");
-            Transform t = tooltip.transform;
-            tooltip.panel_Bg = Node(t, "panel_Bg", false);
-            tooltip.panel_Reel = Node(t, "panel_Reel", false);
-            Transform reel = tooltip.panel_Reel.transform;
-            tooltip.txt_Name = Add<Text>(reel, "txt_Name");
-            // The slots are read from ItemContainer's first five children when the list is left empty.
-            SceneWiring.LeaveEmpty(tooltip, "obj_Items");
-            tooltip.ItemContainer = Node(reel, "ItemContainer").transform;
-            for (int i = 0; i < 5; i++)
-            {
-                Transform slot = Node(tooltip.ItemContainer, "Item" + i, false).transform;
-                Add<Image>(slot, "img_Icon");
-                Add<Text>(slot, "txt_Count");
-            }
-            Btn(reel, "btn_Confirm").onClick.AddPersistentListener(tooltip, "Confirm");
         }
 
         /// <summary>The town's equipment button, whose bar the shield's copy stretches to its label.</summary>
