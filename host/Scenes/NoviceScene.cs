@@ -57,6 +57,8 @@ namespace Host
 
             novice.panel_Actor = MenuScene.ActorPanel(t);
             novice.panel_Equip = MenuScene.EquipPanel(t);
+            // The slot list's scroll-to-slot reads the menu's equipment panel; the tutorial's copy goes without it.
+            Object.DestroyImmediate(novice.panel_Equip.mainInv.SlotContainer.GetComponent<SlotFocus>());
             novice.panel_Map = MapPanel(t, novice);
 
             novice.pos_Teacher = Node(t, "pos_Teacher").transform;
