@@ -16,6 +16,7 @@ public sealed class HostRun : IDisposable
     public HostRun(bool online = false, Action beforeStart = null, bool skillTest = false, bool arena = false)
     {
         options = new Host.Options { Online = online, SkillTest = skillTest, Arena = arena, DataPath = dataPath };
+        NewProcess();
         Host.Program.Start(options);
         beforeStart?.Invoke();
         Commands = new Host.Commands(Output);
@@ -26,9 +27,13 @@ public sealed class HostRun : IDisposable
     public void Relaunch()
     {
         Host.Program.Stop();
+        NewProcess();
         Host.Program.Start(options);
         Commands.Settle();
     }
+
+    /// <summary>The language a new process starts with, before the saved setting is read (another test may have changed it).</summary>
+    static void NewProcess() => Localization.ins().LanguageSetting = "zho";
 
     /// <summary>Runs command lines as typed on the host's standard input.</summary>
     public void Run(params string[] lines) { foreach (string l in lines) Commands.Run(l); }
