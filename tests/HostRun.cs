@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>A run of the game from the host's start (build index 0, or the skill test scene, and the scene builders), with its own save folder; disposing it
@@ -32,8 +33,13 @@ public sealed class HostRun : IDisposable
         Commands.Settle();
     }
 
-    /// <summary>The language a new process starts with, before the saved setting is read (another test may have changed it).</summary>
-    static void NewProcess() => Localization.ins().LanguageSetting = "zho";
+    /// <summary>The state a new process starts with, which earlier tests in this one changed: the language before the saved setting
+    /// is read, and no login server listed yet.</summary>
+    public static void NewProcess()
+    {
+        Localization.ins().LanguageSetting = "zho";
+        typeof(LoginServerManager).GetField("pIns", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
 
     /// <summary>Runs command lines as typed on the host's standard input.</summary>
     public void Run(params string[] lines) { foreach (string l in lines) Commands.Run(l); }

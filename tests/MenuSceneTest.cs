@@ -13,6 +13,7 @@ public class MenuSceneTest
     static void Boot()
     {
         EngineLoop.Reset();
+        HostRun.NewProcess();
         AssetRegistry.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
         AssetRegistry.BundlesFolder = Path.Combine(AppContext.BaseDirectory, "Bundles");
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "menu-test-" + Guid.NewGuid().ToString("N"));
