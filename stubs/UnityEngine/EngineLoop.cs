@@ -238,9 +238,7 @@ namespace UnityEngine
             if (go.destroyed) return;
             if (go.isAsset) { go.destroyed = true; return; }
             List<GameObject> all = go.transform.SelfAndDescendants().Select(t => t.gameObject).ToList();
-            foreach (GameObject g in all)
-                foreach (Component c in g.components.ToList())
-                    if (c is Behaviour b && b.onEnabled && !b.destroyed) { b.onEnabled = false; Messages.Call(b, "OnDisable"); }
+            DisableAll(all);
             foreach (GameObject g in all)
                 foreach (Component c in g.components.ToList())
                 {
@@ -251,6 +249,13 @@ namespace UnityEngine
                 }
             go.transform.parentTransform?.children.Remove(go.transform);
             foreach (GameObject g in all) { g.destroyed = true; objects.Remove(g); }
+        }
+
+        static void DisableAll(List<GameObject> all)
+        {
+            foreach (GameObject g in all)
+                foreach (Component c in g.components.ToList())
+                    if (c is Behaviour b && b.onEnabled && !b.destroyed) { b.onEnabled = false; Messages.Call(b, "OnDisable"); }
         }
 
         static void DestroyComponent(Component c)
@@ -266,8 +271,10 @@ namespace UnityEngine
         /// <summary>Destroys at once every root object not kept with DontDestroyOnLoad (a single-mode scene load).</summary>
         internal static void UnloadScene()
         {
-            foreach (GameObject root in Roots())
-                if (!root.keptOnLoad) DestroyGameObject(root);
+            // As the engine unloads a scene: every object of it is disabled before any is destroyed.
+            List<GameObject> roots = Roots().Where(r => !r.keptOnLoad).ToList();
+            DisableAll(roots.SelectMany(r => r.transform.SelfAndDescendants()).Select(t => t.gameObject).ToList());
+            foreach (GameObject root in roots) DestroyGameObject(root);
         }
     }
 
