@@ -64,6 +64,10 @@ namespace Servers
         public List<int> PvfLogs = new List<int>();
         public HashSet<string> RewardsTaken = new HashSet<string>();
         public Dictionary<string, int> Bought = new Dictionary<string, int>();
+        /// <summary>The best stars per map stage and enemy.</summary>
+        public Dictionary<int, Dictionary<int, short>> Stages = new Dictionary<int, Dictionary<int, short>>();
+        /// <summary>The stage fight started (stage id, enemy id) and not yet verified, or null.</summary>
+        public int[] Battle;
     }
 
     public sealed partial class SmartFoxServer
@@ -121,6 +125,8 @@ namespace Servers
                 foreach (JsonElement v in p.GetProperty("avatars").EnumerateArray())
                     a.Avatars.Add(new SfsAvatar { Lid = data.Long(v.GetProperty("lid")), Id = data.Text(v, "id"), Created = SfsData.Time("$now-7d") });
                 a.EquippedAvatars = p.GetProperty("equipped_avatars").EnumerateArray().Select(data.Long).ToArray();
+                foreach (JsonProperty stage in data.Entries(p.GetProperty("stages")))
+                    a.Stages[int.Parse(data.Id(stage.Name))] = data.Entries(stage.Value).ToDictionary(e => int.Parse(data.Id(e.Name)), e => (short)data.Int(e.Value));
                 foreach (JsonElement m in data.Root.GetProperty("mails").EnumerateArray()) a.Mails.Add(data.Obj(m));
                 foreach (JsonElement o in data.Root.GetProperty("players").EnumerateArray())
                 {
@@ -178,16 +184,64 @@ namespace Servers
             };
 
             // Stage
+            commands["gusc2z"] = c =>
+            {
+                SFSArray stages = new SFSArray();
+                foreach (KeyValuePair<int, Dictionary<int, short>> stage in c.Account.Stages)
+                {
+                    SFSArray enemies = new SFSArray();
+                    foreach (KeyValuePair<int, short> enemy in stage.Value)
+                    {
+                        ISFSObject e = SFSObject.NewInstance();
+                        e.PutInt("i", enemy.Key);
+                        e.PutShort("s", enemy.Value);
+                        enemies.AddSFSObject(e);
+                    }
+                    ISFSObject one = SFSObject.NewInstance();
+                    one.PutInt("i", stage.Key);
+                    one.PutSFSArray("s", enemies);
+                    stages.AddSFSObject(one);
+                }
+                ISFSObject s = SFSObject.NewInstance();
+                s.PutSFSArray("s", stages);
+                c.D.PutSFSObject("s", s);
+            };
             commands["sbc2z"] = c =>
             {
-                if (!PayEnergy(c)) return;
-                c.D.PutShort("e", c.Account.Energy);
+                SfsAccount a = c.Account;
+                int stageId = c.Params.GetInt("s"), enemyId = c.Params.GetInt("e");
+                JsonElement? stage = MapStage(stageId), enemy = StageEnemy(stage, enemyId);
+                if (stage == null) { Fail(c, "NO_THIS_STAGE"); return; }
+                if (enemy == null) { Fail(c, "NO_THIS_ENEMY"); return; }
+                if (a.Level < data.Num(stage.Value, "level")) { Fail(c, "LEVEL_TOO_LOW"); return; }
+                int sequence = data.Num(stage.Value, "sequence");
+                int stars = MapStages().Where(x => data.Num(x.Value, "sequence") < sequence).Sum(x => StarsOf(a, int.Parse(data.Id(x.Name))));
+                if (stars < data.Num(stage.Value, "stars")) { Fail(c, "BEFORE_STAR_NOT_ENOUGH"); return; }
+                if (!PayEnergy(c, data.Num(enemy.Value, "cost"))) return;
+                a.Battle = new[] { stageId, enemyId };
+                c.D.PutShort("e", a.Energy);
             };
             commands["vbc2z"] = c =>
             {
+                SfsAccount a = c.Account;
+                int stageId = c.Params.GetInt("s"), enemyId = c.Params.GetInt("e");
+                if (a.Battle == null || a.Battle[0] != stageId || a.Battle[1] != enemyId) { Fail(c, "BATTLE_DATA_NOT_MATCH"); return; }
+                a.Battle = null;
                 ISFSObject b = c.Params.GetSFSObject("b");
-                if (!b.GetBool("w")) { c.D = SFSObject.NewInstance(); return; }
-                c.Account.FanCount += c.D.GetShort("st");
+                if (!b.GetBool("w")) return;
+                short st = (short)(1 + c.Entry.GetProperty("star_times").EnumerateArray().Count(limit => b.GetInt("t") <= data.Int(limit)));
+                Dictionary<int, short> scores;
+                if (!a.Stages.TryGetValue(stageId, out scores)) a.Stages[stageId] = scores = new Dictionary<int, short>();
+                short before;
+                scores[enemyId] = Math.Max(st, scores.TryGetValue(enemyId, out before) ? before : (short)0);
+                c.D.PutShort("st", st);
+                a.FanCount += st;
+                string skill = data.Text(StageEnemy(MapStage(stageId), enemyId).Value, "skill");
+                if (Skill(a, skill) == null)
+                {
+                    c.D.PutUtfString("nk", skill);
+                    c.D.PutInt("ne", (int)AddSkillExp(a, skill, data.Num(c.Entry, "skill_exp")).Exp);
+                }
                 Won(c);
             };
             commands["spc2z"] = c =>
@@ -599,14 +653,40 @@ namespace Servers
 
         private bool PayEnergy(Call c)
         {
-            short cost = (short)data.Num(c.Entry, "energy_cost");
+            return PayEnergy(c, data.Num(c.Entry, "energy_cost"));
+        }
+
+        private bool PayEnergy(Call c, int cost)
+        {
             if (c.Account.Energy < cost)
             {
                 Fail(c, "ENERGY_NOT_ENOUGH");
                 return false;
             }
-            c.Account.Energy -= cost;
+            c.Account.Energy -= (short)cost;
             return true;
+        }
+
+        private IEnumerable<JsonProperty> MapStages()
+        {
+            return data.Entries(data.Root.GetProperty("stages"));
+        }
+
+        private JsonElement? MapStage(int stageId)
+        {
+            return MapStages().Where(p => data.Id(p.Name) == stageId.ToString()).Select(p => (JsonElement?)p.Value).FirstOrDefault();
+        }
+
+        private JsonElement? StageEnemy(JsonElement? stage, int enemyId)
+        {
+            if (stage == null) return null;
+            return data.Entries(stage.Value.GetProperty("enemies")).Where(p => data.Id(p.Name) == enemyId.ToString()).Select(p => (JsonElement?)p.Value).FirstOrDefault();
+        }
+
+        private static int StarsOf(SfsAccount a, int stageId)
+        {
+            Dictionary<int, short> scores;
+            return a.Stages.TryGetValue(stageId, out scores) ? scores.Values.Sum(x => x) : 0;
         }
 
         /// <summary>A won battle: the exp total and the entry's chest (the client puts the exp into the chest).</summary>
