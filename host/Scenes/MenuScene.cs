@@ -236,6 +236,16 @@ namespace Host
             map.levelListContent = Node(map.panel_LevelSelector, "levelListContent").GetComponent<RectTransform>();
             map.obj_Warning = Node(map.panel_LevelSelector, "obj_Warning", false);
             map.txt_Warning = Add<Text>(map.obj_Warning.transform, "txt_Warning");
+            // One entry per garrison slot of a stage; LevelInfo reads its slot from the "(n)" of its name.
+            for (int i = 1; i <= 12; i++)
+            {
+                LevelInfo level = Add<LevelInfo>(map.levelListContent, "Level (" + i + ")");
+                level.gameObject.AddComponent<Image>();
+                level.score = Node(level.transform, "score").transform;
+                for (int star = 0; star < level.maxStar; star++)
+                    Add<Image>(level.score, "star" + star, false);
+            }
+            Btn(map.panel_LevelSelector, "btn_Close").onClick.AddPersistentListener(map, "CloseLevelSelector");
 
             LevelPrepare prepare = Add<LevelPrepare>(t, "panel_LevelPrepare", false);
             prepare.actorPos = Node(prepare.transform, "actorPos").transform;
@@ -245,6 +255,11 @@ namespace Host
             prepare.obj_Warning = Node(prepare.transform, "obj_Warning", false);
             Add<Text>(prepare.obj_Warning.transform, "Text");
             prepare.sprite_Book = Sprites("sprite_Book", 2);
+            prepare.img_Book = Add<Image>(prepare.transform, "img_Book");
+            prepare.img_Book.gameObject.AddComponent<Button>().onClick.AddPersistentListener(prepare, "DisplayActorInfo");
+            prepare.btn_Go = Btn(prepare.transform, "btn_Go");
+            prepare.btn_Go.onClick.AddPersistentListener(map, "ToBattle");
+            Btn(prepare.transform, "btn_Close").onClick.AddPersistentListener(map, "CloseBattlePrepare");
             map.panel_LevelPrepare = prepare;
 
             Btn(t, "btn_Close").onClick.AddPersistentListener(map, "ClosePanel");
