@@ -161,7 +161,20 @@ namespace Host
         static ResultUI Result(Transform parent)
         {
             ResultUI result = Add<ResultUI>(parent, "Panel_Result", false);
-            result.tx_Result = Tmp(result.transform, "tx_Result");
+            Transform t = result.transform;
+            result.tx_Result = Tmp(t, "tx_Result");
+            // The stage fight's stars (five), its reward chest and the ways back (the map, the same fight again; the menu after PVP).
+            result.panel_Score = Node(t, "panel_Score", false).transform;
+            for (int i = 0; i < 5; i++)
+                Add<Image>(result.panel_Score, "star" + i, false);
+            result.btn_GetReward = Btn(t, "btn_GetReward");
+            result.btn_GetReward.gameObject.SetActive(false);
+            result.btn_GetReward.onClick.AddPersistentListener(result, "GetReward");
+            result.btn_Map = Btn(t, "btn_Map");
+            result.btn_Restart = Btn(t, "btn_Restart");
+            result.btn_ToMenu = Btn(t, "btn_ToMenu");
+            result.btn_ToMenu.gameObject.SetActive(false);
+            result.btn_ToMenu.onClick.AddPersistentListener(result, "BackToMenu");
             return result;
         }
 
@@ -196,11 +209,17 @@ namespace Host
             option.txt_Energy = Tmp(t, "txt_Energy");
             option.txt_ReplyTime = Tmp(t, "txt_ReplyTime");
             option.btn_PauseResume = Btn(t, "btn_PauseResume");
+            option.panel_Shield = Node(t, "panel_Shield", false);
+            // Home goes back to the town, Map to the stage map (after asking while the fight runs); Next and Again fight on.
             option.btn_Home = Btn(t, "btn_Home");
+            option.btn_Home.onClick.AddPersistentListener(option, "AskSureQuit", false);
             option.btn_Next = Btn(t, "btn_Next");
+            option.btn_Next.onClick.AddPersistentListener(option, "PlayNext");
             option.btn_Again = Btn(t, "btn_Again");
             Add<Text>(option.btn_Again.transform, "txt_Energy");
+            option.btn_Again.onClick.AddPersistentListener(option, "PlayAgain");
             option.btn_Map = Btn(t, "btn_Map");
+            option.btn_Map.onClick.AddPersistentListener(option, "AskSureQuit", true);
             option.updateFund = Add<UpdateFund>(t, "updateFund");
             return option;
         }
