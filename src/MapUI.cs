@@ -295,6 +295,7 @@ public class MapUI : MonoBehaviour {
                     continue;
                 if (temp_enemy["challenge_max_class"] != "0" && PlayerManager.ins().UserRankId > int.Parse(temp_enemy["challenge_max_class"]))
                     continue;
+                bool prerequisitesMet = true;
                 for (int k = 1; k <= 3; k++) {
                     int enemyId = int.Parse(temp_enemy["defeat_enemy_"+k+"_id"]);
                     if(enemyId == 0 ) continue;
@@ -307,8 +308,9 @@ public class MapUI : MonoBehaviour {
                             break;
                         }
                     }
-                    if (!hadWin) break;
+                    if (!hadWin) { prerequisitesMet = false; break; }
                 }
+                if (!prerequisitesMet) continue;
                 // The player must own at least skill_collection skills.
                 if (PlayerManager.ins().skills.Count < int.Parse(temp_enemy["skill_collection"]))
                     continue;
