@@ -217,6 +217,12 @@ namespace Servers
                 int sequence = data.Num(stage.Value, "sequence");
                 int stars = MapStages().Where(x => data.Num(x.Value, "sequence") < sequence).Sum(x => StarsOf(a, int.Parse(data.Id(x.Name))));
                 if (stars < data.Num(stage.Value, "stars")) { Fail(c, "BEFORE_STAR_NOT_ENOUGH"); return; }
+                JsonElement needs;
+                if (enemy.Value.TryGetProperty("needs", out needs) && data.Entries(needs).Any(n => BestStars(a, int.Parse(data.Id(n.Name))) < data.Int(n.Value)))
+                {
+                    Fail(c, "ENEMY_NOT_CLEAR");
+                    return;
+                }
                 if (!PayEnergy(c, data.Num(enemy.Value, "cost"))) return;
                 a.Battle = new[] { stageId, enemyId };
                 c.D.PutShort("e", a.Energy);
@@ -681,6 +687,12 @@ namespace Servers
         {
             if (stage == null) return null;
             return data.Entries(stage.Value.GetProperty("enemies")).Where(p => data.Id(p.Name) == enemyId.ToString()).Select(p => (JsonElement?)p.Value).FirstOrDefault();
+        }
+
+        private static int BestStars(SfsAccount a, int enemyId)
+        {
+            short stars;
+            return a.Stages.Values.Select(x => x.TryGetValue(enemyId, out stars) ? stars : 0).DefaultIfEmpty(0).Max();
         }
 
         private static int StarsOf(SfsAccount a, int stageId)
