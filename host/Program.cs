@@ -62,6 +62,8 @@ namespace Host
     public sealed class Options
     {
         public bool Online, Arena, SkillTest, ServersRunning;
+        /// <summary>The arena's game type (its launch argument -msfGameBattleType): 0 the PvP arena, 1 the ranked competition's.</summary>
+        public int ArenaBattleType;
         public string DataPath = Path.Combine(Path.GetTempPath(), "sumo-host");
 
         public static Options Parse(string[] args)
@@ -73,6 +75,7 @@ namespace Host
                 {
                     case "--online": o.Online = true; break;
                     case "--arena": o.Arena = true; break;
+                    case "--arena-pvt": o.Arena = true; o.ArenaBattleType = 1; break;
                     case "--skilltest": o.SkillTest = true; break;
                     case "--servers-running": o.ServersRunning = true; break;
                     case "--data": o.DataPath = args[++i]; break;

@@ -34,7 +34,8 @@ namespace Host
                 if (options.Arena)
                 {
                     Master = LocalMaster.Start(PvpMasterIp, PvpMasterPort);
-                    Msf.Args = new MsfArgs("-msfMasterIp", PvpMasterIp, "-msfMasterPort", PvpMasterPort.ToString(), "-msfAssignedPort", ArenaPort.ToString());
+                    Msf.Args = new MsfArgs("-msfMasterIp", PvpMasterIp, "-msfMasterPort", PvpMasterPort.ToString(), "-msfAssignedPort", ArenaPort.ToString(),
+                        "-msfGameBattleType", options.ArenaBattleType.ToString());
                 }
                 if (options.ServersRunning) return;
                 string whoami = root.GetProperty("WebSetting").EnumerateArray().First(e => e.GetProperty("name").GetString() == "whoami").GetProperty("url").GetString();

@@ -87,10 +87,14 @@ public class TraditionalCompetitionTime
         return Now - WeekStart < TransitionLength;
     }
 
-    /// <summary>This week's sign-up deadline has not passed (the deadline itself still counts).</summary>
+    /// <summary>
+    /// The cycle's last sign-up deadline has not passed (the deadline itself still counts): in the
+    /// preliminary week the games may be entered up to the next week's deadline, as the entry boards
+    /// (RegisterEndTime(ChallengeJump)) and the open registration shown during the games tell.
+    /// </summary>
     public bool IsDuringTheRegister()
     {
-        return CompetitionState() != 0 && Now <= RegisterEndTime(0);
+        return CompetitionState() != 0 && Now <= RegisterEndTime(ChallengeJump);
     }
 
     public bool IsDuringTheGame()

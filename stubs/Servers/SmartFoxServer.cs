@@ -149,6 +149,15 @@ namespace Servers
                 targets = sessions.Where(s => s.Account != null && (account == null || s.Account.Name == account)).ToArray();
                 // The server pushes the daily progress it keeps, so the accounts reached now hold it.
                 if (command == "udqz2c") foreach (Session s in targets) s.Account.DailyProgress[d.GetInt("t")] = d.GetInt("p");
+                // A new rank: its reward and its daily pay wait to be taken, and the change to be seen.
+                if (command == "nrcz2c")
+                    foreach (Session s in targets)
+                    {
+                        s.Account.PreviousRank = s.Account.Rank;
+                        s.Account.Rank = d.GetInt("r");
+                        s.Account.RankRewardWaiting = true;
+                        s.Account.DailyPayTaken = false;
+                    }
             }
             foreach (Session s in targets) SendExt(s, command, r, d);
             return targets.Length;
@@ -465,10 +474,13 @@ namespace Servers
             return r.ValueKind == JsonValueKind.String ? Root.GetProperty("results").GetProperty(r.GetString()).GetInt32() : r.GetInt32();
         }
 
+        /// <summary>How far the server's clock is from the machine's (SmartFoxServer.Now).</summary>
+        public static TimeSpan Shift;
+
         /// <summary>"$now", "$now+3d", "$now-1h", "$now+30m", "$now+10s": milliseconds since 1970 (UTC).</summary>
         public static long Time(string s)
         {
-            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            long now = DateTimeOffset.UtcNow.Add(Shift).ToUnixTimeMilliseconds();
             if (s == "$now") return now;
             char unit = s[s.Length - 1];
             long n = long.Parse(s.Substring(5, s.Length - 6));

@@ -52,7 +52,13 @@ namespace Servers
         public int PvpLoses;
         public int PvfRefresh;
         public int PvfRewardBought;
-        public bool RankRegistered;
+        /// <summary>The rank the account entered in the ranked competition (0: not entered).</summary>
+        public int ChallengeRank;
+        /// <summary>Its ranked games: wins, losses, best and current win streak.</summary>
+        public int RankWins, RankLoses, RankBestStreak, RankStreak;
+        /// <summary>The rank before a change the player has not seen yet (0: none).</summary>
+        public int PreviousRank;
+        public bool RankRewardWaiting;
         public bool DailyPayTaken;
         public byte SkillSet;
         public List<SfsSkill> Skills = new List<SfsSkill>();
@@ -159,6 +165,8 @@ namespace Servers
         private void InitZone()
         {
             nextUserNum = data.Num(data.Root.GetProperty("player"), "user_num");
+            CompetitionStage = data.Num(data.Root.GetProperty("commands").GetProperty("guic2z").GetProperty("d").GetProperty("o:obj"), "s:int");
+            SfsData.Shift = TimeSpan.Zero;
             foreach (string kind in new[] { "achievements", "daily" })
                 foreach (JsonProperty m in data.Entries(data.Root.GetProperty("missions").GetProperty(kind)))
                     missions.Add(new SfsMission { Id = data.Id(m.Name), Daily = kind == "daily", Theme = data.Num(m.Value, "theme"), Demand = data.Num(m.Value, "demand"), Present = m.Value.GetProperty("present") });
@@ -513,19 +521,41 @@ namespace Servers
             commands["gdrc2z"] = c => Reward(c, true, "NOT_COMPLETE_QUEST", "NO_THIS_DAILY_QUEST");
             commands["ccqc2z"] = c => c.D.PutBool("b", missions.Any(m => m.Daily && Reached(c.Account, m) && !c.Account.RewardsTaken.Contains(m.Id)));
 
-            // Rank game
+            // Rank game: the competition stage (SmartFoxServer.CompetitionStage; 0-1 the first week, 2-3 the second, 4 and over
+            // closed) decides when one may enter and fight; the entry's "ranks" hold each rank's fee and conditions.
+            commands["gurc2z"] = c =>
+            {
+                SfsAccount a = c.Account;
+                ISFSObject d = SFSObject.NewInstance();
+                d.PutInt("w", a.RankWins);
+                d.PutInt("l", a.RankLoses);
+                d.PutInt("c", a.RankBestStreak);
+                d.PutInt("t", a.RankStreak);
+                JsonElement notices = c.Entry.GetProperty("notice_by_stage");
+                d.PutInt("m", data.Int(notices[Math.Min(CompetitionStage, notices.GetArrayLength() - 1)]));
+                c.D.PutSFSObject("d", d);
+            };
             commands["rrgc2z"] = c =>
             {
-                int cost = data.Num(c.Entry, "silver_cost");
-                if (c.Account.RankRegistered) { Fail(c, "ALREADY_REGISTER"); return; }
-                if (c.Account.Silver < cost) { Fail(c, "SILVER_NOT_ENOUGH"); return; }
-                c.Account.Silver -= cost;
-                c.Account.RankRegistered = true;
-                c.D.PutLong("s", c.Account.Silver);
+                SfsAccount a = c.Account;
+                int rank = c.Params.GetInt("r");
+                JsonElement need;
+                if (CompetitionStage > 3) { Fail(c, "NOT_AVAILABLE_TIME"); return; }
+                if (a.ChallengeRank != 0) { Fail(c, "ALREADY_REGISTER"); return; }
+                if (rank < a.Rank || rank > a.Rank + 2 || !c.Entry.GetProperty("ranks").TryGetProperty(rank.ToString(), out need)) { Fail(c, "RANK_ERROR"); return; }
+                if (a.Level < data.Num(need, "lv")) { Fail(c, "LEVEL_TOO_LOW"); return; }
+                if (a.Skills.Count < data.Num(need, "skill_amount")) { Fail(c, "SKILL_COUNT_NOT_ENOUGH"); return; }
+                if (a.Score < data.Num(need, "score")) { Fail(c, "SCORE_TOO_LOW"); return; }
+                int fee = data.Num(need, "fee");
+                if (a.Silver < fee) { Fail(c, "SILVER_NOT_ENOUGH"); return; }
+                a.Silver -= fee;
+                a.ChallengeRank = rank;
+                c.D.PutLong("s", a.Silver);
             };
             commands["srgc2z"] = c =>
             {
-                if (!c.Account.RankRegistered) { Fail(c, "NOT_REGISTER"); return; }
+                if (c.Account.ChallengeRank == 0) { Fail(c, "NOT_REGISTER"); return; }
+                if (CompetitionStage > 3) { Fail(c, "NOT_AVAILABLE_TIME"); return; }
                 if (!PayEnergy(c)) return;
                 c.D.PutShort("e", c.Account.Energy);
                 c.D.PutSFSObject("d", Detail(Opponent(c.Params.GetInt("t"))));
@@ -537,8 +567,25 @@ namespace Servers
                 c.D.PutInt("w", winner);
                 if (winner != a.UserNum)
                 {
+                    a.RankLoses++;
+                    a.RankStreak = 0;
                     c.R = Code("PVP_LOSE");
+                    c.D.PutInt("wc", 0);
+                    c.D.PutInt("lc", a.RankStreak);
                     return;
+                }
+                a.RankWins++;
+                a.RankBestStreak = Math.Max(a.RankBestStreak, ++a.RankStreak);
+                c.D.PutInt("wc", a.RankStreak);
+                c.D.PutInt("lc", 0);
+                // Enough wins in the rank entered lift the player to it; its reward waits to be taken.
+                bool rise = a.ChallengeRank > a.Rank && a.RankWins >= data.Num(c.Entry, "rise_wins");
+                c.D.PutBool("cr", rise);
+                if (rise)
+                {
+                    a.PreviousRank = a.Rank;
+                    a.Rank++;
+                    a.RankRewardWaiting = true;
                 }
                 int bonus = data.Num(c.Entry, "bonus_gain");
                 a.Bonus += bonus;
@@ -546,7 +593,14 @@ namespace Servers
                 c.D.PutInt("bpc", bonus);
                 Won(c);
             };
-            commands["gruc2z"] = c => c.D.PutSFSObject("cd", Chest(c.Account, data.Text(c.Entry, "chest")));
+            commands["grgc2z"] = RankGameRanking;
+            commands["crnc2z"] = c => c.Account.PreviousRank = 0;
+            commands["gruc2z"] = c =>
+            {
+                if (!c.Account.RankRewardWaiting) { Fail(c, "IS_GOT_REWARD"); return; }
+                c.Account.RankRewardWaiting = false;
+                c.D.PutSFSObject("cd", Chest(c.Account, data.Text(c.Entry, "chest")));
+            };
             commands["grdc2z"] = c =>
             {
                 if (c.Account.DailyPayTaken) { Fail(c, "DUPLICATE_DAILY_PAY"); return; }
@@ -576,6 +630,17 @@ namespace Servers
                 foreach (Session s in sessions.Where(s => s.Account != null).ToArray()) SendExt(s, "gpmz2c", 0, msg);
             };
             commands["cmd"] = c => c.D.PutUtfString("cmd", c.Params.GetUtfString("cmd"));
+        }
+
+        /// <summary>The ranked competition's stage the server is in: 0-1 its first week, 2-3 its second (sent as the user info's
+        /// o.s; the client's week is s / 2 + 1), 4 and over closed. It starts as the reply file's o.s.</summary>
+        public int CompetitionStage { get; set; }
+
+        /// <summary>The server's clock (local time), as every "$now" of the replies reads it; setting it shifts the clock.</summary>
+        public DateTime Now
+        {
+            get { return DateTime.Now + SfsData.Shift; }
+            set { SfsData.Shift = value - DateTime.Now; }
         }
 
         private void Fail(Call c, string result)
@@ -625,6 +690,54 @@ namespace Servers
             u.PutShort("fc", a.FanCount);
             u.PutByte("fg", a.FanGet);
             o.PutLong("n", SfsData.Time("$now"));
+            o.PutInt("s", CompetitionStage);
+            o.PutInt("r", a.ChallengeRank);
+            o.PutBool("c", a.PreviousRank != 0);
+            o.PutInt("o", a.PreviousRank);
+            o.PutBool("d", a.RankRewardWaiting);
+            o.PutBool("p", !a.DailyPayTaken);
+        }
+
+        /// <summary>
+        /// grgc2z: the ranked board of rank r: the players of the reply file who entered it ("pvt": rank, wins, losses, best
+        /// streak) and the account if it entered it, by wins then best streak; a row is i[user, wins, losses, best streak],
+        /// f[win rate]. The account's own place and row come as s and sf; a is the first "page" rows and the account's
+        /// neighbourhood, l the place of its last row.
+        /// </summary>
+        private void RankGameRanking(Call c)
+        {
+            SfsAccount a = c.Account;
+            int rank = c.Params.GetInt("r");
+            var rows = Players().Where(p => p.TryGetProperty("pvt", out JsonElement v) && data.Int(v[0]) == rank)
+                .Select(p => (User: data.Num(p, "u"), Name: data.Text(p, "n"), W: data.Int(p.GetProperty("pvt")[1]), L: data.Int(p.GetProperty("pvt")[2]), S: data.Int(p.GetProperty("pvt")[3])))
+                .ToList();
+            if (a.ChallengeRank == rank) rows.Add((a.UserNum, a.CharName, a.RankWins, a.RankLoses, a.RankBestStreak));
+            rows = rows.OrderByDescending(r => r.W).ThenByDescending(r => r.S).ToList();
+            Func<(int User, string Name, int W, int L, int S), ISFSObject> row = r =>
+            {
+                ISFSObject o = SFSObject.NewInstance();
+                o.PutIntArray("i", new[] { r.User, r.W, r.L, r.S });
+                o.PutFloatArray("f", new[] { r.W + r.L == 0 ? 0f : r.W / (float)(r.W + r.L) });
+                PutText(o, "n", r.Name);
+                return o;
+            };
+            int page = data.Num(c.Entry, "page");
+            int mine = rows.FindIndex(r => r.User == a.UserNum);
+            if (mine >= 0)
+            {
+                c.D.PutInt("s", mine + 1);
+                c.D.PutSFSObject("sf", row(rows[mine]));
+            }
+            SFSArray list = new SFSArray();
+            int last = 0;
+            for (int i = 0; i < rows.Count; i++)
+                if (i < page || Math.Abs(i - mine) <= 1 && mine >= 0)
+                {
+                    list.AddSFSObject(row(rows[i]));
+                    last = i + 1;
+                }
+            c.D.PutInt("l", last);
+            c.D.PutSFSArray("a", list);
         }
 
         private void CreateRole(Call c)
