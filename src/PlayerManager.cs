@@ -771,6 +771,7 @@ public class PlayerManager : MonoBehaviour
         RoleId = shBoneId.ToString();
         BodyId = TableManager.ins().get_Characater(RoleId)["body_id"];
         ChallengeRank = challengeRank;
+        preRank = previousRank;
         IsCanReceiveRankUpgradeReward = isCanReceiveRankUpgradeReward;
         IsCanReceiveRankDailyPay = isCanReceiveRankDailyPay;
     }

@@ -70,7 +70,7 @@ namespace Host
             option.setAudio = Add<SetAudioSwitch>(t, "SetAudio");
             option.setAudio.BGM_Menu = Clips("bgm_menu", 2);
             option.setAudio.BGM_Battle = Clips("bgm_battle", 2);
-            option.setAudio.SFX_Menu = Clips("sfx_menu", 2);
+            option.setAudio.SFX_Menu = Clips("sfx_menu", 4);
             option.setAudio.SFX_Battle = Clips("sfx_battle", 4);
             option.setAudio.Talk_CountDown = Clips("talk_countdown", 4);
             option.setAudio.audioSource_SFX = new[] { Add<AudioSource>(option.setAudio.transform, "SFX_0"), Add<AudioSource>(option.setAudio.transform, "SFX_1") };

@@ -604,11 +604,12 @@ namespace Servers
             commands["grdc2z"] = c =>
             {
                 if (c.Account.DailyPayTaken) { Fail(c, "DUPLICATE_DAILY_PAY"); return; }
-                int gain = data.Num(c.Entry, "gain");
+                // The rank's daily pay in gold (the _rank table's daily_pay).
+                int gain = data.Int(c.Entry.GetProperty("pay_by_rank")[c.Account.Rank - 1]);
                 c.Account.DailyPayTaken = true;
-                c.Account.Point += gain;
+                c.Account.Silver += gain;
                 c.D.PutInt("gv", gain);
-                c.D.PutLong("v", c.Account.Point);
+                c.D.PutLong("v", c.Account.Silver);
             };
 
             // ProtocolManager
