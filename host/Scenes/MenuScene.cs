@@ -302,6 +302,7 @@ namespace Host
             };
             tradition.fightInfo.txt_Progress.gameObject.AddComponent<ContentSizeFitter>();
             tradition.panel_RankingUI = TraditionalRankingPanel(tr);
+            Btn(tr, "btn_Ranking").onClick.AddPersistentListener(tradition.panel_RankingUI.gameObject, "SetActive", true);
             tradition.panel_Dialog = Add<TraditionalDialogueUI>(tr, "panel_Dialog", false);
             Btn(tradition.panel_Dialog.transform, "btn_Close").onClick.AddPersistentListener(tradition.panel_Dialog, "Close");
             tradition.panel_RankRule = Node(tr, "panel_RankRule", false);
