@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>A run of the game from the host's start (build index 0, or the skill test scene, and the scene builders), with its own save folder; disposing it
@@ -13,10 +14,10 @@ public sealed class HostRun : IDisposable
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "sumo-test-" + Guid.NewGuid().ToString("N"));
     readonly Host.Options options;
 
-    public HostRun(bool online = false, Action beforeStart = null, bool skillTest = false, bool arena = false,
-        int arenaBattleType = 0)
+    public HostRun(bool online = false, Action beforeStart = null, bool skillTest = false, bool arena = false)
     {
-        options = new Host.Options { Online = online, SkillTest = skillTest, Arena = arena, ArenaBattleType = arenaBattleType, DataPath = dataPath };
+        options = new Host.Options { Online = online, SkillTest = skillTest, Arena = arena, DataPath = dataPath };
+        NewProcess();
         Host.Program.Start(options);
         beforeStart?.Invoke();
         Commands = new Host.Commands(Output);
@@ -27,8 +28,17 @@ public sealed class HostRun : IDisposable
     public void Relaunch()
     {
         Host.Program.Stop();
+        NewProcess();
         Host.Program.Start(options);
         Commands.Settle();
+    }
+
+    /// <summary>The state a new process starts with, which earlier tests in this one changed: the language before the saved setting
+    /// is read, and no login server listed yet.</summary>
+    public static void NewProcess()
+    {
+        Localization.ins().LanguageSetting = "zho";
+        typeof(LoginServerManager).GetField("pIns", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     /// <summary>Runs command lines as typed on the host's standard input.</summary>

@@ -72,6 +72,10 @@ namespace Servers
         public Dictionary<int, int> AchieveProgress = new Dictionary<int, int>();
         public Dictionary<int, int> DailyProgress = new Dictionary<int, int>();
         public Dictionary<string, int> Bought = new Dictionary<string, int>();
+        /// <summary>The best stars per map stage and enemy.</summary>
+        public Dictionary<int, Dictionary<int, short>> Stages = new Dictionary<int, Dictionary<int, short>>();
+        /// <summary>The stage fight started (stage id, enemy id) and not yet verified, or null.</summary>
+        public int[] Battle;
     }
 
     /// <summary>An achievement or daily quest as the server knows it (the reply file's "missions").</summary>
@@ -140,6 +144,8 @@ namespace Servers
                 foreach (JsonElement v in p.GetProperty("avatars").EnumerateArray())
                     a.Avatars.Add(new SfsAvatar { Lid = data.Long(v.GetProperty("lid")), Id = data.Text(v, "id"), Created = SfsData.Time("$now-7d") });
                 a.EquippedAvatars = p.GetProperty("equipped_avatars").EnumerateArray().Select(data.Long).ToArray();
+                foreach (JsonProperty stage in data.Entries(p.GetProperty("stages")))
+                    a.Stages[int.Parse(data.Id(stage.Name))] = data.Entries(stage.Value).ToDictionary(e => int.Parse(data.Id(e.Name)), e => (short)data.Int(e.Value));
                 foreach (JsonElement m in data.Root.GetProperty("mails").EnumerateArray()) a.Mails.Add(data.Obj(m));
                 foreach (JsonElement o in data.Root.GetProperty("players").EnumerateArray())
                 {
@@ -212,16 +218,70 @@ namespace Servers
             };
 
             // Stage
+            commands["gusc2z"] = c =>
+            {
+                SFSArray stages = new SFSArray();
+                foreach (KeyValuePair<int, Dictionary<int, short>> stage in c.Account.Stages)
+                {
+                    SFSArray enemies = new SFSArray();
+                    foreach (KeyValuePair<int, short> enemy in stage.Value)
+                    {
+                        ISFSObject e = SFSObject.NewInstance();
+                        e.PutInt("i", enemy.Key);
+                        e.PutShort("s", enemy.Value);
+                        enemies.AddSFSObject(e);
+                    }
+                    ISFSObject one = SFSObject.NewInstance();
+                    one.PutInt("i", stage.Key);
+                    one.PutSFSArray("s", enemies);
+                    stages.AddSFSObject(one);
+                }
+                ISFSObject s = SFSObject.NewInstance();
+                s.PutSFSArray("s", stages);
+                c.D.PutSFSObject("s", s);
+            };
             commands["sbc2z"] = c =>
             {
-                if (!PayEnergy(c)) return;
-                c.D.PutShort("e", c.Account.Energy);
+                SfsAccount a = c.Account;
+                int stageId = c.Params.GetInt("s"), enemyId = c.Params.GetInt("e");
+                JsonElement? stage = MapStage(stageId), enemy = StageEnemy(stage, enemyId);
+                if (stage == null) { Fail(c, "NO_THIS_STAGE"); return; }
+                if (enemy == null) { Fail(c, "NO_THIS_ENEMY"); return; }
+                if (a.Level < data.Num(stage.Value, "level")) { Fail(c, "LEVEL_TOO_LOW"); return; }
+                int sequence = data.Num(stage.Value, "sequence");
+                int stars = MapStages().Where(x => data.Num(x.Value, "sequence") < sequence).Sum(x => StarsOf(a, int.Parse(data.Id(x.Name))));
+                if (stars < data.Num(stage.Value, "stars")) { Fail(c, "BEFORE_STAR_NOT_ENOUGH"); return; }
+                JsonElement needs;
+                if (enemy.Value.TryGetProperty("needs", out needs) && data.Entries(needs).Any(n => BestStars(a, int.Parse(data.Id(n.Name))) < data.Int(n.Value)))
+                {
+                    Fail(c, "ENEMY_NOT_CLEAR");
+                    return;
+                }
+                if (!PayEnergy(c, data.Num(enemy.Value, "cost"))) return;
+                a.Battle = new[] { stageId, enemyId };
+                c.D.PutShort("e", a.Energy);
             };
             commands["vbc2z"] = c =>
             {
+                SfsAccount a = c.Account;
+                int stageId = c.Params.GetInt("s"), enemyId = c.Params.GetInt("e");
+                if (a.Battle == null || a.Battle[0] != stageId || a.Battle[1] != enemyId) { Fail(c, "BATTLE_DATA_NOT_MATCH"); return; }
+                a.Battle = null;
                 ISFSObject b = c.Params.GetSFSObject("b");
-                if (!b.GetBool("w")) { c.D = SFSObject.NewInstance(); return; }
-                c.Account.FanCount += c.D.GetShort("st");
+                if (!b.GetBool("w")) return;
+                short st = (short)(1 + c.Entry.GetProperty("star_times").EnumerateArray().Count(limit => b.GetInt("t") <= data.Int(limit)));
+                Dictionary<int, short> scores;
+                if (!a.Stages.TryGetValue(stageId, out scores)) a.Stages[stageId] = scores = new Dictionary<int, short>();
+                short before;
+                scores[enemyId] = Math.Max(st, scores.TryGetValue(enemyId, out before) ? before : (short)0);
+                c.D.PutShort("st", st);
+                a.FanCount += st;
+                string skill = data.Text(StageEnemy(MapStage(stageId), enemyId).Value, "skill");
+                if (Skill(a, skill) == null)
+                {
+                    c.D.PutUtfString("nk", skill);
+                    c.D.PutInt("ne", (int)AddSkillExp(a, skill, data.Num(c.Entry, "skill_exp")).Exp);
+                }
                 Won(c);
             };
             commands["spc2z"] = c =>
@@ -276,13 +336,23 @@ namespace Servers
             {
                 SfsAccount a = c.Account;
                 SfsSkill skill = Skill(a, c.Params.GetUtfString("s"));
-                int cost = data.Num(c.Entry, "silver_cost");
+                JsonElement levels = c.Entry.GetProperty("skill_levels");
                 if (skill == null) { Fail(c, "NOT_HAVE_THIS_SKILL"); return; }
-                if (skill.Lv >= data.Num(data.Root.GetProperty("player"), "max_skill_level")) { Fail(c, "IS_MAX_LEVEL"); return; }
-                if (a.Silver < cost) { Fail(c, "SILVER_NOT_ENOUGH"); return; }
-                a.Silver -= cost;
+                if (skill.Lv > levels.GetArrayLength()) { Fail(c, "IS_MAX_LEVEL"); return; }
+                JsonElement step = levels[skill.Lv - 1];
+                if (skill.Exp < data.Num(step, "exp")) { Fail(c, "EXP_NOT_ENOUGH"); return; }
+                if (a.Silver < data.Num(step, "silver")) { Fail(c, "SILVER_NOT_ENOUGH"); return; }
+                a.Silver -= data.Num(step, "silver");
+                skill.Exp -= data.Num(step, "exp");
                 skill.Lv++;
-                a.Exp += data.Num(c.Entry, "exp_gain");
+                // The character's exp counts within its level; a full level's worth raises the level.
+                a.Exp += data.Num(step, "user_exp");
+                JsonElement charLevels = c.Entry.GetProperty("char_levels");
+                while (a.Level > 0 && a.Level <= charLevels.GetArrayLength() && a.Exp >= data.Int(charLevels[a.Level - 1]))
+                {
+                    a.Exp -= data.Int(charLevels[a.Level - 1]);
+                    a.Level++;
+                }
                 c.D.PutSFSObject("s", SkillObj(skill));
                 c.D.PutShort("l", a.Level);
                 c.D.PutLong("e", a.Exp);
@@ -318,7 +388,8 @@ namespace Servers
             commands["cuec2z"] = c =>
             {
                 long lid = c.Params.GetLong("e");
-                int pos = c.Params.GetShort("p");
+                // The place is the avatar's part (ItemType head 1 .. pants 4); the list holds the parts from the head on.
+                int pos = c.Params.GetShort("p") - 1;
                 long[] using_ = c.Account.EquippedAvatars;
                 if (pos < 0 || pos >= using_.Length) { Fail(c, "USING_INDEX_ERROR"); return; }
                 if (lid != 0 && !c.Account.Avatars.Any(v => v.Lid == lid)) { Fail(c, "NO_THIS_EQUIP"); return; }
@@ -344,7 +415,7 @@ namespace Servers
                 if (c.Params.GetInt("u") == c.Account.UserNum) Fail(c, "CAN_NOT_SEND_SELF");
                 else if (Player(c.Params.GetInt("u")) == null) Fail(c, "NO_THIS_USER");
             };
-            commands["chmc2z"] = c => c.D.PutBool("c", c.Account.Mails.Any(m => m.GetByte("ms") == 0));
+            commands["chmc2z"] = c => c.D.PutBool("c", c.Account.Mails.Any(m => m.GetByte("ms") == 0 && !Expired(m)));
             commands["gplc2z"] = c =>
             {
                 SFSArray logs = new SFSArray();
@@ -355,7 +426,7 @@ namespace Servers
                     record.PutInt("w", data.Int(p.GetProperty("pvf")[0]));
                     record.PutInt("l", data.Int(p.GetProperty("pvf")[1]));
                     PutText(record, "m", data.Text(p, "n"));
-                    record.PutLong("t", SfsData.Time("$now-5h"));
+                    record.PutLong("t", SfsData.Time(data.Text(p, "pvf_time")));
                     record.PutBool("d", data.Int(p.GetProperty("pvf")[0]) < data.Int(p.GetProperty("pvf")[1]));
                     SFSArray pair = new SFSArray();
                     pair.AddInt(u);
@@ -443,6 +514,7 @@ namespace Servers
                 JsonElement? p = Player(c.Params.GetInt("b"));
                 if (p == null) Fail(c, "NO_THIS_USER");
                 else if (!c.Params.GetBool("g") && c.Account.Buddies[data.Num(p.Value, "u")] != 1) Fail(c, "PLAYER_NOT_IN_LIST");
+                else if (c.Params.GetBool("r") && !c.Account.PvfLogs.Contains(data.Num(p.Value, "u"))) Fail(c, "NOT_REVENGE_TARGET");
                 else c.D.PutSFSObject("d", Detail(p.Value));
             };
             commands["epfbc2z"] = c =>
@@ -755,14 +827,46 @@ namespace Servers
 
         private bool PayEnergy(Call c)
         {
-            short cost = (short)data.Num(c.Entry, "energy_cost");
+            return PayEnergy(c, data.Num(c.Entry, "energy_cost"));
+        }
+
+        private bool PayEnergy(Call c, int cost)
+        {
             if (c.Account.Energy < cost)
             {
                 Fail(c, "ENERGY_NOT_ENOUGH");
                 return false;
             }
-            c.Account.Energy -= cost;
+            c.Account.Energy -= (short)cost;
             return true;
+        }
+
+        private IEnumerable<JsonProperty> MapStages()
+        {
+            return data.Entries(data.Root.GetProperty("stages"));
+        }
+
+        private JsonElement? MapStage(int stageId)
+        {
+            return MapStages().Where(p => data.Id(p.Name) == stageId.ToString()).Select(p => (JsonElement?)p.Value).FirstOrDefault();
+        }
+
+        private JsonElement? StageEnemy(JsonElement? stage, int enemyId)
+        {
+            if (stage == null) return null;
+            return data.Entries(stage.Value.GetProperty("enemies")).Where(p => data.Id(p.Name) == enemyId.ToString()).Select(p => (JsonElement?)p.Value).FirstOrDefault();
+        }
+
+        private static int BestStars(SfsAccount a, int enemyId)
+        {
+            short stars;
+            return a.Stages.Values.Select(x => x.TryGetValue(enemyId, out stars) ? stars : 0).DefaultIfEmpty(0).Max();
+        }
+
+        private static int StarsOf(SfsAccount a, int stageId)
+        {
+            Dictionary<int, short> scores;
+            return a.Stages.TryGetValue(stageId, out scores) ? scores.Values.Sum(x => x) : 0;
         }
 
         /// <summary>A won battle: the exp total and the entry's chest (the client puts the exp into the chest).</summary>
@@ -969,7 +1073,9 @@ namespace Servers
             if (id == -1)
             {
                 SFSArray ps = new SFSArray();
-                foreach (ISFSObject m in mails.Where(m => m.GetByte("it") != 0 && !Expired(m)).ToList())
+                List<ISFSObject> rewards = mails.Where(m => m.GetByte("it") != 0 && !Expired(m)).ToList();
+                if (rewards.Count == 0) { Fail(c, "MAIL_NOT_HAVE_ITEM"); return; }
+                foreach (ISFSObject m in rewards)
                 {
                     ISFSObject one = SFSObject.NewInstance();
                     one.PutByte("t", m.GetByte("it"));
@@ -987,7 +1093,7 @@ namespace Servers
             }
             ISFSObject mail = mails.FirstOrDefault(m => m.GetLong("m") == id);
             if (mail == null || Expired(mail)) { Fail(c, "NOT_HAVE_THIS_MAIL"); return; }
-            if (mail.GetByte("it") == 0) { Fail(c, "MAIL_NOT_HAVE_ITEM"); return; }
+            // A mail without an attachment is deleted by the same request, with nothing to give.
             c.D.PutByte("t", mail.GetByte("it"));
             c.D.PutSFSObject("p", Present(c.Account, mail.GetByte("it"), mail.GetUtfString("ii"), mail.GetInt("ia")));
             mails.Remove(mail);
