@@ -447,7 +447,7 @@ namespace Host
             setting.ipt_NewName = Add<InputField>(setting.panel_Rename.transform, "ipt_NewName");
             Btn(setting.panel_Rename.transform, "btn_Confirm").onClick.AddPersistentListener(setting, "Rename");
             Btn(setting.panel_Rename.transform, "btn_Close").onClick.AddPersistentListener(setting, "CloseRenamePanel");
-            setting.panel_Credit = Add<Credit>(t, "panel_Credit", false).gameObject;
+            setting.panel_Credit = CreditRoll(t).gameObject;
             LanguageUI language = Add<LanguageUI>(t, "panel_Language", false);
             language.prefab_Reel = Asset("LanguageReel", () =>
             {
@@ -455,9 +455,35 @@ namespace Host
                 return reel.gameObject;
             });
             language.sprite_Reel = Sprites("sprite_Reel", 2);
+            language.panel_Box = Node(language.transform, "panel_Box");
+            Btn(language.panel_Box.transform, "btn_Close").onClick.AddPersistentListener(language, "Close");
+            language.panel_Check = Node(language.transform, "panel_Check", false);
+            Btn(language.panel_Check.transform, "btn_Confirm").onClick.AddPersistentListener(language, "Confirm");
+            Btn(language.panel_Check.transform, "btn_Close").onClick.AddPersistentListener(language, "Close");
             setting.panel_Language = language.gameObject;
             Btn(t, "btn_Close").onClick.AddPersistentListener(setting, "ClosePanel");
             return setting;
+        }
+
+        /// <summary>The credits: the credit image and two sponsor logos rolling up from below the bottom mark to above the top one.</summary>
+        static Credit CreditRoll(Transform parent)
+        {
+            Credit credit = Add<Credit>(parent, "panel_Credit", false);
+            Transform t = credit.transform;
+            credit.pos_Top = Node(t, "pos_Top").GetComponent<RectTransform>();
+            credit.pos_Top.localPosition = new Vector3(0, 640);
+            credit.pos_Bottom = Node(t, "pos_Bottom").GetComponent<RectTransform>();
+            credit.pos_Bottom.localPosition = new Vector3(0, -640);
+            credit.img_Credit = Add<Image>(t, "img_Credit");
+            credit.img_Credit.rectTransform.sizeDelta = new Vector2(720, 1600);
+            credit.img_Sponsor = Sprites("img_Sponsor", 2).Select((sprite, i) =>
+            {
+                Image logo = Add<Image>(t, "img_Sponsor_" + i);
+                logo.sprite = sprite;
+                return logo;
+            }).ToArray();
+            typeof(Credit).GetField("Speed", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(credit, 300f);
+            return credit;
         }
 
         /// <summary>The daily missions and achievements, rows from pool "Mission".</summary>
