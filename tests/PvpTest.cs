@@ -1,0 +1,143 @@
+using System.Linq;
+using Barebones.MasterServer;
+using Barebones.Networking;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The vote edition's PvP from the opponent's Fight button: a match in the arena the host runs (--arena), the bot when
+/// nobody else is there, and the warning when there is no arena.</summary>
+public class PvpTest
+{
+    const string Fight = "click Canvas_MenuEx/panel_ChooseOpponent/scrollView/panel_RoleContainer/10003/btn_Fight(Clone)";
+
+    /// <summary>Signed in, in the vote menu: politician 10001 tapped to the middle of the carousel and chosen, his introduction
+    /// confirmed, at the opponents; with the arena, signed in with its master.</summary>
+    static void ToOpponents(HostRun run, bool arena = true)
+    {
+        run.Run("click OptionSetting/Canvas/OpenIdSetting/btn_Start", "wait 2");
+        for (int i = 0; i < 2 && MenuExUI.ins().OpenedPanel == MenuExUI.PanelOption.ChoosePolitician; i++)
+            run.Run("click Canvas_MenuEx/panel_ChoosePolitician/scrollView/panel_RoleContainer/10001/button", "wait 0.5");
+        Assert.Equal(10001, PlayerManager.ins().selectPoliticianID);
+        run.Run("click Canvas_MenuEx/panel_Introduction/btn_Confirm", "wait 0.5");
+        if (arena) Assert.True(EngineLoop.RunUntil(() => Msf.Client.Auth.IsLoggedIn, 10f));
+    }
+
+    /// <summary>
+    /// Nobody else searches: the search gives up waiting, the arena lets the player go (TryToFightBot), and the bot fight of the
+    /// searched mode starts. The player tilts toward the bot until one leaves the ring; the result board opens and the result
+    /// goes to the web log.
+    /// </summary>
+    [Fact]
+    public void WithNoOpponentThePlayerFightsTheBot()
+    {
+        using (var run = new HostRun(arena: true))
+        {
+            ToOpponents(run);
+            run.Run(Fight);
+            Assert.True(EngineLoop.RunUntil(() => BattleSetup.ins() != null && BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_PLAYING, 30f));
+            Assert.Equal(BattleState.PVPBot, OptionSetting.ins().battleState);
+            Assert.Equal(BattleState.UNet, OptionSetting.ins().pvpbotBattleState);
+            PlayerControl me = MSFPVPBotManager.ins().playerControl, bot = MSFPVPBotManager.ins().enemys[0].GetComponent<PlayerControl>();
+            // The camera looks along +z: tilting forward goes +z, sideways +x.
+            Assert.True(EngineLoop.RunUntil(() =>
+            {
+                Vector3 way = (bot.transform.position - me.transform.position).normalized;
+                Input.acceleration = new Vector3(way.x, way.z, -1f);
+                return BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_END;
+            }, 150f));
+
+            PlayerControl loser = me.anim.anim.GetInteger("Result") == 2 ? me : bot;
+            Assert.True(PhysicalCalculation.Distance(me.movement.placeCenter.position, loser.transform.position) > Host.BattleScene.RingRadius);
+            Assert.True(GameUI.ins().panel_ResultEx.gameObject.activeSelf);
+            Assert.True(EngineLoop.RunUntil(() => Host.Servers.Web.Logs.Count == 1, 5f));
+            Assert.Equal(loser == me ? 10003 : 10001, Host.Servers.Web.Logs[0].Winner);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+
+    /// <summary>
+    /// A second player, who chose 10003 against 10001, joins the arena as another device would: it signs in with the master,
+    /// gets a place in the room and joins it over UNet, then its game sends its fighter and, once the pair is placed, tells the
+    /// point it sees the opponent. The arena pairs the two and runs the match to one winner.
+    /// </summary>
+    [Fact]
+    public void TwoPlayersWhoChoseEachOtherFightToOneWinner()
+    {
+        using (var run = new HostRun(arena: true))
+        {
+            ToOpponents(run);
+            run.Run(Fight);
+
+            var other = new MsfClient(new ClientSocket());
+            other.Connection.Connect(Host.Servers.PvpMasterIp, Host.Servers.PvpMasterPort);
+            Assert.True(EngineLoop.RunUntil(() => other.Connection.IsConnected, 2f));
+            other.Auth.LogInAsGuest((account, error) => { });
+            GameInfoPacket game = null;
+            Assert.True(EngineLoop.RunUntil(() => other.Auth.IsLoggedIn, 2f));
+            other.Matchmaker.FindGames(games => game = games.Single());
+            Assert.True(EngineLoop.RunUntil(() => game != null, 2f));
+            IClientSocket socket = other.Rooms.GetAccess(game.Id, (access, error) => { });
+            Assert.True(EngineLoop.RunUntil(() => socket.IsConnected && MSFServerManager.ins().netPlayers.Count == 2, 5f));
+
+            NetPlayerController me = MSFServerManager.ins().netPlayers[0], second = MSFServerManager.ins().netPlayers[1];
+            var enemy = TableManager.ins().get_Enemy(10003);
+            second.m_Setup.CmdSetup(10003, "", 0, 0, Enumerable.Range(1, 5).Select(i => enemy["s_id_" + i]).ToArray(),
+                Enumerable.Range(1, 5).Select(i => int.Parse(enemy["s_" + i + "_lv"])).ToArray());
+            second.CmdSetPlayerInfo(enemy["name"], 2, 0, 10003, 10001);
+            Assert.True(EngineLoop.RunUntil(() => second.pointId >= 0, 5f));
+            second.TalkToPoint();
+
+            Assert.True(EngineLoop.RunUntil(() =>
+            {
+                Vector3 way = (second.transform.position - me.transform.position).normalized;
+                Input.acceleration = new Vector3(way.x, way.z, -1f);
+                return BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_END;
+            }, 90f));
+            Assert.True(GameUI.ins().panel_ResultEx.gameObject.activeSelf);
+            // The local player pushed the other out of the ring (only the local client's fighter attacks in this process); the
+            // HUD showed the blows he took and the rage the local player gathered.
+            Assert.Equal(1, me.anim.animator.GetInteger("Result"));
+            Assert.Equal(2, second.anim.animator.GetInteger("Result"));
+            HUDUI hud = GameUI.ins().Panel_HUD;
+            Assert.True(second.hpNRage.health < second.hpNRage.maxHealth);
+            Assert.Equal(second.hpNRage.health, hud.targetHp.value);
+            Assert.Equal(me.hpNRage.ragePoint, hud.localRage.value);
+            Assert.Single(Host.Servers.Web.Logs);
+            Assert.Equal(10001, Host.Servers.Web.Logs[0].Winner);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+
+    /// <summary>
+    /// The player gives up the search: the arena drops him and the menu comes back; the search's wait for an opponent ends with
+    /// it, so no bot fight follows.
+    /// </summary>
+    [Fact]
+    public void CancellingTheSearchReturnsToTheMenuWithoutTheBot()
+    {
+        using (var run = new HostRun(arena: true))
+        {
+            ToOpponents(run);
+            run.Run(Fight, "wait 1");
+            Assert.Single(MSFServerManager.ins().netPlayers);
+            run.Run("click OptionSetting/Canvas/SceneTransition/LoadArenaPanel/btn_Cancel", "wait 12");
+            Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Empty(MSFServerManager.ins().netPlayers);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+
+    /// <summary>No arena runs: the master never answers, and the Fight button shows the server-not-ready warning.</summary>
+    [Fact]
+    public void WithoutTheArenaTheFightButtonWarns()
+    {
+        using (var run = new HostRun())
+        {
+            ToOpponents(run, arena: false);
+            run.Run(Fight, "wait 0.5");
+            Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(Localization.ins().Get_Text("warn_gsnotready"), WarningUI.Ins().txt_BoxWarning.text);
+            Assert.True(WarningUI.Ins().txt_BoxWarning.gameObject.activeInHierarchy);
+        }
+    }
+}
