@@ -33,6 +33,12 @@ public class ChatTest
             run.Run("type " + Chat + "ipt_Message Sale today", "click " + Chat + "btn_Send", "wait 0.3");
             Assert.Equal(298, PlayerManager.ins().UserGem);
             Assert.Equal("Kotetsu : Sale today", MenuUI.ins().panel_Chat.broadcast.marquee.GetComponent<Text>().text);
+            // Without the gems it is refused, and the typed text stays for another try.
+            Host.Servers.SmartFox.Account("127.0.0.1").Point = 1;
+            run.Run("type " + Chat + "ipt_Message Sale again", "click " + Chat + "btn_Send", "wait 0.3");
+            Assert.Equal(Localization.ins().Get_Text("warn_gem_lack"), WarningUI.Ins().tx_OnlyText.text);
+            Assert.Equal("Sale again", MenuUI.ins().panel_Chat.ipt_Message.text);
+            Assert.True(MenuUI.ins().panel_Chat.btn_Send.interactable);
 
             // Another player's message, and loop messages added, edited and removed by the server.
             Host.Servers.SmartFox.Push("gpmz2c");
