@@ -84,6 +84,10 @@ public class SettingsTest
             OpenSettings(run);
             Press(run, ButtonType.Language);
             Transform reels = GameObject.Find(Setting + "panel_Language/ReelContainer").transform;
+            // The language in use is only named; another one asks before the restart.
+            reels.GetChild(0).GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(Localization.ins().Get_Text("warn_yourlanguageis", "繁體中文"), WarningUI.Ins().tx_OnlyText.text);
+            Assert.False(GameObject.Find(Setting + "panel_Language").GetComponent<LanguageUI>().panel_Check.activeSelf);
             reels.GetChild(1).GetComponent<Button>().onClick.Invoke();
             run.Run("click " + Setting + "panel_Language/panel_Check/btn_Confirm", "wait 5");
             Assert.Equal("InitScene", SceneManager.GetActiveScene().name);
