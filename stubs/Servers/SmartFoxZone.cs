@@ -151,6 +151,7 @@ namespace Servers
                 foreach (JsonProperty t in data.Entries(ms.GetProperty("achievement_progress"))) a.AchieveProgress[int.Parse(t.Name)] = data.Int(t.Value);
                 foreach (JsonProperty t in data.Entries(ms.GetProperty("daily_progress"))) a.DailyProgress[int.Parse(t.Name)] = data.Int(t.Value);
                 foreach (JsonElement id in ms.GetProperty("claimed").EnumerateArray()) a.RewardsTaken.Add(data.Str(id));
+                if (!withRole) a.AchieveProgress.Remove(NoviceMission().Theme);
                 accounts[name] = a;
                 return a;
             }
@@ -194,6 +195,19 @@ namespace Servers
                 c.D.PutSFSObject("v", v);
             };
             commands["garc2z"] = c => Reward(c, false, "NOT_COMPLETE_ACHIEVE", "SYSTEM_ERROR");
+            commands["cfc2z"] = c =>
+            {
+                SfsMission novice = NoviceMission();
+                if (Reached(c.Account, novice)) { Fail(c, "IS_GOT_ACHIEVE"); return; }
+                c.Account.AchieveProgress[novice.Theme] = novice.Demand;
+                ISFSObject done = SFSObject.NewInstance();
+                done.PutUtfString("i", novice.Id);
+                done.PutLong("t", SfsData.Time("$now"));
+                done.PutBool("g", c.Account.RewardsTaken.Contains(novice.Id));
+                SFSArray list = new SFSArray();
+                list.AddSFSObject(done);
+                c.D.PutSFSArray("c", list);
+            };
             commands["boic2z"] = c =>
             {
                 c.D.PutInt("y", c.Params.GetInt("y"));
@@ -775,6 +789,12 @@ namespace Servers
             int type = PresentType(m.Present.GetProperty("t"));
             c.D.PutByte("t", (byte)type);
             c.D.PutSFSObject("p", Present(c.Account, type, data.Text(m.Present, "i"), data.Num(m.Present, "a")));
+        }
+
+        /// <summary>The tutorial's achievement (cfc2z's "achievement"), reached when the account finishes the tutorial.</summary>
+        private SfsMission NoviceMission()
+        {
+            return missions.First(m => m.Id == data.Text(data.Root.GetProperty("commands").GetProperty("cfc2z"), "achievement"));
         }
 
         private static bool Reached(SfsAccount a, SfsMission m)
