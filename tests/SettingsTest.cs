@@ -128,6 +128,8 @@ public class SettingsTest
             Press(run, ButtonType.Novice);
             run.Run(Confirm, "wait 2");
             Assert.Equal("Novice", SceneManager.GetActiveScene().name);
+            run.Run("wait 2");
+            Assert.Empty(EngineLoop.Exceptions);
         }
     }
 
