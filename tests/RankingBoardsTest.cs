@@ -3,7 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The ranked competition's boards (grgc2z) from the town (--online).</summary>
+/// <summary>The boards from the town (--online): the social panel's ranking board (grlc2z), the rank requirements (ScrollRankInfo)
+/// and the ranked competition's boards (grgc2z).</summary>
 public class RankingBoardsTest
 {
     [Fact]
@@ -31,6 +32,60 @@ public class RankingBoardsTest
             Assert.Equal("81.82%", list.Find("TraditionalRanking001/txt_WinRate").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("Kotetsu", list.Find("TraditionalRanking002/txt_Name").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("2", MenuUI.ins().panel_PVP.panel_Tradition.panel_RankingUI.panel_MyBoard.transform.Find("txt_Ranking").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+
+    /// <summary>The social panel's rank tab lists the server's rows by score with the player's own row; the win rate tab asks
+    /// again with its type and shows the player's recent rate.</summary>
+    [Fact]
+    public void TheRankingBoardListsEachTabsRowsAndThePlayersOwn()
+    {
+        using (var run = new HostRun(online: true))
+        {
+            const string Board = "Canvas_Menu/panel_Social/obj_Bg/panel_Rank/";
+            run.Run("click OptionSetting/Canvas/OpenIdSetting/btn_Start", "wait 2", "click Canvas_Menu/panel_Town/panel_UnderButtons/btn_Social",
+                "wait 0.5", "click Canvas_Menu/panel_Social/btn_Rank", "wait 0.5");
+            string Text(string path) => GameObject.Find(Board + path).GetComponent<TMPro.TMP_Text>()?.text
+                ?? GameObject.Find(Board + path).GetComponent<UnityEngine.UI.Text>().text;
+            Assert.True(MenuUI.ins().panel_Social.panel_Rank.gameObject.activeSelf);
+            Assert.False(MenuUI.ins().panel_Social.panel_Friend.activeSelf);
+            Assert.Equal("Oyama", Text("scrollRanking/rankingContainer/RankingObject001/txt_Name"));
+            Assert.Equal("Ikazuchi", Text("scrollRanking/rankingContainer/RankingObject005/txt_Name"));
+            Assert.Equal("Kotetsu", Text("MyRanking/txt_Name"));
+            Assert.Equal(PlayerManager.ins().PVPScore.ToString(), Text("MyRanking/txt_Score"));
+
+            run.Run("click " + Board + "tabContainer/tab_RecentWinRate", "wait 0.5");
+            Assert.Equal(new[] { 1, 2 }, Host.Servers.SmartFox.RequestsOf("grlc2z").Select(r => r.Params.GetInt("t")));
+            Assert.Equal("1", Text("scrollRanking/rankingContainer/RankingObject001/txt_Pos"));
+            Assert.Equal("75.6098%", Text("scrollRanking/rankingContainer/RankingObject001/txt_Score"));
+            Assert.Equal("70.0000%", Text("MyRanking/txt_Score"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+
+    /// <summary>The rank page of the player's info: the next rank's requirements against the player's values (score short of
+    /// them), the progress bar, and another rank's requirements from its tab.</summary>
+    [Fact]
+    public void TheRankPageComparesThePlayerWithTheNextRank()
+    {
+        using (var run = new HostRun(online: true, beforeStart: () => Host.Servers.SmartFox.CreateAccount("127.0.0.1", true).Score = 100))
+        {
+            run.Run("click OptionSetting/Canvas/OpenIdSetting/btn_Start", "wait 2", "click Canvas_Menu/panel_Actor/btn_SelfInfo", "wait 0.5",
+                "click Canvas_Menu/panel_CharInfo/tab_Rank", "wait 0.5");
+            ScrollRankInfo info = MenuUI.ins().panel_ScrollRankInfo;
+            Transform score = info.Panel_Container.Find("row2");
+            Assert.Equal(info.Panel_RankTab_Container.GetChild(1).Find("Button/Text").GetComponent<UnityEngine.UI.Text>().text, info.txt_OtherRankTitle.text);
+            Assert.Equal("100", score.Find("txt_CurrentValue").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("200", score.Find("txt_TargetValue").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.False(score.Find("img_Finish").gameObject.activeSelf);
+            Assert.True(info.Panel_Container.Find("row1/img_Finish").gameObject.activeSelf);
+            Assert.Equal(0.9f, info.Sld_OtherWater.value, 3);
+
+            // The tab of rank 5 (tab k is rank k + 2) shows its requirements.
+            info.Panel_RankTab_Container.GetChild(3).Find("Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.Equal(TableManager.ins().get_Rank_Data("5")["score"], score.Find("txt_TargetValue").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal(info.Panel_RankTab_Container.GetChild(3).Find("Button/Text").GetComponent<UnityEngine.UI.Text>().text, info.txt_OtherRankTitle.text);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }
