@@ -77,6 +77,8 @@ public class MenuUI : MonoBehaviour
         ItemProtocol.GetIns().getUserEquips();
         UserProtocol.GetIns().getUserAchievements();
         OptionSetting.ins().loadedInventory = true;
+        // A server broadcast kept while signing in or fighting shows once the menu is open.
+        WarningUI.Ins().DisplayServerBroadcast();
 
         StartCoroutine(IWaitingWearComplete());
     }

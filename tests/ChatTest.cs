@@ -60,6 +60,20 @@ public class ChatTest
     }
 
     [Fact]
+    public void ABroadcastDuringTheSignInShowsInTheMenu()
+    {
+        using (var run = new HostRun(online: true))
+        {
+            Host.Servers.SmartFox.Push("ssbz2c");
+            run.Run("wait 0.1");
+            Assert.Null(MenuUI.ins());
+            run.Run("click OptionSetting/Canvas/OpenIdSetting/btn_Start", "wait 2");
+            Assert.True(WarningUI.Ins().txt_BoxWarning.gameObject.activeInHierarchy);
+            Assert.Equal("The server restarts in 10 minutes.", WarningUI.Ins().txt_BoxWarning.text);
+        }
+    }
+
+    [Fact]
     public void ABroadcastDuringABattleWaitsForItsEnd()
     {
         using (var run = new HostRun(online: true))
