@@ -150,13 +150,9 @@ namespace Host
         public void Type(string path, string text)
         {
             GameObject go = Find(path);
-            InputField field = go.GetComponent<InputField>();
-            if (field != null) { field.text = text; field.onEndEdit.Invoke(field.text); }
-            else
-            {
-                TMPro.TMP_InputField tmp = go.GetComponent<TMPro.TMP_InputField>() ?? throw new ArgumentException("no input field at " + path);
-                tmp.text = text; tmp.onEndEdit.Invoke(tmp.text);
-            }
+            TextInput field = go.GetComponent<TextInput>() ?? throw new ArgumentException("no input field at " + path);
+            field.text = text;
+            field.onEndEdit.Invoke(field.text);
             output.WriteLine("typed into " + PathOf(go));
         }
 

@@ -2,7 +2,6 @@
 // FontStyles and TextAlignmentOptions. The text and its look are kept; nothing is drawn.
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -47,38 +46,12 @@ namespace TMPro
 
     public class TextMeshPro : TMP_Text { }
 
-    public class TMP_InputField : Selectable
+    public class TMP_InputField : TextInput
     {
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string> { }
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
-
         [SerializeField, HideInInspector] TMP_Text m_TextComponent;
-        [SerializeField] string m_Text = "";
-        [SerializeField] int m_CharacterLimit;
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
         public TMP_Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        /// <summary>Longest text kept (0: no limit); a longer text is cut.</summary>
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); text = m_Text; } }
 
-        /// <summary>Setting the text shows it in the text component and fires onValueChanged when it changed.</summary>
-        public string text
-        {
-            get { return m_Text; }
-            set
-            {
-                string v = value ?? "";
-                if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
-                if (m_TextComponent != null) m_TextComponent.text = v;
-                if (v == m_Text) return;
-                m_Text = v;
-                m_OnValueChanged.Invoke(v);
-            }
-        }
+        protected override void Show(string text) { if (m_TextComponent != null) m_TextComponent.text = text; }
     }
 }

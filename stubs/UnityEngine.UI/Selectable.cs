@@ -205,24 +205,27 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    /// <summary>The text input that InputField and TMPro's TMP_InputField share (a stand-in type, not the engine's): the text kept,
+    /// cut to the character limit, shown in the text component, and the edit events.</summary>
+    public abstract class TextInput : Selectable
     {
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
         [Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
 
-        [SerializeField, HideInInspector] Text m_TextComponent;
         [SerializeField] string m_Text = "";
         [SerializeField] int m_CharacterLimit;
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
-        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         /// <summary>Longest text kept (0: no limit); a longer text is cut.</summary>
         public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); text = m_Text; } }
+
+        /// <summary>Puts the text in the text component, if there is one.</summary>
+        protected abstract void Show(string text);
 
         /// <summary>Setting the text shows it in the text component and fires onValueChanged when it changed.</summary>
         public string text
@@ -232,12 +235,21 @@ namespace UnityEngine.UI
             {
                 string v = value ?? "";
                 if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
-                if (m_TextComponent != null) m_TextComponent.text = v;
+                Show(v);
                 if (v == m_Text) return;
                 m_Text = v;
                 m_OnValueChanged.Invoke(v);
             }
         }
+    }
+
+    public class InputField : TextInput
+    {
+        [SerializeField, HideInInspector] Text m_TextComponent;
+
+        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
+
+        protected override void Show(string text) { if (m_TextComponent != null) m_TextComponent.text = text; }
     }
 
     public class Dropdown : Selectable
