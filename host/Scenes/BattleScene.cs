@@ -227,26 +227,12 @@ namespace Host
 
         static T[] Sides<T>(System.Func<int, T> make) => Enumerable.Range(0, 2).Select(make).ToArray();
 
-        static GameObject Node(Transform parent, string name, bool active = true)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent, false);
-            go.SetActive(active);
-            return go;
-        }
+        static GameObject Node(Transform parent, string name, bool active = true) => InitScene.Node(parent, name, active);
 
-        static T Add<T>(Transform parent, string name, bool active = true) where T : Component
-            => Node(parent, name, active).AddComponent<T>();
+        static T Add<T>(Transform parent, string name, bool active = true) where T : Component => InitScene.Add<T>(parent, name, active);
 
         static TMP_Text Tmp(Transform parent, string name) => Add<TextMeshProUGUI>(parent, name);
 
-        static Button Btn(Transform parent, string name)
-        {
-            GameObject go = Node(parent, name);
-            go.AddComponent<Image>();
-            Button button = go.AddComponent<Button>();
-            Add<Text>(go.transform, "Text");
-            return button;
-        }
+        static Button Btn(Transform parent, string name) => InitScene.Btn(parent, name);
     }
 }

@@ -121,14 +121,9 @@ namespace Host
             return board;
         }
 
-        static GameObject Node(Transform parent, string name)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent, false);
-            return go;
-        }
+        static GameObject Node(Transform parent, string name) => InitScene.Node(parent, name);
 
-        static T Add<T>(Transform parent, string name) where T : Component => Node(parent, name).AddComponent<T>();
+        static T Add<T>(Transform parent, string name) where T : Component => InitScene.Add<T>(parent, name);
 
         static TMP_Text Tmp(Transform parent, string name) => Add<TextMeshProUGUI>(parent, name);
     }

@@ -179,5 +179,14 @@ namespace Host
         }
 
         internal static T Add<T>(Transform parent, string name, bool active = true) where T : Component => Node(parent, name, active).AddComponent<T>();
+
+        /// <summary>A button with its image and its label ("Text", a TextMeshPro text when tmp).</summary>
+        internal static Button Btn(Transform parent, string name, bool tmp = false)
+        {
+            Button b = Add<Image>(parent, name).gameObject.AddComponent<Button>();
+            if (tmp) Add<TMPro.TextMeshProUGUI>(b.transform, "Text");
+            else Add<Text>(b.transform, "Text");
+            return b;
+        }
     }
 }

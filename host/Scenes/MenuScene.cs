@@ -1012,29 +1012,14 @@ namespace Host
         // Helpers
         // ------------------------------------------------------------------------------------------
 
-        static GameObject Node(Transform parent, string name, bool active = true)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent, false);
-            go.SetActive(active);
-            return go;
-        }
+        static GameObject Node(Transform parent, string name, bool active = true) => InitScene.Node(parent, name, active);
 
-        static T Add<T>(Transform parent, string name, bool active = true) where T : Component
-            => Node(parent, name, active).AddComponent<T>();
+        static T Add<T>(Transform parent, string name, bool active = true) where T : Component => InitScene.Add<T>(parent, name, active);
 
         static TMP_Text Tmp(Transform parent, string name) => Add<TextMeshProUGUI>(parent, name);
 
         /// <summary>A button with its image and a "Text" label (TextMeshPro when tmp).</summary>
-        static Button Btn(Transform parent, string name, bool tmp = false)
-        {
-            GameObject go = Node(parent, name);
-            go.AddComponent<Image>();
-            Button b = go.AddComponent<Button>();
-            if (tmp) Tmp(go.transform, "Text");
-            else Add<Text>(go.transform, "Text");
-            return b;
-        }
+        static Button Btn(Transform parent, string name, bool tmp = false) => InitScene.Btn(parent, name, tmp);
 
         static Sprite[] Sprites(string name, int count)
             => Enumerable.Range(0, count).Select(i => Resources.Load<Sprite>("host/menu/" + name + "_" + i)).ToArray();

@@ -209,24 +209,10 @@ namespace Host
         // Helpers
         // ------------------------------------------------------------------------------------------
 
-        static GameObject Node(Transform parent, string name, bool active = true)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent, false);
-            go.SetActive(active);
-            return go;
-        }
+        static GameObject Node(Transform parent, string name, bool active = true) => InitScene.Node(parent, name, active);
 
-        static T Add<T>(Transform parent, string name, bool active = true) where T : Component
-            => Node(parent, name, active).AddComponent<T>();
+        static T Add<T>(Transform parent, string name, bool active = true) where T : Component => InitScene.Add<T>(parent, name, active);
 
-        static Button Btn(Transform parent, string name)
-        {
-            GameObject go = Node(parent, name);
-            go.AddComponent<Image>();
-            Button button = go.AddComponent<Button>();
-            Add<Text>(go.transform, "Text");
-            return button;
-        }
+        static Button Btn(Transform parent, string name) => InitScene.Btn(parent, name);
     }
 }

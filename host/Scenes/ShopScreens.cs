@@ -237,12 +237,7 @@ namespace Host
             return Resources.Load<GameObject>(PrefabFolder + name);
         }
 
-        static Button Btn(Transform parent, string name)
-        {
-            Button b = Add<Image>(parent, name).gameObject.AddComponent<Button>();
-            Add<Text>(b.transform, "Text");
-            return b;
-        }
+        static Button Btn(Transform parent, string name) => InitScene.Btn(parent, name);
 
         static GameObject Node(Transform parent, string name, bool active = true) => InitScene.Node(parent, name, active);
 
