@@ -19,9 +19,6 @@ namespace Host
         /// <summary>The points the first lesson's arrow leads the player through, on the ring's floor (local to the ring).</summary>
         public static readonly Vector3[] ArrowPoints = { new Vector3(0, 0.5f, 2f), new Vector3(4f, 0.5f, -1f), new Vector3(-4f, 0.5f, -1f) };
 
-        /// <summary>The number of garrison slots the map's enemy list shows.</summary>
-        const int Levels = 3;
-
         public static void Build()
         {
             BattleScene.Pools();
@@ -122,25 +119,10 @@ namespace Host
         static MapUI MapPanel(Transform parent, NoviceUI novice)
         {
             MapUI map = MenuScene.MapPanel(parent);
-            // The menu's map may already hold the rows.
-            if (map.levelListContent.childCount == 0)
-                for (int level = 1; level <= Levels; level++)
-                    LevelRow(map.levelListContent, level);
             LevelPrepare prepare = map.panel_LevelPrepare;
-            if (prepare.btn_Go == null)
-                prepare.btn_Go = Btn(prepare.transform, "btn_Go");
             prepare.btn_Go.onClick = new Button.ButtonClickedEvent();
             prepare.btn_Go.onClick.AddPersistentListener(novice, "ActualOperation", 0);
             return map;
-        }
-
-        static void LevelRow(Transform parent, int level)
-        {
-            LevelInfo row = Add<LevelInfo>(parent, "Level (" + level + ")");
-            row.gameObject.AddComponent<Image>();
-            row.score = Node(row.transform, "score").transform;
-            for (int star = 0; star < row.maxStar; star++)
-                Add<Image>(row.score, "star" + star).gameObject.SetActive(false);
         }
 
         // ------------------------------------------------------------------------------------------
