@@ -47,6 +47,7 @@ public class FightOptionUI : MonoBehaviour
 
     private void OnDisable()
     {
+        PlayerManager.ins().OnEnergyUpdate -= OnEnergyUpdate;
     }
 
     /// <summary>

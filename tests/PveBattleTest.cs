@@ -75,7 +75,7 @@ public class PveBattleTest
     }
 
     [Fact]
-    public void AnotherStageIsFoughtToALossThenNextOpensTheNextLevel()
+    public void AnotherStageIsFoughtToALossThenNextStartsTheNextLevel()
     {
         // Two stars in the first stage open the second.
         using (var run = new HostRun(online: true, beforeStart: PveMapTest.Account(a => a.Stages[10001][10002] = 1)))
@@ -104,6 +104,13 @@ public class PveBattleTest
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);
             Assert.True(MenuUI.ins().panel_Map.panel_LevelPrepare.gameObject.activeSelf);
             Assert.Equal(Localization.ins().Get_Text("name_enemy_10003"), MenuUI.ins().panel_Map.panel_LevelPrepare.tx_Name.text);
+
+            // Go: the next fight starts, for its energy once.
+            run.Run(PveMapTest.Go);
+            UntilFight();
+            Assert.Equal("10003", GameManagerAdv.ins().enemys[0].GetComponent<ActorAI>().EnemyID);
+            Assert.Equal(33, PveMapTest.Me.Energy);
+            Assert.Equal(33, PlayerManager.ins().EnergyNow);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

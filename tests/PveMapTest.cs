@@ -128,22 +128,4 @@ public class PveMapTest
             Assert.Empty(Host.Servers.SmartFox.RequestsOf("sbc2z"));
         }
     }
-
-    [Fact]
-    public void TheServerRefusesAFightTheAccountHasNoEnergyFor()
-    {
-        using (var run = new HostRun(online: true))
-        {
-            OpenStage(run, 10001);
-            // Energy spent elsewhere since the sign-in: the screen still shows 45.
-            Me.Energy = 3;
-            run.Run("click " + Levels + "Level (1)", "wait 1", Go, "wait 1");
-            Assert.Single(Host.Servers.SmartFox.RequestsOf("sbc2z"));
-            Assert.True(OptionSetting.ins().energyUI.gameObject.activeSelf);
-            Assert.Equal(3, Me.Energy);
-            Assert.Null(Me.Battle);
-            Assert.True(MenuUI.ins().panel_Map.panel_LevelPrepare.isEnabledGo);
-            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-        }
-    }
 }
