@@ -92,23 +92,33 @@ namespace Host
             return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
         }
 
-        /// <summary>The active object at a path from a root ("Canvas/panel/btn"), or else the active object of that name.</summary>
+        /// <summary>The active object at a path from a root ("Canvas/panel/btn"), or else the active object whose path ends so. Where
+        /// siblings share a name, "name#2" is the second of them, as Show prints it.</summary>
         public static GameObject Find(string path)
         {
-            GameObject go = GameObject.Find(path);
-            if (go == null && path.Contains("/"))
+            GameObject go = path.Contains("#") ? null : GameObject.Find(path);
+            if (go == null && (path.Contains("/") || path.Contains("#")))
             {
-                string last = path.Substring(path.LastIndexOf('/') + 1);
                 go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                        .FirstOrDefault(g => g.name == last && PathOf(g).EndsWith(path));
+                        .FirstOrDefault(g => EndsAt(PathOf(g), path) || EndsAt(PathOf(g, false), path));
             }
             return go ?? throw new ArgumentException("no active object at " + path);
         }
 
-        static string PathOf(GameObject go)
+        static bool EndsAt(string full, string path) => full == path || full.EndsWith("/" + path);
+
+        /// <summary>The object's path from its root; with numbered, a name that its siblings share carries its place among them ("#2").</summary>
+        static string PathOf(GameObject go, bool numbered = true)
         {
-            string p = go.name;
-            for (Transform t = go.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
+            string p = null;
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                Transform[] namesakes = (t.parent != null ? Enumerable.Range(0, t.parent.childCount).Select(t.parent.GetChild)
+                                                          : UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null))
+                                        .Where(s => s.name == t.name).ToArray();
+                string name = numbered && namesakes.Length > 1 ? t.name + "#" + (Array.IndexOf(namesakes, t) + 1) : t.name;
+                p = p == null ? name : name + "/" + p;
+            }
             return p;
         }
 
@@ -156,7 +166,8 @@ namespace Host
             output.WriteLine("typed into " + PathOf(go));
         }
 
-        /// <summary>The active scene and the texts on screen, each with the path of its object.</summary>
+        /// <summary>The active scene and the texts on screen, each with the path of its object, and where each fighter (an object with a
+        /// Rigidbody), with its tag (Player or Enemy), stands on the ground (x, z).</summary>
         public void Show()
         {
             output.WriteLine("scene: " + SceneManager.GetActiveScene().name);
@@ -164,6 +175,8 @@ namespace Host
                 output.WriteLine("  " + PathOf(t.gameObject) + ": " + t.text);
             foreach (TMPro.TMP_Text t in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text)))
                 output.WriteLine("  " + PathOf(t.gameObject) + ": " + t.text);
+            foreach (Rigidbody body in UnityEngine.Object.FindObjectsOfType<Rigidbody>())
+                output.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0} ({1}) stands at x {2:F2}, z {3:F2}", PathOf(body.gameObject), body.tag, body.position.x, body.position.z));
         }
     }
 }

@@ -39,15 +39,15 @@ public class PveMapTest
             Assert.Single(Host.Servers.SmartFox.RequestsOf("gusc2z"));
             // The map's stages (types 1 and 3) in sequence, each with its quick entry and the count of enemies it still offers.
             string screen = run.Output.ToString();
-            foreach (string stage in new[] { "第一場館", "第二場館", "第三場館" }) Assert.Contains("Stage(Clone)/Text: " + stage, screen);
+            string[] stages = { "第一場館", "第二場館", "第三場館" };
+            for (int i = 0; i < stages.Length; i++) Assert.Contains("Stage(Clone)#" + (i + 1) + "/Text: " + stages[i], screen);
             Assert.Equal(new[] { "兩國", "神社", "練習" }, map.quicklyStage_Container.GetComponentsInChildren<Text>().Where(t => t.name == "txt_Name").Select(t => t.text));
             Assert.Equal(1, map.StageStarCount(10001));
             Assert.Equal(1, map.EnemyStarNum(10001));
 
             // The second stage's icon: the view moves to it and its levels open, with the warning that the stage before has
             // fewer than the two stars it needs.
-            map.stage_Content.GetChild(1).GetComponent<Button>().onClick.Invoke();
-            run.Run("wait 2");
+            run.Run("click Stage(Clone)#2", "wait 2");
             Assert.Equal(Text("name_stage_10002"), map.tx_StageName.text);
             Assert.True(map.panel_LevelSelector.gameObject.activeSelf);
             Assert.True(map.obj_Warning.activeSelf);

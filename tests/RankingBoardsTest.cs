@@ -83,7 +83,7 @@ public class RankingBoardsTest
             Assert.Equal(0.9f, info.Sld_OtherWater.value, 3);
 
             // The tab of rank 5 (tab k is rank k + 2) shows its requirements.
-            info.Panel_RankTab_Container.GetChild(3).Find("Button").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            run.Run("click RankTab(Clone)#4/Button");
             Assert.Equal(TableManager.ins().get_Rank_Data("5")["score"], score.Find("txt_TargetValue").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal(info.Panel_RankTab_Container.GetChild(3).Find("Button/Text").GetComponent<UnityEngine.UI.Text>().text, info.txt_OtherRankTitle.text);
             Assert.Empty(EngineLoop.Exceptions);

@@ -88,7 +88,7 @@ public class SettingsTest
             reels.GetChild(0).GetComponent<Button>().onClick.Invoke();
             Assert.Equal(Localization.ins().Get_Text("warn_yourlanguageis", "繁體中文"), WarningUI.Ins().tx_OnlyText.text);
             Assert.False(GameObject.Find(Setting + "panel_Language").GetComponent<LanguageUI>().panel_Check.activeSelf);
-            reels.GetChild(1).GetComponent<Button>().onClick.Invoke();
+            run.Run("click " + Setting + "panel_Language/ReelContainer/LanguageReel(Clone)#2");
             run.Run("click " + Setting + "panel_Language/panel_Check/btn_Confirm", "wait 5");
             Assert.Equal("InitScene", SceneManager.GetActiveScene().name);
             Assert.Equal("eng", OptionSetting.ins().LoadInGameSetting().Language);
