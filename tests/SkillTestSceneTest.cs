@@ -7,7 +7,8 @@ public class SkillTestSceneTest
     /// <summary>
     /// From the host's start with --skilltest: SkillLoader patches and reads the tables, the manager spawns the player and the enemy
     /// with its AI. The panel sets the force and the enemy's mass; Fight lets the player walk up to the enemy (tilt), the
-    /// counter-attack pushes the enemy back, and Reset puts both on their spawn points.
+    /// counter-attack pushes the enemy back, and Reset puts both on their spawn points. The enemy's mode and the view are chosen
+    /// by taps on their drop-downs' items: an active enemy walks in the next fight, and the top-down view puts up its walls.
     /// </summary>
     [Fact]
     public void CounterAttackPushesTheEnemyAndResetPutsBothBack()
@@ -34,6 +35,12 @@ public class SkillTestSceneTest
             Assert.True(Vector3.Distance(test.ePos[0].position, enemy.position) < 0.2f);
             Assert.False(player.GetComponent<PlayerMovement>().enabled);
             Assert.Contains("btn_Reset/tx_ResetNFight: Fight", run.Output.ToString());
+
+            run.Run("click Canvas_SkillTest/dropdownAP", "click Canvas_SkillTest/dropdownAP/Dropdown List/Item 1: Active",
+                    "click Canvas_SkillTest/dropdownView", "click Canvas_SkillTest/dropdownView/Dropdown List/Item 1: Top Down",
+                    "click Canvas_SkillTest/btn_Reset", "wait 1");
+            Assert.True(Vector3.Distance(test.ePos[0].position, enemy.position) > 1f);
+            Assert.True(Object.FindObjectOfType<SkillTestUI>().tdLimit.activeSelf);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

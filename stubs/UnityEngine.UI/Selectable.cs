@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.UI's controls: Selectable, Button, Toggle and ToggleGroup, Slider, InputField and Dropdown. Each keeps its
 // value and fires its event when the value changes (or, for a Button, when it is clicked while active and interactable, also under
-// its CanvasGroups). Nothing is drawn.
+// its CanvasGroups); a Dropdown opens its list of options on a tap, and a tap on an item chooses it. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -252,7 +252,7 @@ namespace UnityEngine.UI
         protected override void Show(string text) { if (m_TextComponent != null) m_TextComponent.text = text; }
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -272,6 +272,7 @@ namespace UnityEngine.UI
         [SerializeField] List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] int m_Value;
         [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
+        [NonSerialized] GameObject m_List;
 
         public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
         public Image captionImage { get { return m_CaptionImage; } set { m_CaptionImage = value; RefreshShownValue(); } }
@@ -302,5 +303,27 @@ namespace UnityEngine.UI
         public void AddOptions(List<string> options) { m_Options.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
         public void AddOptions(List<Sprite> options) { m_Options.AddRange(options.Select(o => new OptionData(o))); RefreshShownValue(); }
         public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
+
+        /// <summary>A tap opens the list under the drop-down ("Dropdown List"): an item per option ("Item i: text"), a Toggle on for the
+        /// chosen option, with its label ("Item Label"). A tap on an item sets the value and closes the list.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable() || m_List != null) return;
+            m_List = new GameObject("Dropdown List");
+            m_List.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                int index = i;
+                Toggle item = new GameObject("Item " + i + ": " + m_Options[i].text, typeof(Toggle)).GetComponent<Toggle>();
+                item.transform.SetParent(m_List.transform, false);
+                item.SetIsOnWithoutNotify(i == m_Value);
+                item.onValueChanged.AddListener(on => { value = index; Hide(); });
+                GameObject label = new GameObject("Item Label", typeof(Text));
+                label.transform.SetParent(item.transform, false);
+                label.GetComponent<Text>().text = m_Options[i].text;
+            }
+        }
+
+        public void Hide() { Destroy(m_List); m_List = null; }
     }
 }
