@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -148,8 +149,13 @@ public class VoteMenuTest
         {
             AndroidJavaObject.Calls.Clear();
             string name = TableManager.ins().get_Enemy(int.Parse(Centre()))["name"];
+            var log = new StringWriter();
+            TextWriter before = Debug.Output;
+            Debug.Output = log;
             run.Run("click " + Carousel + "btn_Share", "click " + Carousel + "btn_Download");
+            Debug.Output = before;
             string text = AndroidJavaObject.Calls.Single(c => c.Contains("putExtra") && c.Contains("下載連結"));
+            Assert.Contains("[Android] " + text, log.ToString());
             Assert.Contains("好友 " + name + " 發送", text);
             Assert.EndsWith("\n " + Host.Servers.Web.BaseUrl + "friendshare)", text);
             Assert.Equal("android.content.Intent.setType(text/plain)", AndroidJavaObject.Calls.Single(c => c.Contains("setType")));

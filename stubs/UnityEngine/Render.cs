@@ -304,11 +304,15 @@ namespace UnityEngine
 
     public class AndroidJavaObject : IDisposable
     {
-        /// <summary>Every call made through the Android bridge, as "Class.member(args)".</summary>
+        /// <summary>Every call made through the Android bridge, as "Class.member(args)"; each is also printed as it is made.</summary>
         public static readonly List<string> Calls = new List<string>();
         protected readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; Record("new", args); }
-        protected void Record(string member, object[] args) => Calls.Add(className + "." + member + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a?.ToString() ?? "null")) + ")");
+        protected void Record(string member, object[] args)
+        {
+            Calls.Add(className + "." + member + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a?.ToString() ?? "null")) + ")");
+            Debug.Log("[Android] " + Calls.Last());
+        }
         static T Answer<T>() => typeof(AndroidJavaObject).IsAssignableFrom(typeof(T)) ? (T)(object)new AndroidJavaObject(typeof(T).Name) : default(T);
         public void Call(string methodName, params object[] args) => Record(methodName, args);
         public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(); }
