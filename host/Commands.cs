@@ -50,6 +50,7 @@ namespace Host
                         EngineLoop.Step();
                         break;
                     case "show": Show(); break;
+                    case "push": Push(rest); break;
                     default: output.WriteLine("unknown command: " + words[0]); break;
                 }
             }
@@ -155,6 +156,9 @@ namespace Host
             field.onEndEdit.Invoke(field.text);
             output.WriteLine("typed into " + PathOf(go));
         }
+
+        /// <summary>Has the SmartFox stand-in the host runs send that server message, with its payload from the reply file's "pushes".</summary>
+        public void Push(string command) => output.WriteLine("pushed " + command + " to " + Servers.SmartFox.Push(command) + " sessions");
 
         /// <summary>The active scene and the texts on screen, each with the path of its object.</summary>
         public void Show()

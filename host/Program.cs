@@ -61,7 +61,7 @@ namespace Host
 
     public sealed class Options
     {
-        public bool Online, Arena, SkillTest, ServersRunning;
+        public bool Online, Arena, SkillTest, ServersRunning, NewAccount;
         /// <summary>The arena's game type (its launch argument -msfGameBattleType): 0 the PvP arena, 1 the ranked competition's.</summary>
         public int ArenaBattleType;
         public string DataPath = Path.Combine(Path.GetTempPath(), "sumo-host");
@@ -78,6 +78,7 @@ namespace Host
                     case "--arena-pvt": o.Arena = true; o.ArenaBattleType = 1; break;
                     case "--skilltest": o.SkillTest = true; break;
                     case "--servers-running": o.ServersRunning = true; break;
+                    case "--new-account": o.NewAccount = true; break;
                     case "--data": o.DataPath = args[++i]; break;
                     default: Console.Error.WriteLine("unknown option " + args[i]); break;
                 }

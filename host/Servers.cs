@@ -42,6 +42,7 @@ namespace Host
                 Web = WhenFree(() => WebApiServer.Start(new Uri(whoami).Port));
                 int sfsPort = root.GetProperty("SFS2XServer")[0].GetProperty("port").GetInt32();
                 if (options.Online) SmartFox = WhenFree(() => SmartFoxServer.Start(sfsPort));
+                if (options.Online && options.NewAccount) SmartFox.NewAccountsHaveRole = false;
             }
         }
 

@@ -52,8 +52,7 @@ public class ChatTest
             Assert.Equal(new[] { "2 New avatars in the mall." }, Loops());
 
             // The server's broadcast shows in a box at once in the town.
-            Host.Servers.SmartFox.Push("ssbz2c");
-            run.Run("wait 0.3");
+            run.Run("push ssbz2c", "wait 0.3");
             Assert.Equal("The server restarts in 10 minutes.", WarningUI.Ins().txt_BoxWarning.text);
             Assert.Empty(EngineLoop.Exceptions);
         }

@@ -14,9 +14,9 @@ public sealed class HostRun : IDisposable
     readonly string dataPath = Path.Combine(Path.GetTempPath(), "sumo-test-" + Guid.NewGuid().ToString("N"));
     readonly Host.Options options;
 
-    public HostRun(bool online = false, Action beforeStart = null, bool skillTest = false, bool arena = false)
+    public HostRun(bool online = false, Action beforeStart = null, bool skillTest = false, bool arena = false, bool newAccount = false)
     {
-        options = new Host.Options { Online = online, SkillTest = skillTest, Arena = arena, DataPath = dataPath };
+        options = new Host.Options { Online = online, SkillTest = skillTest, Arena = arena, NewAccount = newAccount, DataPath = dataPath };
         NewProcess();
         Host.Program.Start(options);
         beforeStart?.Invoke();

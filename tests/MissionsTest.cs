@@ -38,8 +38,7 @@ public class MissionsTest
             Assert.Equal(Text(WarningUI.WarningOption.Warn_Mission_NotReached), Warning);
 
             // The server's progress push reaches it: the town's marker lights, and the list lets it be claimed.
-            Host.Servers.SmartFox.Push("udqz2c");
-            run.Run("wait 0.2", "click " + Mission + "btn_Close", "wait 0.3");
+            run.Run("push udqz2c", "wait 0.2", "click " + Mission + "btn_Close", "wait 0.3");
             Assert.True(MenuUI.ins().panel_Town.img_CanReceive.gameObject.activeSelf);
             run.Run("click Canvas_Menu/panel_Town/btn_DailyMission", "wait 0.3");
             Assert.Equal("3 / 3", Row("dailymission_10002").txt_Progress.text);

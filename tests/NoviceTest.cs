@@ -98,7 +98,7 @@ public class NoviceTest
     [Fact]
     public void ANewWrestlersRealFightEndsTheTutorialInTheMenu()
     {
-        using (var run = new HostRun(online: true, beforeStart: () => Host.Servers.SmartFox.NewAccountsHaveRole = false))
+        using (var run = new HostRun(online: true, newAccount: true))
         {
             run.Run("type OptionSetting/Canvas/panel_CreateActor/ipt_Name Kaito", "click OptionSetting/Canvas/panel_CreateActor/btn_Confirm", "wait 0.2");
             ToTheTutorial(run);

@@ -39,7 +39,7 @@ public class OnlineSignInTest
     [Fact]
     public void ANewAccountCreatesItsRoleThenGoesToTheTown()
     {
-        using (var run = new HostRun(online: true, beforeStart: () => Host.Servers.SmartFox.NewAccountsHaveRole = false))
+        using (var run = new HostRun(online: true, newAccount: true))
         {
             OpenIdSetting login = OptionSetting.ins().openIdSetting;
             Assert.True(AssetLoader.ins().panel_CreateActor.gameObject.activeSelf);
