@@ -24,8 +24,8 @@ public class PvpTest
 
     /// <summary>
     /// Nobody else searches: the search gives up waiting, the arena lets the player go (TryToFightBot), and the bot fight of the
-    /// searched mode starts. The player tilts toward the bot until one leaves the ring; the result board opens and the result
-    /// goes to the web log.
+    /// searched mode starts. The player sends an emote and tilts toward the bot until one leaves the ring; the result board opens,
+    /// the result goes to the web log, and the board's button goes back to the menu.
     /// </summary>
     [Fact]
     public void WithNoOpponentThePlayerFightsTheBot()
@@ -38,6 +38,9 @@ public class PvpTest
             Assert.Equal(BattleState.PVPBot, OptionSetting.ins().battleState);
             Assert.Equal(BattleState.UNet, OptionSetting.ins().pvpbotBattleState);
             PlayerControl me = MSFPVPBotManager.ins().playerControl, bot = MSFPVPBotManager.ins().enemys[0].GetComponent<PlayerControl>();
+            // An emote from the emote panel shows over the player.
+            run.Run("click Canvas_Game/Panel_Fight/emotionUI/btn_Emotion", "click Canvas_Game/Panel_Fight/emotionUI/panel_emotion/btn_Emotion2");
+            Assert.True(me.effectPivots[1].Find("fx_emot_10002(Clone)").gameObject.activeSelf);
             // The camera looks along +z: tilting forward goes +z, sideways +x.
             Assert.True(EngineLoop.RunUntil(() =>
             {
@@ -51,6 +54,8 @@ public class PvpTest
             Assert.True(GameUI.ins().panel_ResultEx.gameObject.activeSelf);
             Assert.True(EngineLoop.RunUntil(() => Host.Servers.Web.Logs.Count == 1, 5f));
             Assert.Equal(loser == me ? 10003 : 10001, Host.Servers.Web.Logs[0].Winner);
+            run.Run("click Canvas_Game/panel_ResultEx/btn_Confirm", "wait 2");
+            Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -146,8 +146,20 @@ namespace Host
             fight.bIconObject = Resources.Load<GameObject>(Prefabs.SkillBIconPath);
             fight.battleNameUI = NamePlate(t, "battleNameUI");
             fight.PVTbattleNameUI = NamePlate(t, "PVTbattleNameUI");
-            fight.emotionUI = Add<EmotionUI>(t, "emotionUI", false);
+            fight.emotionUI = Emotion(t, "emotionUI");
             return fight;
+        }
+
+        /// <summary>The emotes (switched off until the fight shows them): the button that opens or shuts the panel of the four.</summary>
+        internal static EmotionUI Emotion(Transform parent, string name)
+        {
+            EmotionUI emotion = Add<EmotionUI>(parent, name, false);
+            emotion.btn_Emotion = Btn(emotion.transform, "btn_Emotion");
+            emotion.btn_Emotion.onClick.AddPersistentListener(emotion, "ActiveEmotion");
+            emotion.panel_emotion = Node(emotion.transform, "panel_emotion", false);
+            for (int i = 1; i <= 4; i++)
+                Btn(emotion.panel_emotion.transform, "btn_Emotion" + i).onClick.AddPersistentListener(emotion, "SendEmotion", i);
+            return emotion;
         }
 
         static BattleNameUI NamePlate(Transform parent, string name)
@@ -178,7 +190,8 @@ namespace Host
             return result;
         }
 
-        /// <summary>The vote edition's result board: each side (player, opponent) has its symbol, name, tally and share.</summary>
+        /// <summary>The vote edition's result board: each side (player, opponent) has its symbol, name, tally and share; Confirm goes
+        /// back to the menu.</summary>
         static ResultExUI ResultEx(Transform parent)
         {
             ResultExUI result = Add<ResultExUI>(parent, "panel_ResultEx", false);
@@ -199,6 +212,7 @@ namespace Host
             result.sliderPercent = Add<Slider>(bottom, "sliderPercent");
             result.txt_Votes = Sides(i => Tmp(bottom, "txt_Votes" + i));
             result.img_Percent = Sides(i => Add<Image>(bottom, "img_Percent" + i));
+            Btn(t, "btn_Confirm").onClick.AddPersistentListener(result, "Confirm");
             return result;
         }
 

@@ -85,8 +85,7 @@ namespace Host
             fight.bIconObject.SetActive(false);
             fight.PVPName = NameBanner(panel.transform, "PVPName");
             fight.PVTName = NameBanner(panel.transform, "PVTName");
-            fight.emotionUI = Add<EmotionUI>(panel.transform, "EmotionUI");
-            fight.emotionUI.gameObject.SetActive(false);
+            fight.emotionUI = BattleScene.Emotion(panel.transform, "EmotionUI");
 
             ui.panel_ResultEx = ResultBoard(t);
             return fight;
