@@ -59,6 +59,11 @@ public class FriendRowTest
             Assert.False(info.txt_Loading.gameObject.activeSelf);
             Transform model = info.ActorPos.GetChild(0);
             Assert.NotNull(model.Find("Bip01/Spine/Chest/Neck/Head").GetChild(0));
+
+            // Closed, the card gives back the friends.
+            run.Run("click Canvas_Menu/panel_CharInfo/btn_Close");
+            Assert.False(info.gameObject.activeSelf);
+            Assert.True(MenuUI.ins().panel_Social.gameObject.activeSelf);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

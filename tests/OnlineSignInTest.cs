@@ -32,6 +32,13 @@ public class OnlineSignInTest
             Assert.All(town.img_Exclamation, marker => Assert.True(marker.gameObject.activeSelf));
             Assert.True(town.img_CanReceive.gameObject.activeSelf);
             Assert.True(town.btn_RankDailyPay.gameObject.activeSelf);
+
+            // A tap on the energy shows its recovery time, another hides it.
+            UnityEngine.UI.Text recovery = MenuUI.ins().panel_Actor.tx_EnergyRecoverTime;
+            run.Run("click Canvas_Menu/panel_Actor/btn_Energy");
+            Assert.True(recovery.enabled);
+            run.Run("click Canvas_Menu/panel_Actor/btn_Energy");
+            Assert.False(recovery.enabled);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -35,6 +35,7 @@ public class RankRewardsTest
             // The daily pay of rank 3, then a second claim refused.
             run.Run("click Canvas_Menu/panel_Town/btn_RankDailyPay", "wait 0.3", "click Canvas_Menu/panel_Town/panel_RankDailyPay/btn_Receive", "wait 12");
             Assert.Equal(gold + 300, PlayerManager.ins().UserGold);
+            Assert.Equal(Util.NumberFractile(gold + 300), town.tx_Silver.text);
             Assert.False(town.btn_RankDailyPay.gameObject.activeSelf);
             run.Run("call TownUI.OpenRankDailyReceiveUI", "wait 0.3", "click Canvas_Menu/panel_Town/panel_RankDailyPay/btn_Receive", "wait 0.5");
             Assert.Equal(Localization.ins().Get_Text("warn_system_error"), WarningUI.Ins().tx_OnlyText.text);

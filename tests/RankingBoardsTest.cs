@@ -32,12 +32,16 @@ public class RankingBoardsTest
             Assert.Equal("81.82%", list.Find("TraditionalRanking001/txt_WinRate").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("Kotetsu", list.Find("TraditionalRanking002/txt_Name").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("2", MenuUI.ins().panel_PVP.panel_Tradition.panel_RankingUI.panel_MyBoard.transform.Find("txt_Ranking").GetComponent<UnityEngine.UI.Text>().text);
+
+            // The help button explains the board's fields.
+            run.Run("click Canvas_Menu/panel_PVP/panel_Tradition/panel_RankingUI/btn_Help");
+            Assert.Equal(Localization.ins().Get_Text("pvt_rankingfield_title"), MenuUI.ins().panel_PVP.panel_Tradition.panel_Dialog.txt_Title.text);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }
 
     /// <summary>The social panel's rank tab lists the server's rows by score with the player's own row; the win rate tab asks
-    /// again with its type and shows the player's recent rate.</summary>
+    /// again with its type and shows the player's recent rate; the list scrolls back to the top.</summary>
     [Fact]
     public void TheRankingBoardListsEachTabsRowsAndThePlayersOwn()
     {
@@ -60,6 +64,13 @@ public class RankingBoardsTest
             Assert.Equal("1", Text("scrollRanking/rankingContainer/RankingObject001/txt_Pos"));
             Assert.Equal("75.6098%", Text("scrollRanking/rankingContainer/RankingObject001/txt_Score"));
             Assert.Equal("70.0000%", Text("MyRanking/txt_Score"));
+
+            // Scrolled down the list, the back-to-top button brings it back.
+            Transform list = MenuUI.ins().panel_Social.panel_Rank.rankingContainer;
+            run.Run("drag " + Board + "scrollRanking 0 300", "wait 1");
+            Assert.True(list.localPosition.y > 100f);
+            run.Run("click " + Board + "btn_Back2Top", "wait 1");
+            Assert.Equal(0f, list.localPosition.y);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

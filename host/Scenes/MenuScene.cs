@@ -84,6 +84,12 @@ namespace Host
             actor.btn_RotateActor = rotate.gameObject;
             Button self = Btn(t, "btn_SelfInfo");
             self.onClick.AddPersistentListener(actor, "LoadSelfInfo");
+            // A tap on the energy shows or hides its recovery time, hidden at first.
+            Button energy = Btn(t, "btn_Energy");
+            energy.onClick.AddPersistentListener(actor, "DisplayRecoverTime");
+            actor.tx_EnergyCond = Add<Text>(energy.transform, "tx_EnergyCond");
+            actor.tx_EnergyRecoverTime = Add<Text>(energy.transform, "tx_EnergyRecoverTime");
+            actor.tx_EnergyRecoverTime.enabled = false;
             return actor;
         }
 
@@ -134,6 +140,8 @@ namespace Host
             town.panel_RankChestReward = Add<RankChestRewardUI>(t, "panel_RankChestReward", false);
             Btn(town.panel_RankChestReward.transform, "btn_Receive").onClick.AddPersistentListener(town.panel_RankChestReward, "Receive");
             town.panel_RankDailyPay = Add<RankDailyPayUI>(t, "panel_RankDailyPay", false);
+            // The pay counts up on the gold panel's counter, which stays while the pop-up closes.
+            town.panel_RankDailyPay.updateFund = Add<UpdateFund>(town.panel_Gold.transform, "updateFund");
             return town;
         }
 
@@ -416,6 +424,7 @@ namespace Host
             ranking.panel_MyBoard = UnityEngine.Object.Instantiate(ranking.prefab_TraditionalRanking, t, false).GetComponent<TraditionalRankingObject>();
             ranking.panel_MyBoard.name = "panel_MyBoard";
             ranking.txt_Information = Tmp(t, "txt_Information");
+            Btn(t, "btn_Help").onClick.AddPersistentListener(ranking, "OpenFieldExplanation");
             return ranking;
         }
 
@@ -648,7 +657,12 @@ namespace Host
                 Btn(board.tabContainer, "tab_" + tab).onClick.AddPersistentListener(board, "ChangeTab", (int)tab);
             board.scrollRanking = Add<ScrollRect>(t, "scrollRanking");
             board.rankingContainer = Node(board.scrollRanking.transform, "rankingContainer").transform;
+            // The rows' container grows with its rows and is the content the list scrolls.
+            board.rankingContainer.gameObject.AddComponent<VerticalLayoutGroup>();
+            board.rankingContainer.gameObject.AddComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.PreferredSize;
+            board.scrollRanking.content = (RectTransform)board.rankingContainer;
             board.prefab_Ranking = Asset("RankingObject", () => Add<RankingObject>(null, "RankingObject").gameObject);
+            Btn(t, "btn_Back2Top").onClick.AddPersistentListener(board, "Back2Top");
             return board;
         }
 
