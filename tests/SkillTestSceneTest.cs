@@ -7,7 +7,8 @@ public class SkillTestSceneTest
     /// <summary>
     /// From the host's start with --skilltest: SkillLoader patches and reads the tables, the manager spawns the player and the enemy
     /// with its AI. The panel sets the force and the enemy's mass; Fight lets the player walk up to the enemy (tilt), the
-    /// counter-attack pushes the enemy back, and Reset puts both on their spawn points.
+    /// counter-attack pushes the enemy back, and Reset puts both on their spawn points. Active and pushed harder, the enemy leaves the
+    /// ring and its round ends.
     /// </summary>
     [Fact]
     public void CounterAttackPushesTheEnemyAndResetPutsBothBack()
@@ -34,6 +35,12 @@ public class SkillTestSceneTest
             Assert.True(Vector3.Distance(test.ePos[0].position, enemy.position) < 0.2f);
             Assert.False(player.GetComponent<PlayerMovement>().enabled);
             Assert.Contains("btn_Reset/tx_ResetNFight: Fight", run.Output.ToString());
+
+            // The enemy, active, pushed out of the ring: its round ends.
+            GameObject.Find("Canvas_SkillTest").GetComponent<SkillTestUI>().dropdownAP.value = 1;
+            run.Run("type Canvas_SkillTest/input_ForceValue 30", "type Canvas_SkillTest/input_MassValue 0.5", "click Canvas_SkillTest/btn_Reset", "tilt 0 1 -1", "wait 0.5", "tilt 0 0 -1",
+                    "click Canvas_SkillTest/btn_Skill", "wait 3");
+            Assert.Equal(2, enemy.GetComponent<PlayerControl>().anim.anim.GetInteger("Result"));
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

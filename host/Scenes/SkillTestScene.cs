@@ -8,9 +8,9 @@ namespace Host
     /// <summary>
     /// The scene "SkillTest" (build index 7), which runs on its own. As the editor scene held it: the boot objects under
     /// "OptionSetting" as InitScene holds them, with SkillLoader patching in place of CheckUpdate and the fights' battle state (PVE,
-    /// which the enemy's ActorAI reads) set on OptionSetting; the ring, the fight's canvas and pools as the battle scene holds them; the
-    /// camera rig that follows the fighters; SkillTestManager, switched off until the patch is done, with the fighter prefab and the
-    /// spawn points; and the test panel (SkillTestUI): the force and mass sliders with their input fields, the enemy's mode and the
+    /// which the enemy's ActorAI reads) set on OptionSetting; the ring, the fight's canvas and pools as the battle scene holds them, and
+    /// its BattleSetup (switched off) for the fight's state; the camera rig that follows the fighters; SkillTestManager, switched off
+    /// until the patch is done, with the fighter prefab and the spawn points; and the test panel (SkillTestUI): the force and mass sliders with their input fields, the enemy's mode and the
     /// view dropdowns, Fight/Reset and the counter-attack button.
     /// </summary>
     public static class SkillTestScene
@@ -32,6 +32,11 @@ namespace Host
             BattleScene.Ring(out playerPos, out enemyPos);
             TMP_Text time;
             BattleScene.Canvas(out time);
+
+            // The fight's state (BattleSetup.GameState), switched off: its start would set up the battle scene's own fight.
+            BattleSetup setup = Add<BattleSetup>(null, "BattleSetup");
+            setup.enabled = false;
+            SceneWiring.LeaveEmpty(setup, "gameManagerAdv", "msfPVPBotManager", "camController");
 
             SkillTestManager manager = Add<SkillTestManager>(null, "SkillTestManager", false);
             manager.camControl = CameraRig();

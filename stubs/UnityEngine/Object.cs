@@ -67,9 +67,11 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, true, position, rotation);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, position, rotation);
 
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
+        /// <summary>An enabled one first; else, as the engine finds it too, a switched-off component of an active object.</summary>
+        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault() ?? FindObjectsOfType(type, true).FirstOrDefault();
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static Object[] FindObjectsOfType(Type type)
+        public static Object[] FindObjectsOfType(Type type) => FindObjectsOfType(type, false);
+        static Object[] FindObjectsOfType(Type type, bool disabledToo)
         {
             var found = new List<Object>();
             foreach (GameObject go in EngineLoop.SceneObjects())
@@ -77,7 +79,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 if (type.IsAssignableFrom(typeof(GameObject))) { found.Add(go); continue; }
                 foreach (Component c in go.components)
-                    if (type.IsInstanceOfType(c) && !c.destroyed && (!(c is Behaviour b) || b.enabled)) found.Add(c);
+                    if (type.IsInstanceOfType(c) && !c.destroyed && (disabledToo || !(c is Behaviour b) || b.enabled)) found.Add(c);
             }
             return found.ToArray();
         }
