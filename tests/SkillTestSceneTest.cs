@@ -8,7 +8,7 @@ public class SkillTestSceneTest
     /// From the host's start with --skilltest: SkillLoader patches and reads the tables, the manager spawns the player and the enemy
     /// with its AI. The panel sets the force and the enemy's mass; Fight lets the player walk up to the enemy (tilt), the
     /// counter-attack pushes the enemy back, and Reset puts both on their spawn points. Active and pushed harder, the enemy leaves the
-    /// ring and its round ends.
+    /// ring and its round ends; a damage pop-up goes back to its pool.
     /// </summary>
     [Fact]
     public void CounterAttackPushesTheEnemyAndResetPutsBothBack()
@@ -41,6 +41,10 @@ public class SkillTestSceneTest
             run.Run("type Canvas_SkillTest/input_ForceValue 30", "type Canvas_SkillTest/input_MassValue 0.5", "click Canvas_SkillTest/btn_Reset", "tilt 0 1 -1", "wait 0.5", "tilt 0 0 -1",
                     "click Canvas_SkillTest/btn_Skill", "wait 3");
             Assert.Equal(2, enemy.GetComponent<PlayerControl>().anim.anim.GetInteger("Result"));
+
+            // A damage pop-up goes back to its pool as its clip ends.
+            run.Run("call PopUpState.PopUpValue -5 0 Normal", "wait 1.5");
+            Assert.Equal(0, PathologicalGames.PoolManager.Pools["PopUpText"].Count);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -160,12 +160,15 @@ namespace Host
             return go;
         }
 
-        /// <summary>The floating text of the "PopUpText" pool (FloatingTextController).</summary>
+        /// <summary>The floating text of the "PopUpText" pool (FloatingTextController), whose clip ends by sending it back to the pool
+        /// (FloatingText.RecycleFloatingText).</summary>
         static GameObject PopUpText()
         {
             var go = new GameObject("PopUpText");
             FloatingText text = go.AddComponent<FloatingText>();
             text.animator = go.AddComponent<Animator>();
+            text.animator.runtimeAnimatorController = new RuntimeAnimatorController { name = "PopUpText" };
+            text.animator.runtimeAnimatorController.events.Add(new AnimationEvent { stateName = "Idle", time = 1f, functionName = "RecycleFloatingText" });
             return go;
         }
 

@@ -204,8 +204,8 @@ namespace UnityEngine
         public bool IsTag(string tag) => false;
     }
 
-    /// <summary>Keeps its parameters and the state last played (Play/CrossFade or a trigger set); no animation is played, but the
-    /// controller's events of the state entered are called on time.</summary>
+    /// <summary>Keeps its parameters and the state last played (Play/CrossFade or a trigger set; its default state "Idle" when it is
+    /// enabled); no animation is played, but the controller's events of the state entered are called on time.</summary>
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -239,6 +239,7 @@ namespace UnityEngine
         public void CrossFade(string stateName, float transitionDuration, int layer) => Enter(stateName);
         public void CrossFadeInFixedTime(string stateName, float transitionDuration) => Enter(stateName);
         public void Rebind() { parameters.Clear(); state = "Idle"; }
+        void OnEnable() => Enter("Idle");
         public void Update(float deltaTime) { }
         void Enter(string s)
         {
