@@ -12,7 +12,7 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>The standard-input commands that stand in for the touch screen:
-    /// call &lt;Type&gt;.&lt;Method&gt; [args], click &lt;path&gt;, drag &lt;path&gt; &lt;dx&gt; &lt;dy&gt;, type &lt;path&gt; &lt;text&gt;, tilt &lt;x&gt; &lt;y&gt; &lt;z&gt;, wait &lt;seconds&gt;, show, quit.</summary>
+    /// call &lt;Type&gt;.&lt;Method&gt; [args], click &lt;path&gt;, drag &lt;path&gt; &lt;dx&gt; &lt;dy&gt;, type &lt;path&gt; &lt;text&gt;, tilt &lt;x&gt; &lt;y&gt; &lt;z&gt;, wait &lt;seconds&gt;, show, push &lt;command&gt;, quit.</summary>
     public sealed class Commands
     {
         readonly TextWriter output;
