@@ -50,6 +50,7 @@ namespace Host
                         EngineLoop.Step();
                         break;
                     case "show": Show(); break;
+                    case "opponent": output.WriteLine(Opponent.Join(rest)); break;
                     default: output.WriteLine("unknown command: " + words[0]); break;
                 }
             }

@@ -1,6 +1,4 @@
-using System.Linq;
 using Barebones.MasterServer;
-using Barebones.Networking;
 using UnityEngine;
 using Xunit;
 
@@ -56,9 +54,8 @@ public class PvpTest
     }
 
     /// <summary>
-    /// A second player, who chose 10003 against 10001, joins the arena as another device would: it signs in with the master,
-    /// gets a place in the room and joins it over UNet, then its game sends its fighter and, once the pair is placed, tells the
-    /// point it sees the opponent. The arena pairs the two and runs the match to one winner.
+    /// A second player, who chose 10003 against 10001, joins the arena from another device (the host's opponent command). The
+    /// arena pairs the two and runs the match to one winner.
     /// </summary>
     [Fact]
     public void TwoPlayersWhoChoseEachOtherFightToOneWinner()
@@ -66,26 +63,8 @@ public class PvpTest
         using (var run = new HostRun(arena: true))
         {
             ToOpponents(run);
-            run.Run(Fight);
-
-            var other = new MsfClient(new ClientSocket());
-            other.Connection.Connect(Host.Servers.PvpMasterIp, Host.Servers.PvpMasterPort);
-            Assert.True(EngineLoop.RunUntil(() => other.Connection.IsConnected, 2f));
-            other.Auth.LogInAsGuest((account, error) => { });
-            GameInfoPacket game = null;
-            Assert.True(EngineLoop.RunUntil(() => other.Auth.IsLoggedIn, 2f));
-            other.Matchmaker.FindGames(games => game = games.Single());
-            Assert.True(EngineLoop.RunUntil(() => game != null, 2f));
-            IClientSocket socket = other.Rooms.GetAccess(game.Id, (access, error) => { });
-            Assert.True(EngineLoop.RunUntil(() => socket.IsConnected && MSFServerManager.ins().netPlayers.Count == 2, 5f));
-
+            run.Run(Fight, "opponent 10003 10001");
             NetPlayerController me = MSFServerManager.ins().netPlayers[0], second = MSFServerManager.ins().netPlayers[1];
-            var enemy = TableManager.ins().get_Enemy(10003);
-            second.m_Setup.CmdSetup(10003, "", 0, 0, Enumerable.Range(1, 5).Select(i => enemy["s_id_" + i]).ToArray(),
-                Enumerable.Range(1, 5).Select(i => int.Parse(enemy["s_" + i + "_lv"])).ToArray());
-            second.CmdSetPlayerInfo(enemy["name"], 2, 0, 10003, 10001);
-            Assert.True(EngineLoop.RunUntil(() => second.pointId >= 0, 5f));
-            second.TalkToPoint();
 
             Assert.True(EngineLoop.RunUntil(() =>
             {

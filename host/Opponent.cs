@@ -1,0 +1,48 @@
+// Stand-in for a second phone running the vote edition, whose player chose a politician against another and pressed Fight while
+// the host's player searches (--arena): its game signs in with the PvP master as a guest, finds the arena's game, gets access to
+// the room and joins it over UNet; its fighter then sends what NetPlayerSetup.SendSetup and NetPlayerController.Start send (the
+// politician and the skills of its enemy-table row), and once the pair is placed tells its point it sees the opponent, as
+// MSFServerManager.AddClientPlayer has the local player do. Its player gives no input: its fighter stands at its start position.
+using System;
+using System.Linq;
+using Barebones.MasterServer;
+using Barebones.Networking;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Opponent
+    {
+        /// <summary>The command "opponent &lt;politician&gt; &lt;against&gt;": runs frames until the other device has joined the
+        /// arena, sent its fighter and been placed with its opponent.</summary>
+        public static string Join(string args)
+        {
+            int[] ids = args.Split(' ').Select(int.Parse).ToArray();
+            int politician = ids[0], against = ids[1];
+            var client = new MsfClient(new ClientSocket());
+            client.Connection.Connect(Servers.PvpMasterIp, Servers.PvpMasterPort);
+            Until(() => client.Connection.IsConnected, "connected to the master");
+            client.Auth.LogInAsGuest((account, error) => { });
+            Until(() => client.Auth.IsLoggedIn, "signed in");
+            GameInfoPacket game = null;
+            client.Matchmaker.FindGames(games => game = games.FirstOrDefault());
+            Until(() => game != null, "found the arena's game");
+            client.Rooms.GetAccess(game.Id, (access, error) => { });
+            NetPlayerController fighter = null;
+            Until(() => (fighter = MSFServerManager.ins().netPlayers.FirstOrDefault(p => p.msfPlayer.Username == client.Auth.AccountInfo.Username)) != null, "joined the room");
+
+            var enemy = TableManager.ins().get_Enemy(politician);
+            fighter.m_Setup.CmdSetup(politician, "", 0, 0, Enumerable.Range(1, 5).Select(i => enemy["s_id_" + i]).ToArray(),
+                Enumerable.Range(1, 5).Select(i => int.Parse(enemy["s_" + i + "_lv"])).ToArray());
+            fighter.CmdSetPlayerInfo(enemy["name"], 2, 0, politician, against);
+            Until(() => fighter.pointId >= 0, "been paired");
+            fighter.TalkToPoint();
+            return "opponent " + politician + " against " + against + " joined point " + fighter.pointId;
+        }
+
+        static void Until(Func<bool> done, string what)
+        {
+            if (!EngineLoop.RunUntil(done, 5f)) throw new TimeoutException("the opponent has not " + what);
+        }
+    }
+}
