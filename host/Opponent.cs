@@ -2,9 +2,12 @@
 // the host's player searches (--arena): its game signs in with the PvP master as a guest, finds the arena's game, gets access to
 // the room and joins it over UNet; its fighter then sends what NetPlayerSetup.SendSetup and NetPlayerController.Start send (the
 // politician and the skills of its enemy-table row), and once the pair is placed tells its point it sees the opponent, as
-// MSFServerManager.AddClientPlayer has the local player do. Its player gives no input: its fighter stands at its start position.
+// MSFServerManager.AddClientPlayer has the local player do. Its player gives no input: the fighter stands where it is put and
+// pushed, and the phone reports where that is every 0.12 s, as NetPlayerMovement.FixedUpdate does for the phone's own fighter.
 using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using Barebones.MasterServer;
 using Barebones.Networking;
 using UnityEngine;
@@ -37,7 +40,18 @@ namespace Host
             fighter.CmdSetPlayerInfo(enemy["name"], 2, 0, politician, against);
             Until(() => fighter.pointId >= 0, "been paired");
             fighter.TalkToPoint();
+            fighter.StartCoroutine(ReportPosition(fighter.movement));
             return "opponent " + politician + " against " + against + " joined point " + fighter.pointId;
+        }
+
+        static IEnumerator ReportPosition(NetPlayerMovement movement)
+        {
+            MethodInfo sync = typeof(NetPlayerMovement).GetMethod("CmdSync", BindingFlags.Instance | BindingFlags.NonPublic);
+            while (true)
+            {
+                yield return new WaitForSeconds(0.12f);
+                sync.Invoke(movement, new object[] { movement.transform.localPosition, movement.transform.localRotation });
+            }
         }
 
         static void Until(Func<bool> done, string what)

@@ -66,6 +66,8 @@ public class PvpTest
             run.Run(Fight, "opponent 10003 10001");
             NetPlayerController me = MSFServerManager.ins().netPlayers[0], second = MSFServerManager.ins().netPlayers[1];
 
+            // The player moves once the round plays (before it, a push out of the ring would end the match before any blow).
+            Assert.True(EngineLoop.RunUntil(() => BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_PLAYING, 15f));
             Assert.True(EngineLoop.RunUntil(() =>
             {
                 Vector3 way = (second.transform.position - me.transform.position).normalized;
