@@ -12,7 +12,7 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>The standard-input commands that stand in for the touch screen:
-    /// call &lt;Type&gt;.&lt;Method&gt; [args], click &lt;path&gt;, drag &lt;path&gt; &lt;dx&gt; &lt;dy&gt;, type &lt;path&gt; &lt;text&gt;, tilt &lt;x&gt; &lt;y&gt; &lt;z&gt;, wait &lt;seconds&gt;, show, push &lt;command&gt;, quit.</summary>
+    /// call &lt;Type&gt;.&lt;Method&gt; [args], click &lt;path&gt;, drag &lt;path&gt; &lt;dx&gt; &lt;dy&gt;, type &lt;path&gt; &lt;text&gt;, tilt &lt;x&gt; &lt;y&gt; &lt;z&gt;, wait &lt;seconds&gt;, show, push &lt;command&gt;, opponent &lt;politician&gt; &lt;against&gt;, quit.</summary>
     public sealed class Commands
     {
         readonly TextWriter output;
@@ -51,6 +51,7 @@ namespace Host
                         break;
                     case "show": Show(); break;
                     case "push": Push(rest); break;
+                    case "opponent": output.WriteLine(Opponent.Join(rest)); break;
                     default: output.WriteLine("unknown command: " + words[0]); break;
                 }
             }
