@@ -60,7 +60,7 @@ public class PvpTest
 
     /// <summary>
     /// A second player, who chose 10003 against 10001, joins the arena from another device (the host's opponent command). The
-    /// arena pairs the two and runs the match to one winner.
+    /// arena pairs the two and runs the match to one winner; the result board's button goes back to the menu.
     /// </summary>
     [Fact]
     public void TwoPlayersWhoChoseEachOtherFightToOneWinner()
@@ -90,6 +90,10 @@ public class PvpTest
             Assert.Equal(me.hpNRage.ragePoint, hud.localRage.value);
             Assert.Single(Host.Servers.Web.Logs);
             Assert.Equal(10001, Host.Servers.Web.Logs[0].Winner);
+
+            // Back to the menu once the arena has closed the round (in this one process the client's fighters are the arena's).
+            run.Run("wait 8", "click Canvas_Game/panel_ResultEx/btn_Confirm", "wait 5");
+            Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -103,7 +103,8 @@ namespace Host
             return banner;
         }
 
-        /// <summary>The result board: the two sides (player 0, opponent 1) with their symbols, names, wins and vote shares.</summary>
+        /// <summary>The result board: the two sides (player 0, opponent 1) with their symbols, names, wins and vote shares, and the
+        /// button back to the menu.</summary>
         static ResultExUI ResultBoard(Transform parent)
         {
             ResultExUI board = Add<ResultExUI>(parent, "panel_ResultEx");
@@ -116,6 +117,7 @@ namespace Host
             board.txt_Content = new[] { Tmp(t, "txt_Content_0"), Tmp(t, "txt_Content_1") };
             board.txt_Votes = new[] { Tmp(t, "txt_Votes_0"), Tmp(t, "txt_Votes_1") };
             board.img_Percent = new[] { Add<Image>(t, "img_Percent_0"), Add<Image>(t, "img_Percent_1") };
+            InitScene.Btn(t, "btn_Confirm").onClick.AddPersistentListener(board, "Confirm");
             board.gameObject.SetActive(false);
             return board;
         }
