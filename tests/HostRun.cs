@@ -34,9 +34,10 @@ public sealed class HostRun : IDisposable
     }
 
     /// <summary>The state a new process starts with, which earlier tests in this one changed: the language before the saved setting
-    /// is read, and no login server listed yet.</summary>
+    /// is read, no login server listed yet, and the random numbers from their start.</summary>
     public static void NewProcess()
     {
+        UnityEngine.Random.InitState(1);
         Localization.ins().LanguageSetting = "zho";
         typeof(LoginServerManager).GetField("pIns", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }

@@ -4,7 +4,8 @@
 // queued events to the listeners on the caller's thread, in the order they arrived.
 // The server acknowledges each request after its replies. While requests are unacknowledged,
 // ProcessEvents first waits for them, up to ReplyWaitMilliseconds (0 = never wait), so that a reply to a
-// request sent in one frame is dispatched by the next ProcessEvents, whatever the host's frame rate.
+// request sent in one frame is dispatched by the next ProcessEvents, whatever the host's frame rate; so does it
+// for what the server has already sent unasked (a push), until the reader has queued it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,6 +37,7 @@ namespace Sfs2X
             public NetworkStream Stream;
             public readonly object SendLock = new object();
             public int Pending;
+            public bool Reading;
             public bool Closed;
             public bool Manual;
         }
@@ -161,7 +163,7 @@ namespace Sfs2X
                 if (ReplyWaitMilliseconds > 0 && link != null)
                 {
                     DateTime until = DateTime.UtcNow.AddMilliseconds(ReplyWaitMilliseconds);
-                    while (link.Pending > 0 && !link.Closed)
+                    while (!link.Closed && (link.Pending > 0 || link.Reading || link.Client.Available > 0))
                     {
                         int left = (int)(until - DateTime.UtcNow).TotalMilliseconds;
                         if (left <= 0)
@@ -196,9 +198,12 @@ namespace Sfs2X
             {
                 while (true)
                 {
+                    l.Client.Client.Poll(-1, SelectMode.SelectRead);
+                    lock (gate) l.Reading = true;
                     ISFSObject m = SFSPacket.Read(l.Stream);
                     if (m == null) break;
                     Receive(l, m);
+                    lock (gate) { l.Reading = false; Monitor.PulseAll(gate); }
                 }
             }
             catch (Exception e)
