@@ -34,10 +34,11 @@ public sealed class HostRun : IDisposable
     }
 
     /// <summary>The state a new process starts with, which earlier tests in this one changed: the language before the saved setting
-    /// is read, no login server listed yet, and the random numbers from their start.</summary>
+    /// is read, no login server listed yet, the random numbers from their start, and the accelerometer not yet calibrated.</summary>
     public static void NewProcess()
     {
         UnityEngine.Random.InitState(1);
+        typeof(GameBattleController).GetField("calibrationQuaternion", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Quaternion.identity);
         Localization.ins().LanguageSetting = "zho";
         typeof(LoginServerManager).GetField("pIns", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
