@@ -101,22 +101,26 @@ namespace Host
             GameObject go = path.Contains("#") ? null : GameObject.Find(path);
             if (go == null && (path.Contains("/") || path.Contains("#")))
             {
+                Transform[] roots = Roots();
                 go = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                        .FirstOrDefault(g => EndsAt(PathOf(g), path) || EndsAt(PathOf(g, false), path));
+                        .FirstOrDefault(g => EndsAt(PathOf(g, roots), path) || EndsAt(PathOf(g, roots, false), path));
             }
             return go ?? throw new ArgumentException("no active object at " + path);
         }
 
         static bool EndsAt(string full, string path) => full == path || full.EndsWith("/" + path);
 
-        /// <summary>The object's path from its root; with numbered, a name that its siblings share carries its place among them ("#2").</summary>
-        static string PathOf(GameObject go, bool numbered = true)
+        /// <summary>The active root objects, the siblings of a root in its path.</summary>
+        static Transform[] Roots() => UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null).ToArray();
+
+        /// <summary>The object's path from its root; with numbered, a name that its siblings (for a root, the other roots) share carries
+        /// its place among them ("#2").</summary>
+        static string PathOf(GameObject go, Transform[] roots = null, bool numbered = true)
         {
             string p = null;
             for (Transform t = go.transform; t != null; t = t.parent)
             {
-                Transform[] namesakes = (t.parent != null ? Enumerable.Range(0, t.parent.childCount).Select(t.parent.GetChild)
-                                                          : UnityEngine.Object.FindObjectsOfType<Transform>().Where(r => r.parent == null))
+                Transform[] namesakes = (t.parent != null ? Enumerable.Range(0, t.parent.childCount).Select(t.parent.GetChild) : roots ?? Roots())
                                         .Where(s => s.name == t.name).ToArray();
                 string name = numbered && namesakes.Length > 1 ? t.name + "#" + (Array.IndexOf(namesakes, t) + 1) : t.name;
                 p = p == null ? name : name + "/" + p;
@@ -176,12 +180,13 @@ namespace Host
         public void Show()
         {
             output.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+            Transform[] roots = Roots();
             foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
-                output.WriteLine("  " + PathOf(t.gameObject) + ": " + t.text);
+                output.WriteLine("  " + PathOf(t.gameObject, roots) + ": " + t.text);
             foreach (TMPro.TMP_Text t in UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text)))
-                output.WriteLine("  " + PathOf(t.gameObject) + ": " + t.text);
+                output.WriteLine("  " + PathOf(t.gameObject, roots) + ": " + t.text);
             foreach (Rigidbody body in UnityEngine.Object.FindObjectsOfType<Rigidbody>())
-                output.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0} ({1}) stands at x {2:F2}, z {3:F2}", PathOf(body.gameObject), body.tag, body.position.x, body.position.z));
+                output.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0} ({1}) stands at x {2:F2}, z {3:F2}", PathOf(body.gameObject, roots), body.tag, body.position.x, body.position.z));
         }
     }
 }
