@@ -1,5 +1,5 @@
-// Stand-in for a second phone running the vote edition, whose player chose a politician against another and pressed Fight while
-// the host's player searches (--arena): its game signs in with the PvP master as a guest, finds the arena's game, gets access to
+// Stand-in for a second phone running the vote edition, whose player chose a politician against another and pressed Fight, before
+// or while the host's player searches (--arena): its game signs in with the PvP master as a guest, finds the arena's game, gets access to
 // the room and joins it over UNet; its fighter then sends what NetPlayerSetup.SendSetup and NetPlayerController.Start send (the
 // politician and the skills of its enemy-table row), and once the pair is placed tells its point it sees the opponent, as
 // MSFServerManager.AddClientPlayer has the local player do. Its player gives no input: the fighter stands where it is put and
@@ -17,7 +17,8 @@ namespace Host
     public static class Opponent
     {
         /// <summary>The command "opponent &lt;politician&gt; &lt;against&gt;": runs frames until the other device has joined the
-        /// arena, sent its fighter and been placed with its opponent.</summary>
+        /// arena, sent its fighter and been placed with its opponent (or for 5 s, when nobody it can be paired with waits; it is
+        /// placed when one comes).</summary>
         public static string Join(string args)
         {
             int[] ids = args.Split(' ').Select(int.Parse).ToArray();
@@ -38,14 +39,16 @@ namespace Host
             fighter.m_Setup.CmdSetup(politician, "", 0, 0, Enumerable.Range(1, 5).Select(i => enemy["s_id_" + i]).ToArray(),
                 Enumerable.Range(1, 5).Select(i => int.Parse(enemy["s_" + i + "_lv"])).ToArray());
             fighter.CmdSetPlayerInfo(enemy["name"], 2, 0, politician, against);
-            Until(() => fighter.pointId >= 0, "been paired");
-            fighter.TalkToPoint();
-            fighter.StartCoroutine(ReportPosition(fighter.movement));
-            return "opponent " + politician + " against " + against + " joined point " + fighter.pointId;
+            fighter.StartCoroutine(Play(fighter));
+            EngineLoop.RunUntil(() => fighter.pointId >= 0, 5f);
+            return "opponent " + politician + " against " + against + (fighter.pointId >= 0 ? " joined point " + fighter.pointId : " waits for a match");
         }
 
-        static IEnumerator ReportPosition(NetPlayerMovement movement)
+        static IEnumerator Play(NetPlayerController fighter)
         {
+            yield return new WaitUntil(() => fighter.pointId >= 0);
+            fighter.TalkToPoint();
+            NetPlayerMovement movement = fighter.movement;
             MethodInfo sync = typeof(NetPlayerMovement).GetMethod("CmdSync", BindingFlags.Instance | BindingFlags.NonPublic);
             while (true)
             {

@@ -565,7 +565,7 @@ public class SpawnArena : MonoBehaviour
                 }
 
             }
-            if (i == politiciansWaiting[i].Count - 1)
+            if (i == politiciansWaiting.Count - 1)
             {
                 return false;
             }

@@ -60,7 +60,8 @@ public class PvpTest
 
     /// <summary>
     /// A second player, who chose 10003 against 10001, joins the arena from another device (the host's opponent command). The
-    /// arena pairs the two and runs the match to one winner; the result board's button goes back to the menu.
+    /// arena pairs the two and runs the match to one winner; the result board's button, pressed at once, goes back to the menu,
+    /// and a second match in the same run is paired and logged the same way.
     /// </summary>
     [Fact]
     public void TwoPlayersWhoChoseEachOtherFightToOneWinner()
@@ -68,32 +69,56 @@ public class PvpTest
         using (var run = new HostRun(arena: true))
         {
             ToOpponents(run);
-            run.Run(Fight, "opponent 10003 10001");
-            NetPlayerController me = MSFServerManager.ins().netPlayers[0], second = MSFServerManager.ins().netPlayers[1];
-
-            // The player moves once the round plays (before it, a push out of the ring would end the match before any blow).
-            Assert.True(EngineLoop.RunUntil(() => BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_PLAYING, 15f));
-            Assert.True(EngineLoop.RunUntil(() =>
+            for (int match = 1; match <= 2; match++)
             {
-                Vector3 way = (second.transform.position - me.transform.position).normalized;
-                Input.acceleration = new Vector3(way.x, way.z, -1f);
-                return BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_END;
-            }, 90f));
-            Assert.True(GameUI.ins().panel_ResultEx.gameObject.activeSelf);
-            // The local player pushed the other out of the ring (only the local client's fighter attacks in this process); the
-            // HUD showed the blows he took and the rage the local player gathered.
-            Assert.Equal(1, me.anim.animator.GetInteger("Result"));
-            Assert.Equal(2, second.anim.animator.GetInteger("Result"));
-            HUDUI hud = GameUI.ins().Panel_HUD;
-            Assert.True(second.hpNRage.health < second.hpNRage.maxHealth);
-            Assert.Equal(second.hpNRage.health, hud.targetHp.value);
-            Assert.Equal(me.hpNRage.ragePoint, hud.localRage.value);
-            Assert.Single(Host.Servers.Web.Logs);
-            Assert.Equal(10001, Host.Servers.Web.Logs[0].Winner);
+                // The phone is held level until the round plays.
+                run.Run("tilt 0 0 -1", Fight, "opponent 10003 10001");
+                NetPlayerController me = MSFServerManager.ins().localPlayer, second = me.target;
 
-            // Back to the menu once the arena has closed the round (in this one process the client's fighters are the arena's).
-            run.Run("wait 8", "click Canvas_Game/panel_ResultEx/btn_Confirm", "wait 5");
-            Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                // The player moves once the round plays (before it, a push out of the ring would end the match before any blow).
+                Assert.True(EngineLoop.RunUntil(() => BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_PLAYING, 15f));
+                // The player placed second sees the ring from the other side: the camera, and so the tilt, is turned half a circle.
+                float side = Camera.main.transform.forward.z < 0 ? -1f : 1f;
+                Assert.True(EngineLoop.RunUntil(() =>
+                {
+                    Vector3 way = (second.transform.position - me.transform.position).normalized * side;
+                    Input.acceleration = new Vector3(way.x, way.z, -1f);
+                    return BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_END;
+                }, 90f));
+                Assert.True(GameUI.ins().panel_ResultEx.gameObject.activeSelf);
+                // The local player pushed the other out of the ring (only the local client's fighter attacks in this process); the
+                // HUD showed the blows he took and the rage the local player gathered.
+                Assert.Equal(1, me.anim.animator.GetInteger("Result"));
+                Assert.Equal(2, second.anim.animator.GetInteger("Result"));
+                HUDUI hud = GameUI.ins().Panel_HUD;
+                Assert.True(second.hpNRage.health < second.hpNRage.maxHealth);
+                Assert.Equal(second.hpNRage.health, hud.targetHp.value);
+                Assert.Equal(me.hpNRage.ragePoint, hud.localRage.value);
+                Assert.Equal(match, Host.Servers.Web.Logs.Count);
+                Assert.Equal(10001, Host.Servers.Web.Logs[match - 1].Winner);
+
+                run.Run("click Canvas_Game/panel_ResultEx/btn_Confirm", "wait 8");
+                Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.Empty(EngineLoop.Exceptions);
+                run.Run("click Canvas_MenuEx/panel_Introduction/btn_Confirm", "wait 0.5");
+            }
+        }
+    }
+
+    /// <summary>
+    /// Players wait in the arena's groups, one group a pair of choices: while a third player waits alone in the group of 10002
+    /// against 10001, the player and a second who chose each other are still paired.
+    /// </summary>
+    [Fact]
+    public void APlayerWaitingAloneInAnotherGroupDoesNotKeepAPairFromTheirMatch()
+    {
+        using (var run = new HostRun(arena: true))
+        {
+            ToOpponents(run);
+            run.Run(Fight, "wait 1", "opponent 10002 10001", "opponent 10003 10001");
+            Assert.True(EngineLoop.RunUntil(() => BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_PLAYING, 15f));
+            Assert.Equal(10003, MSFServerManager.ins().localPlayer.target.m_Setup.politicianId);
+            Assert.Equal(BattleState.UNet, OptionSetting.ins().battleState);
             Assert.Empty(EngineLoop.Exceptions);
         }
     }

@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using Barebones.MasterServer;
 using PathologicalGames;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace Host
@@ -49,6 +52,16 @@ namespace Host
                 managerObject.AddComponent<NetworkIdentity>();
                 msf = managerObject.AddComponent<MSFServerManager>();
                 SceneWiring.LeaveEmpty(msf, "localPlayer");
+            }
+            else
+            {
+                // The scene's side of the arena's object starts as a new scene object (no fighters of an earlier visit) and ends
+                // with the scene: what the scene started on it (the clock, the banners) stops when the player leaves.
+                msf.localPlayer = null;
+                msf.clientPlayers = new List<NetPlayerController>();
+                UnityAction<Scene> left = null;
+                left = scene => { SceneManager.sceneUnloaded -= left; msf.StopAllCoroutines(); };
+                SceneManager.sceneUnloaded += left;
             }
             msf.uiNetFight = fight;
             msf.m_MessageText = Tmp(managerObject.transform, "tx_Message");

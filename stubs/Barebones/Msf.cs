@@ -262,7 +262,7 @@ namespace Barebones.MasterServer
         /// arrives (callback with the packet), and stays unconnected when it is refused (callback with null and the error).</summary>
         public IClientSocket GetAccess(int roomId, RoomAccessCallback callback)
         {
-            var socket = new GameServerSocket();
+            var socket = new GameServerSocket(connection == Msf.Connection);
             if (!connection.IsConnected)
             {
                 callback(null, "Not connected");

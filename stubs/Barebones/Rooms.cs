@@ -1,7 +1,8 @@
 // Stand-in for the game socket that the master-server library's Rooms.GetAccess returns (Barebones.MasterServer.GameServerSocket): the
 // player's connection to a room's game server, UNet underneath. It joins with the access the master granted: a UNet client connects
-// to the room's address (the NetworkManager's own client when the manager has none yet, so the first player becomes the host's
-// local client; else a client of its own) and sends the access token, which the room (UnetGameRoom, UnetRoom.cs) checks.
+// to the room's address and sends the access token, which the room (UnetGameRoom, UnetRoom.cs) checks. The game's own socket (asked
+// through Msf.Client) connects with the NetworkManager's client, started anew for each match as the phone's local client; another
+// device's (an MsfClient of its own) gets a client of its own.
 using System;
 using Barebones.Networking;
 using UnityEngine;
@@ -23,6 +24,10 @@ namespace Barebones.MasterServer
         NetworkClient client;
         NetworkManager manager;
         string token;
+        readonly bool own;
+
+        /// <param name="own">Whether the socket is the game's own (through Msf.Client), which joins with the NetworkManager's client.</param>
+        internal GameServerSocket(bool own) { this.own = own; }
 
         public bool IsConnected => client != null && client.isConnected;
         public bool IsConnecting { get; private set; }
@@ -44,9 +49,10 @@ namespace Barebones.MasterServer
             ConnectionPort = port;
             IsConnecting = true;
             NetworkManager m = NetworkManager.singleton;
-            if (m != null && m.client == null)
+            if (m != null && own)
             {
                 manager = m;
+                if (m.client != null) m.StopClient();
                 m.networkAddress = ip;
                 m.networkPort = port;
                 client = m.StartClient();

@@ -4,7 +4,9 @@
 // OnStartServer/Client/Host and the stops. The callbacks run during the frame after the event, from the network stand-in's runner.
 // singleton is set by the base Awake (a subclass with its own Awake hides it, as in the engine) and by the first manager that starts
 // a server or client. The online and offline scenes are kept but not loaded: the one process holds the arena and the players'
-// scenes together, and the host builds them; so OnClientConnect is where a client gets ready.
+// scenes together, and the host builds them; so OnClientConnect is where a client gets ready. The client it starts is the local one
+// (the phone's); once a scene is left while that client has a player, the phone has left the match (on a device its copies of the
+// match's objects go with the scene), and the client is no longer the local one.
 using System;
 using UnityEngine.Networking.Match;
 
@@ -86,10 +88,18 @@ namespace UnityEngine.Networking
                 if (m.conn.lastError != NetworkError.Ok) OnClientError(m.conn, (int)m.conn.lastError);
                 OnClientDisconnect(m.conn);
             });
+            ClientScene.localClient = client;
+            SceneManagement.SceneManager.sceneUnloaded -= LeftScene;
+            SceneManagement.SceneManager.sceneUnloaded += LeftScene;
             isNetworkActive = true;
             client.Connect(networkAddress, networkPort);
             OnStartClient(client);
             return client;
+        }
+
+        void LeftScene(SceneManagement.Scene scene)
+        {
+            if (client != null && ClientScene.localClient == client && ClientScene.localPlayers.Count > 0) ClientScene.localClient = null;
         }
 
         public NetworkClient StartHost()

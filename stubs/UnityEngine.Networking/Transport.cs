@@ -3,9 +3,10 @@
 // NetworkServer is static); a NetworkClient that connects to a loopback address ("localhost", "127.0.0.1") and that port gets a pair
 // of linked connections, one on each side. Connecting, disconnecting and every message are delivered during the next frame, by a
 // hidden runner object; a client connecting to a port nobody listens on gets a Disconnect with the Timeout error.
-// Each client has its own connection; any number may join (the second player of a test is a second NetworkClient).
-// The local client, whose players are isLocalPlayer, is the first client started in the process that is still open, unless a test
-// names another with ClientScene.localClient. Objects exist once: the server's object is also every client's object.
+// Each client has its own connection; any number may join (another device's player is a NetworkClient of its own).
+// The local client, whose players are isLocalPlayer, is the one the NetworkManager started (the phone's), until the phone leaves the
+// match's scene (see NetworkManager.cs) or the client is shut down; a test may name another with ClientScene.localClient.
+// Objects exist once: the server's object is also every client's object.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -388,6 +389,8 @@ namespace UnityEngine.Networking
             if (!id.netId.IsEmpty() && s.spawned.ContainsKey(id.netId)) return;
             id.SpawnOnServer(new NetworkInstanceId(s.nextNetId++));
             s.spawned[id.netId] = id;
+            // An object the server made at run time is in the server's scene: the player's scene changes leave it.
+            if (!id.sceneObject && obj.transform.parent == null) Object.DontDestroyOnLoad(obj);
             if (s.connections.Any(c => c.isReady)) id.StartOnClient();
         }
 
@@ -453,10 +456,10 @@ namespace UnityEngine.Networking
         }
         sealed class EmptyMessage : MessageBase { }
 
-        /// <summary>The local client: the one a test named, else the first client started in the process that is still open.</summary>
+        /// <summary>The local client: the one the NetworkManager started or a test named, while it is open; else none.</summary>
         public static NetworkClient localClient
         {
-            get { return chosen != null && NetworkClient.allClients.Contains(chosen) ? chosen : NetworkClient.allClients.FirstOrDefault(); }
+            get { return chosen != null && NetworkClient.allClients.Contains(chosen) ? chosen : null; }
             set { chosen = value; }
         }
 
