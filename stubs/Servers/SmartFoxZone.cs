@@ -366,14 +366,7 @@ namespace Servers
                 a.Silver -= data.Num(step, "silver");
                 skill.Exp -= data.Num(step, "exp");
                 skill.Lv++;
-                // The character's exp counts within its level; a full level's worth raises the level.
-                a.Exp += data.Num(step, "user_exp");
-                JsonElement charLevels = c.Entry.GetProperty("char_levels");
-                while (a.Level > 0 && a.Level <= charLevels.GetArrayLength() && a.Exp >= data.Int(charLevels[a.Level - 1]))
-                {
-                    a.Exp -= data.Int(charLevels[a.Level - 1]);
-                    a.Level++;
-                }
+                AddExp(a, data.Num(step, "user_exp"));
                 c.D.PutSFSObject("s", SkillObj(skill));
                 c.D.PutShort("l", a.Level);
                 c.D.PutLong("e", a.Exp);
@@ -905,12 +898,30 @@ namespace Servers
             return a.Stages.TryGetValue(stageId, out scores) ? scores.Values.Sum(x => x) : 0;
         }
 
-        /// <summary>A won battle: the exp total and the entry's chest (the client puts the exp into the chest).</summary>
+        /// <summary>A won battle: the exp total, the level after a level-up and the entry's chest (the client puts the exp and the
+        /// level into the chest).</summary>
         private void Won(Call c)
         {
-            c.Account.Exp += data.Num(c.Entry, "exp_gain");
+            if (AddExp(c.Account, data.Num(c.Entry, "exp_gain"))) c.D.PutShort("l", c.Account.Level);
             c.D.PutLong("e", c.Account.Exp);
             c.D.PutSFSObject("cd", Chest(c.Account, data.Text(c.Entry, "chest")));
+        }
+
+        /// <summary>Adds character exp, which counts within its level: a full level's worth (sluc2z's char_levels, as _level) raises
+        /// the level, and a level-up refills the energy to its maximum, as the client does. True on a level-up.</summary>
+        private bool AddExp(SfsAccount a, long exp)
+        {
+            short level = a.Level;
+            a.Exp += exp;
+            JsonElement charLevels = data.Root.GetProperty("commands").GetProperty("sluc2z").GetProperty("char_levels");
+            while (a.Level > 0 && a.Level <= charLevels.GetArrayLength() && a.Exp >= data.Int(charLevels[a.Level - 1]))
+            {
+                a.Exp -= data.Int(charLevels[a.Level - 1]);
+                a.Level++;
+            }
+            if (a.Level == level) return false;
+            a.Energy = Math.Max(a.Energy, a.EnergyMax);
+            return true;
         }
 
         /// <summary>An achievement or daily-quest reward (request key i): once per reached mission, the mission's present.</summary>
