@@ -32,8 +32,9 @@ public class PveBattleTest
     [Fact]
     public void AStageIsFoughtToAWinWithStarsNewSkillAndChest()
     {
-        // A star against the second enemy opens the third, whose special skill (headbutt) the wrestler lacks.
-        using (var run = new HostRun(online: true, beforeStart: PveMapTest.Account(a => a.Stages[10001][10002] = 1)))
+        // A star against the second enemy opens the third, whose special skill (headbutt) the wrestler lacks; the win's 60 exp
+        // fill level 5 (1000).
+        using (var run = new HostRun(online: true, beforeStart: PveMapTest.Account(a => { a.Stages[10001][10002] = 1; a.Exp = 990; })))
         {
             PveMapTest.OpenStage(run, 10001);
             run.Run("click " + PveMapTest.Levels + "Level (3)", "wait 1", PveMapTest.Go);
@@ -56,12 +57,19 @@ public class PveBattleTest
             Assert.Equal(stars, result.Score);
             Assert.Contains(PveMapTest.Me.Skills, s => s.Id == "10104");
 
-            // The chest: it opens over the result; once closed, the stars and the ways on show.
+            // The chest: it opens over the result and ends in the level-up, with the energy refilled; once both are closed, the
+            // stars and the ways on show.
             Assert.True(result.btn_GetReward.gameObject.activeSelf);
             run.Run("click Canvas_Game/Panel_Result/btn_GetReward");
             Assert.True(PlayerManager.ins().uiOpenChest.gameObject.activeSelf);
-            PlayerManager.ins().uiOpenChest.Close();
-            run.Run("wait 1");
+            for (int i = 0; i < 20 && !OptionSetting.ins().charLvUpUI.gameObject.activeSelf; i++) run.Run("click OptionSetting/Canvas/UIOpenChest", "wait 1.2");
+            Assert.True(OptionSetting.ins().charLvUpUI.gameObject.activeSelf);
+            Assert.Equal(6, PveMapTest.Me.Level);
+            Assert.Equal(6, PlayerManager.ins().CharLevel);
+            Assert.Equal(60, PveMapTest.Me.Energy);
+            Assert.Equal(60, PlayerManager.ins().EnergyNow);
+            run.Run("click OptionSetting/Canvas/CharLevelUp", "click OptionSetting/Canvas/CharLevelUp", "wait 1");
+            Assert.False(PlayerManager.ins().uiOpenChest.gameObject.activeSelf);
             Assert.Equal(stars, Enumerable.Range(0, 5).Count(i => result.panel_Score.GetChild(i).gameObject.activeSelf));
             Assert.True(GameUI.ins().panel_FOption.btn_Again.gameObject.activeSelf);
 
