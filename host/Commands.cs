@@ -142,24 +142,54 @@ namespace Host
             output.WriteLine("clicked " + PathOf(go));
         }
 
-        /// <summary>A finger drawn across the object by (dx, dy) screen pixels: begin drag, then a drag of at most 50 pixels a frame,
-        /// then end drag, as the event system sends them to the handlers under the finger.</summary>
+        /// <summary>A finger drawn across the object by (dx, dy) screen pixels from its place on the screen: pointer down, begin drag, then
+        /// a drag of at most 50 pixels a frame, end drag and pointer up, as the event system sends them to the handlers under the finger;
+        /// Input.mousePosition and the first touch (Began, Moved, Ended) follow the finger.</summary>
         public void Drag(string path, Vector2 by)
         {
             GameObject go = Find(path);
-            var data = new PointerEventData(EventSystem.current) { pointerDrag = go, dragging = true };
+            EventSystem system = EventSystem.current;
+            if (system != null) system.pointerOver = go;
+            Vector2 at = ScreenPoint(go);
+            var data = new PointerEventData(system) { pointerPress = go, position = at, pressPosition = at };
+            Finger(at, Vector2.zero, TouchPhase.Began);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            EngineLoop.Step();
+            data.pointerDrag = go;
+            data.dragging = true;
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.beginDragHandler);
             int steps = Math.Max(1, (int)Math.Ceiling(by.magnitude / 50f));
             for (int i = 0; i < steps; i++)
             {
                 data.delta = by / steps;
                 data.position += data.delta;
+                Finger(data.position, data.delta, TouchPhase.Moved);
                 ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.dragHandler);
                 EngineLoop.Step();
             }
             data.dragging = false;
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.endDragHandler);
+            Finger(data.position, Vector2.zero, TouchPhase.Ended);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+            if (system != null) system.pointerOver = null;
             output.WriteLine("dragged " + PathOf(go));
+        }
+
+        /// <summary>Where the object is on the screen: a UI object by its place on its root canvas, whose middle is the screen's; another
+        /// object through the main camera.</summary>
+        static Vector2 ScreenPoint(GameObject go)
+        {
+            Canvas canvas = go.GetComponentInParent<Canvas>();
+            if (canvas == null && Camera.main != null) return Camera.main.WorldToScreenPoint(go.transform.position);
+            Vector2 onCanvas = canvas != null ? canvas.rootCanvas.transform.InverseTransformPoint(go.transform.position) : Vector3.zero;
+            return onCanvas + new Vector2(Screen.width, Screen.height) / 2;
+        }
+
+        /// <summary>The finger at that point: the mouse position and the first touch.</summary>
+        static void Finger(Vector2 at, Vector2 delta, TouchPhase phase)
+        {
+            Input.mousePosition = at;
+            Input.SetTouches(new Touch { position = at, deltaPosition = delta, phase = phase, tapCount = 1 });
         }
 
         /// <summary>Types the text into the input field at that path and ends the edit.</summary>

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -59,8 +60,14 @@ public class OnlineSignInTest
             run.Run("click OptionSetting/Canvas/WarningUI/WarningPanel/WarningBox/panel_Buttons/btn_Confirm");
             Assert.False(WarningUI.Ins().WarningBox.gameObject.activeSelf);
 
+            // A finger drawn across the picker turns it on to the second fighter; the role is made with the fighter that faces the
+            // front, and the server's answer gives the account that body.
+            run.Run("drag " + CreatePanel + "btn_RotateArea 1200 0", "wait 1");
+            GameObject front = AssetLoader.ins().actors.Single(a => Mathf.Abs(Mathf.DeltaAngle(a.transform.eulerAngles.y, 0)) < 30);
+            Assert.Equal("b1_kappa_00002", front.name);
             run.Run("type " + CreatePanel + "ipt_Name Kaito", "click " + CreatePanel + "btn_Confirm", "wait 0.2");
-            Assert.Equal(1, Host.Servers.SmartFox.RequestsOf("crc2z")[1].Params.GetShort("b"));
+            Assert.Equal(2, Host.Servers.SmartFox.RequestsOf("crc2z")[1].Params.GetShort("b"));
+            Assert.Equal(front.name, TableManager.ins().get_Character_All().First(t => t["id"] == PlayerManager.ins().RoleId)["body_id"]);
             Assert.False(AssetLoader.ins().panel_CreateActor.gameObject.activeSelf);
             Assert.True(login.btn_Start.activeSelf);
 

@@ -8,7 +8,8 @@ namespace Host
     /// <summary>
     /// The scene "InitScene" (build index 1): the patch, the tables and the sign-in. Everything here sits under the root
     /// "OptionSetting", which OptionSetting keeps across scene loads: the patch and protocol managers, the player, the warnings,
-    /// the scene transition, the sound, the login panel, the shops and the web view, and the event system.
+    /// the scene transition, the sound, the login panel, the shops and the web view, and the event system. Beside it, the scene's
+    /// camera.
     /// </summary>
     public static class InitScene
     {
@@ -26,6 +27,10 @@ namespace Host
             check.tx_Version = Add<TMPro.TextMeshProUGUI>(patch.transform, "tx_Version");
             check.btn_UpdatePatch = Node(patch.transform, "btn_UpdatePatch", false);
             check.btn_UpdatePatch.AddComponent<Button>().onClick.AddPersistentListener(check, "PatchCorrectWarning");
+
+            // The scene's camera, before the create-role panel's fighters (the picker turns by the finger's place in its view).
+            GameObject camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            camera.transform.position = new Vector3(0, 0, -10f);
         }
 
         /// <summary>
