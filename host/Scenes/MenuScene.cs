@@ -657,10 +657,17 @@ namespace Host
                 Btn(board.tabContainer, "tab_" + tab).onClick.AddPersistentListener(board, "ChangeTab", (int)tab);
             board.scrollRanking = Add<ScrollRect>(t, "scrollRanking");
             board.rankingContainer = Node(board.scrollRanking.transform, "rankingContainer").transform;
-            // The rows' container grows with its rows and is the content the list scrolls.
+            // The rows' container grows with its rows and is the content the list scrolls. It hangs from the view's top (its anchors
+            // and pivot at its top; the view's pivot too, as the stand-in measures a position from the parent's pivot), so its
+            // position 0 is the list at its top.
+            var content = (RectTransform)board.rankingContainer;
+            content.anchorMin = new Vector2(0, 1);
+            content.anchorMax = Vector2.one;
+            content.pivot = new Vector2(0.5f, 1);
+            ((RectTransform)board.scrollRanking.transform).pivot = new Vector2(0.5f, 1);
             board.rankingContainer.gameObject.AddComponent<VerticalLayoutGroup>();
             board.rankingContainer.gameObject.AddComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.PreferredSize;
-            board.scrollRanking.content = (RectTransform)board.rankingContainer;
+            board.scrollRanking.content = content;
             board.prefab_Ranking = Asset("RankingObject", () => Add<RankingObject>(null, "RankingObject").gameObject);
             Btn(t, "btn_Back2Top").onClick.AddPersistentListener(board, "Back2Top");
             return board;
