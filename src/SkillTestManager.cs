@@ -134,6 +134,7 @@ public class SkillTestManager : MonoBehaviour
             enemyControl.hpNRage.enabled = true;
             enemyControl.hpNRage.CurrentHp = 1000;
         }
+        SetCameraTargets();
     }
 
     /// <summary>
