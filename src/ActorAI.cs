@@ -349,7 +349,7 @@ public partial class ActorAI : MonoBehaviour
                 {
                     // Destinations beyond the outer ring are replaced using the outer ring radius
                     // and the direction from the place centre.
-                    tempDestination = PhysicalCalculation.SpeedAssign(RingTerritory[(int)FightRing.RangeOut],
+                    tempDestination = playerControl.movement.placeCenter.position + PhysicalCalculation.SpeedAssign(RingTerritory[(int)FightRing.RangeOut],
                     PhysicalCalculation.DirectionAngle(playerControl.movement.placeCenter.position, tempDestination));
                 }
 
@@ -1191,7 +1191,7 @@ public partial class ActorAI : MonoBehaviour
     //判斷當前旗標內 是否有目標旗標
     private bool ContainSkill(FightSkill Skills, FightSkill Skill)
     {
-        // Walks the flag values 4, 2 and 1 from the highest down, halving Cycle each pass, so at
+        // Walks the flag values 4, 2 and 1 from the highest down, keeping the remainder of Cycle each pass, so at
         // most three passes run for values up to All (7). Skills of 0 returns false without
         // looping.
         short ContainSkillDivisor = 8;
@@ -1204,7 +1204,7 @@ public partial class ActorAI : MonoBehaviour
             if (ContainSkillDivisor == (short)Skill)
                 return Contain;
 
-            Cycle = (short)(Cycle / 2);//遞迴
+            Cycle = (short)(Cycle % ContainSkillDivisor);//遞迴
         }
         return false;
     }
