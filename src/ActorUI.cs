@@ -283,6 +283,8 @@ public class ActorUI : MonoBehaviour
     {
         // Stops every coroutine on this behaviour, not only the exp animation.
         StopAllCoroutines();
+        coroutine_RandomIdle = null;
+        coroutine_ExpDisplay = null;
 
         var value = PlayerManager.ins().CharExp;
         var full = int.Parse(TableManager.ins().get_Level(PlayerManager.ins().CharLevel.ToString())["exp"]);
@@ -333,6 +335,7 @@ public class ActorUI : MonoBehaviour
         if (coroutine_RandomIdle != null)
         {
             StopCoroutine(coroutine_RandomIdle);
+            coroutine_RandomIdle = null;
         }
         actorAnim.SetBool("LevelUp", TF);
 
@@ -358,8 +361,8 @@ public class ActorUI : MonoBehaviour
 
     public void UpdateActorLvExp(short chaLevel, long chaExp)
     {
-        // The divisor is the _levelInfo row last loaded. chaLevel only sets the level text.
-        float temp = (float)chaExp / float.Parse(_levelInfo["exp"]);
+        // The divisor is the level row for chaLevel.
+        float temp = (float)chaExp / float.Parse(TableManager.ins().get_Level(chaLevel.ToString())["exp"]);
 
         tx_CharLv.text = chaLevel.ToString();
         tx_CharExp.text = temp.ToString("#0.00%");
