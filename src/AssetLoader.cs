@@ -221,6 +221,6 @@ public class AssetLoader : MonoBehaviour
     public void LoadFile(string name)
     {
         TextAsset textAsset = updater.LoadAssetBundle("defaultdata/" + name, true).LoadAsset(name, typeof(TextAsset)) as TextAsset;
-        updater.DestroyAssetBundle("ui/panel/createrole", true);
+        updater.DestroyAssetBundle("defaultdata/" + name, false);
     }
 }
