@@ -9,6 +9,7 @@ public class Bell : MonoBehaviour
 {
     static private int bellCount;
     static private Coroutine coro_PlaySFX;
+    static private Bell owner;
     private float TimerStart = 1f;
     private float Timer = 2f;
     private float Interval = 9f;
@@ -20,6 +21,7 @@ public class Bell : MonoBehaviour
         if (coro_PlaySFX == null)
         {
             Timer = TimerStart;
+            owner = this;
             coro_PlaySFX = StartCoroutine(PlayBellSFX());
         }
     }
@@ -28,10 +30,24 @@ public class Bell : MonoBehaviour
     {
         bellCount--;
         if (bellCount < 0) bellCount = 0;
-        if (bellCount == 0)
+        if (owner == this)
         {
-            StopCoroutine(coro_PlaySFX);
+            if (coro_PlaySFX != null) StopCoroutine(coro_PlaySFX);
             coro_PlaySFX = null;
+            owner = null;
+            if (bellCount > 0)
+            {
+                foreach (Bell b in FindObjectsOfType<Bell>())
+                {
+                    if (b != this && b.isActiveAndEnabled)
+                    {
+                        owner = b;
+                        b.Timer = Timer;
+                        coro_PlaySFX = b.StartCoroutine(b.PlayBellSFX());
+                        break;
+                    }
+                }
+            }
         }
     }
 
