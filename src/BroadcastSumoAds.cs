@@ -46,7 +46,8 @@ public class BroadcastSumoAds : MonoBehaviour
         i = 0;
         Iads = Iads.OrderBy(a => System.Guid.NewGuid()).ToList();
         // Shows the first ad of the new order at once, so the wrap does not skip a tick.
-        PlayAds();
+        if (ads.Count > 0)
+            PlayAds();
     }
     public void DirectToDownloadSumo()
     {
