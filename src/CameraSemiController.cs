@@ -27,13 +27,20 @@ public partial class CameraSemiController : MonoBehaviour
         transform.rotation = Quaternion.Euler(yAngle, 0, 0);
     }
 
-    private void FixedUpdate()
+    private void Update()
     {
         if (m_Targets != null && m_Targets.Length > 0)
         {
             // Touch rotation is only possible before gameStart.
             if (!SkillTestManager.ins().gameStart)
                 EnableRoateCamera();
+        }
+    }
+
+    private void FixedUpdate()
+    {
+        if (m_Targets != null && m_Targets.Length > 0)
+        {
             Zoom();
             Move();
         }
