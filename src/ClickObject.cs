@@ -27,7 +27,7 @@ public partial class ClickObject : MonoBehaviour
                     hitObject = hit.collider.transform;
                     timer = 0.0f;
                     //鼠标点击的位置（Z轴的坐标为摄像机跟物体的距离）  
-                    screenPoint = Camera.main.WorldToScreenPoint(gameObject.transform.position);
+                    screenPoint = Camera.main.WorldToScreenPoint(hitObject.position);
                 }
 
             }
