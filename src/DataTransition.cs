@@ -53,7 +53,7 @@ public class DataTransition
                 }
 
                 // > columm_或1以上的值，套用較大組 (例如：目標> 3，則套用3系列)
-                if (countBattles > int.Parse(stageIndex[stageIndex.Count-1]))
+                if (countBattles >= int.Parse(stageIndex[stageIndex.Count-1]))
                     scoreRank = stageIndex[i];  // 系列中最大的column_0
             }
 
