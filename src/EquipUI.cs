@@ -385,7 +385,7 @@ public class EquipUI : MonoBehaviour
                     item = RndSkill(Skill, (ItemType)(TypeArray[i] + 100), (ItemType)(banTypeArray[i] + 100));
                     // Attack rejects skills with characteristic 2, and Defense rejects
                     // characteristic 1.
-                    bool isOK = item.characteristic != (RandomType == RandomType.Attack ? 2 : 1);
+                    bool isOK = item != null && item.characteristic != (RandomType == RandomType.Attack ? 2 : 1);
 
                     if (isOK)
                     {
@@ -432,8 +432,8 @@ public class EquipUI : MonoBehaviour
                 {
                     item = RndSkill(Skill, (ItemType)(TypeArray[i] + 100), (ItemType)(banTypeArray[i] + 100));
 
-                    bool isOK = true;
-                    for (int j = 0; j < i; j++)
+                    bool isOK = item != null;
+                    for (int j = 0; isOK && j < i; j++)
                     {
                         isOK &= item.id != RandomSkill[j];
                         if (!isOK) break;
@@ -462,8 +462,8 @@ public class EquipUI : MonoBehaviour
             }
         }
 
-        // The bucket for the type must be non-empty, or indexing it throws
-        // ArgumentOutOfRangeException.
+        // An empty bucket gives null, which the caller counts as a failed draw.
+        if (Skill[type.ToString()].Count == 0) return null;
         return Skill[type.ToString()][(int)(Skill[type.ToString()].Count * UnityEngine.Random.value)];
     }
 

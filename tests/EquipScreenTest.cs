@@ -141,6 +141,24 @@ public class EquipScreenTest
     }
 
     [Fact]
+    public void WithoutPassiveSkillsTheRandomSetLeavesTheirPlaceEmpty()
+    {
+        using (var run = Open(() =>
+        {
+            SfsAccount a = Host.Servers.SmartFox.CreateAccount("127.0.0.1", true);
+            a.Skills.RemoveAll(s => s.Id.StartsWith("103"));
+            foreach (string[] set in a.SkillSets)
+                for (int i = 0; i < set.Length; i++) if (set[i].StartsWith("103")) set[i] = "0";
+        }))
+        {
+            run.Run("click " + P + "img_Dice/btn_Dice", "click " + P + "Panel_RandomContainer/btn_Average", "wait 0.5");
+            string[] set = Host.Servers.SmartFox.RequestsOf("skbc2z").Single().Params.GetUtfStringArray("k");
+            Assert.Equal("0", set[2]);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+
+    [Fact]
     public void LevelUpsTheServerRefusesForSilverOrExpShowTheirWarnings()
     {
         using (var run = Open(() => Host.Servers.SmartFox.CreateAccount("127.0.0.1", true).Silver = 200))
