@@ -296,9 +296,16 @@ public class FightUI : MonoBehaviour
                 {
                     player.movement.startDetectDis = true;
                 }
-                break;
+                return;
             }
         }
+        activeSkill = null;
+        if (lightUpSkill != null)
+        {
+            lightUpSkill.Reset();
+            lightUpSkill = null;
+        }
+        player.movement.startDetectDis = false;
     }
 
     void DisCheck(float dis)

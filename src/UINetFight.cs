@@ -78,8 +78,14 @@ public class UINetFight : MonoBehaviour
                 lightUpSkill = bIconList[i];
                 lightUpSkill.LightUp();
                 panel_Skills.gameObject.SetActive(true);
-                break;
+                return;
             }
+        }
+        activeSkill = null;
+        if (lightUpSkill != null)
+        {
+            lightUpSkill.Reset();
+            lightUpSkill = null;
         }
     }
 
