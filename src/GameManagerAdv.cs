@@ -97,7 +97,7 @@ public class GameManagerAdv : MonoBehaviour
 
     void SpawnAllActors()
     {
-        // The player is created only once, so Reset and ToNextScene reuse it and only add enemies.
+        // The player is created only once, so Reset and ToNextScene reuse it and replace the enemy.
         if (player == null)
         {
             player = Instantiate(actorPref, pPos[0].position, pPos[0].rotation) as Transform;
@@ -105,6 +105,10 @@ public class GameManagerAdv : MonoBehaviour
             playerActor = BattleSetup.ins().InstantiateActor(PlayerManager.ins().BodyId, player, playerControl.effectPivots);
             playerControl.SetUp(pPos[0], true, playerActor.transform);
         }
+
+        for (int i = 0; i < enemys.Count; i++)
+            Destroy(enemys[i].gameObject);
+        enemys.Clear();
 
         switch (OptionSetting.ins().battleState)
         {
@@ -390,6 +394,8 @@ public class GameManagerAdv : MonoBehaviour
         // Only PVE and PVGA fill _enemy; any other battle state leaves it null and the reads below
         // fail.
         _enemy = null;
+        allSkillItems = new List<SkillItem>();
+        allAvatarItems = new List<AvatarItem>();
         string idStr = string.Empty;
         switch (OptionSetting.ins().battleState)
         {
@@ -489,8 +495,8 @@ public class GameManagerAdv : MonoBehaviour
 
             // Picks a random entry from past the chosen slots and moves it to slot 1, which pushes
             // the old slot-4 entry out of the chosen range. Example: with 9 entries and
-            // rSkillCount 5, the index is 5 + value * 3, so 5 to 8.
-            int temp = rands[(int)(rSkillCount + (Random.value * (rands.Count - rSkillCount - 1)))];
+            // rSkillCount 5, the index is 5 to 8.
+            int temp = rands[Random.Range(rSkillCount, rands.Count)];
             rands.Remove(temp);
             rands.Insert(1, temp);
         }

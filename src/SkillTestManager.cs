@@ -100,7 +100,7 @@ public class SkillTestManager : MonoBehaviour
 
     #region 建立連線後生成角色
     /// <summary>
-    /// The player is created only once, while each call adds one more enemy at ePos[0] to enemys.
+    /// The player is created only once, while each call replaces the enemy at ePos[0].
     /// </summary>
     private void SpawnAllActors()
     {
@@ -120,6 +120,11 @@ public class SkillTestManager : MonoBehaviour
         }
 
         //Enemy
+        for (int i = 0; i < enemys.Count; i++)
+        {
+            Destroy(enemys[i].gameObject);
+        }
+        enemys.Clear();
         for (int i = 0; i < 1; i++)
         {
             enemys.Add(Instantiate(actorPref, ePos[i].position, ePos[i].rotation));
