@@ -68,6 +68,17 @@ public class InitMGConnection : MonoBehaviour
     /// </summary>
     IEnumerator backgroundEnumerator;
 
+    Coroutine retryWait;
+
+    private void StopRetryWait()
+    {
+        if (retryWait != null)
+        {
+            StopCoroutine(retryWait);
+            retryWait = null;
+        }
+    }
+
     void StopBackgroundEnumerator()
     {
         if (backgroundEnumerator != null)
@@ -143,7 +154,7 @@ public class InitMGConnection : MonoBehaviour
 
     void State_Init()
     {
-        StartCoroutine(CoroutineUtils.StartWaiting(WaitingToConnectToMaster, () =>
+        retryWait = StartCoroutine(CoroutineUtils.StartWaiting(WaitingToConnectToMaster, () =>
         {
             State_ConnectingToMaster();
         }, 1, (time) =>
@@ -170,12 +181,12 @@ public class InitMGConnection : MonoBehaviour
     void State_DisconnectedFromMaster()
     {
         StopBackgroundEnumerator();
-        StopCoroutine("CoroutineUtils.StartWaiting");
+        StopRetryWait();
         status = string.Empty;
 
         // Retry cycle after a drop: 2s here plus WaitingToConnectToMaster (1s) in State_Init, so
         // about 3s before Connect is called again.
-        StartCoroutine(CoroutineUtils.StartWaiting(2, () =>
+        retryWait = StartCoroutine(CoroutineUtils.StartWaiting(2, () =>
         {
             State_Init();
         }));
@@ -184,12 +195,12 @@ public class InitMGConnection : MonoBehaviour
     void State_FailedToConnectToMaster(string error)
     {
         StopBackgroundEnumerator();
-        StopCoroutine("CoroutineUtils.StartWaiting");
+        StopRetryWait();
 
         status = error;
         Debug.LogError("Status FailedToConnectToMaster : " + error);
 
-        StartCoroutine(CoroutineUtils.StartWaiting(2, () =>
+        retryWait = StartCoroutine(CoroutineUtils.StartWaiting(2, () =>
         {
             State_Init();
         }));
@@ -236,6 +247,7 @@ public class InitMGConnection : MonoBehaviour
     /// </summary>
     void State_FailedToLogIn(string loginError)
     {
+        StopBackgroundEnumerator();
         status = loginError;
 
         StartCoroutine(CoroutineUtils.StartWaiting(3, () =>
