@@ -554,7 +554,7 @@ namespace InventorySys
                 Debug.LogWarning("升級招式「" + skillItem.id + "」，但是找不到該技能");
             }
             //如果目前面板在技能上，就刷新一次
-            if (MenuUI.ins().panel_Equip.tabType == EquipUI.TabType.Skill)
+            if (equipUI != null && equipUI.tabType == EquipUI.TabType.Skill)
             {
                 for (int i = 0; i < SlotContainer.childCount; i++)
                 {
@@ -750,7 +750,7 @@ namespace InventorySys
             {
                 if (ItemsInInventory[i].id == itemID)
                 {
-                    int newTask = ItemsInInventory[i].lv + itemValue;
+                    long newTask = ItemsInInventory[i].exp + itemValue;
                     if (newTask <= ItemsInInventory[i].maxStack)
                     {
                         ItemsInInventory[i].exp = newTask;
@@ -796,6 +796,10 @@ namespace InventorySys
             int index;
             for (index = 0; index < SlotContainer.childCount; index++)
             {
+                if (SlotContainer.GetChild(index).childCount == 0)
+                {
+                    break;
+                }
             }
             getPrefabs();
 
@@ -803,12 +807,14 @@ namespace InventorySys
             ItemOnObject _itemOnObject;
             _itemOnObject = _itemObject.GetComponent<ItemOnObject>();
             _itemOnObject.item = itemDatabase.getItemByID(id);
+            _itemOnObject.item.exp = value;
 
-            _itemObject.transform.SetParent(SlotContainer);
+            _itemObject.transform.SetParent(GetSlot(index).transform);
             RectTransform _rt = _itemObject.GetComponent<RectTransform>();
             _rt.localPosition = Vector3.zero;
             _rt.localScale = Vector3.one;
 
+            ItemsInInventory.Add(_itemOnObject.item);
             _itemOnObject.item.indexItemInList = ItemsInInventory.Count - 1;
 
             return _itemObject;
@@ -877,7 +883,7 @@ namespace InventorySys
             {
                 if (item.Equals(ItemsInInventory[i]))
                 {
-                    ItemsInInventory.RemoveAt(item.indexItemInList);
+                    ItemsInInventory.RemoveAt(i);
                 }
             }
         }
