@@ -47,6 +47,15 @@ public class JoinPVPNew : MonoBehaviour {
         }
     }
 
+    void OnDisable () {
+        if (_connection != null)
+        {
+            _connection.Connected -= Connected;
+            _connection.Disconnected -= Disconnected;
+        }
+        Msf.Client.Auth.LoggedIn -= LoggedIn;
+    }
+
     /// <summary>
     /// Each Connected event triggers a guest login, and the LoggedIn handler then starts JoinGame.
     /// </summary>
