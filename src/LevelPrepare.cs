@@ -155,7 +155,7 @@ public class LevelPrepare : MonoBehaviour
             if (targetID_Enemy != 0)
             {
                 int num = int.Parse(ENEMY_INFO["number_enemy_" + i + "_id"]);
-                if(MenuUI.ins().panel_Map.EnemyStarNum(targetID_Enemy)<num)
+                if((MenuUI.ins() != null ? MenuUI.ins().panel_Map : NoviceUI.ins().panel_Map).EnemyStarNum(targetID_Enemy)<num)
                     return Localization.ins().Get_Text("fight_wrestlerscore", Localization.ins().Get_Text("abbreviation_stage_" + targetID_Enemy), Localization.ins().Get_Text("name_enemy_" + targetID_Enemy), num.ToString());
             }
         }

@@ -134,6 +134,26 @@ public class NoviceTest
     }
 
     [Fact]
+    public void AnEnemyWhoseFormerFoeIsNotBeatenShowsWhyOnTheTutorialsMap()
+    {
+        using (var run = new HostRun(online: true))
+        {
+            ToTheTutorial(run);
+            run.Run(Global, Global, "click " + Canvas + "panel_Shield/btn_Equip", "click " + Canvas + "panel_Shield/btn_Dice");
+            Until(Steps.Talk_3);
+            run.Run(Global, Global, Global, "click " + Canvas + "panel_Shield/btn_Close", "click " + Canvas + "panel_Shield/btn_Map");
+            run.Run(Global, "click " + Canvas + "panel_Map/map_ScrollView/stage_Content/Stage(Clone)", "wait 1.5");
+            // Enemy 10003 needs a star against 10002, which this wrestler has not won.
+            run.Run("click " + Canvas + "panel_Map/panel_LevelSelector/levelListContent/Level (3)");
+            LevelPrepare prepare = Novice.panel_Map.panel_LevelPrepare;
+            Assert.True(prepare.obj_Warning.activeSelf);
+            Assert.Equal(Localization.ins().Get_Text("fight_wrestlerscore", Localization.ins().Get_Text("abbreviation_stage_10002"),
+                Localization.ins().Get_Text("name_enemy_10002"), "1"), prepare.obj_Warning.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+
+    [Fact]
     public void SkipAsksFirstThenReturnsToTheMenu()
     {
         using (var run = new HostRun(online: true))
