@@ -236,11 +236,10 @@ public class Localization
                                     "<color=" + color[colorKey]["code"] + "ff>" +
                                     content.Substring(lastWord, pos - lastWord) +
                                     "</color>" + content.Substring(pos + 1);
-                        // pos + 23 lands just past "</color>" when the marker is "#" plus one
-                        // digit, the code has seven characters and no space was dropped. The
-                        // 17-character opening tag and 8-character closing tag replace three
-                        // marker characters, a net gain of 22, plus one to step past pos.
-                        startIndex = pos + 23;
+                        // The scan resumes just past "</color>": the marker start, plus the
+                        // opening tag (7 + code length + 3), the coloured text and the
+                        // 8-character closing tag.
+                        startIndex = list[lastPos].StartPos + 18 + color[colorKey]["code"].Length + pos - lastWord;
                     }
                     else
                     {
@@ -283,7 +282,7 @@ public class Localization
             {
                 int lastWord;
                 lastWord = list[i].LastPos;
-                if (content.Substring(list[i].LastPos, 1) == " ")
+                if (list[i].LastPos < content.Length && content.Substring(list[i].LastPos, 1) == " ")
                 {
                     lastWord = list[i].LastPos + 1;
                 }
