@@ -286,7 +286,7 @@ public class MSFGroup : MonoBehaviour {
 	}
 
 	public void Reset(bool noWinner = false){
-        StopCoroutine(GameLoop());
+        StopAllCoroutines();
         Debug.Log("======= Reset ");
         playerFinished = false;
 		gameStart = false;
