@@ -104,8 +104,8 @@ public class MSFPVPBotManager : MonoBehaviour
 
     void SpawnAllActors()
     {
-        // The player is built only once, and later calls from Reset or ToNextScene reuse it. A new
-        // enemy is appended on every call.
+        // The player is built only once, and later calls from Reset or ToNextScene reuse it. Any
+        // earlier enemy is removed and a new one is spawned on every call.
         if (player == null)
         {
             player = Instantiate(actorPref, pPos[0].position,
@@ -119,6 +119,12 @@ public class MSFPVPBotManager : MonoBehaviour
             
         }
 
+
+        for (int i = 0; i < enemys.Count; i++)
+        {
+            Destroy(enemys[i].gameObject);
+        }
+        enemys.Clear();
 
         enemys.Add(Instantiate(actorPref, ePos[0].position,
             ePos[0].rotation) as Transform);
@@ -656,21 +662,21 @@ public class MSFPVPBotManager : MonoBehaviour
 
                 // Picks a skill from beyond the first cut slots and moves it to index 1. Example:
                 // 8 group skills give cut 5 and 9 items after the main skill is inserted, so the
-                // pick comes from index 5 + value * 3, which is 5 to 8.
-                InventorySys.SkillItem copyItem = skillItems[cut + (int)(UnityEngine.Random.value * (skillItems.Count - cut - 1))]; // 先將技能複製出來
+                // pick comes from index 5 to 8.
+                InventorySys.SkillItem copyItem = skillItems[UnityEngine.Random.Range(cut, skillItems.Count)]; // 先將技能複製出來
                 skillItems.Remove(copyItem); // 在移掉原來的
                 skillItems.Insert(1, copyItem); // 複製出來的技能 安插到第二個的位置
             }
         }
 
-        // skills holds exactly cut items, with the main skill first.
+        // skills holds at most cut items, with the main skill first.
         Dictionary<string, object> data = new Dictionary<string, object>
         {
             {"id", PlayerManager.ins().enemyPoliticianID},
             {"name", thePol["name"]},
             {"lv" , thePol["lv"]},
             {"political", thePol["symbol_id"]},
-            {"skills", skillItems.GetRange(0, cut)},
+            {"skills", skillItems.GetRange(0, Math.Min(cut, skillItems.Count))},
             {"combotime", thePol["combo_time"]}
         };
 
