@@ -138,7 +138,7 @@ public class MSFServerManager : NetworkBehaviour {
         }else{
             // Unity's == null is true for destroyed objects, so entries for players that have left
             // are dropped before pairing.
-            for (int i = 0; i < clientPlayers.Count; i++)
+            for (int i = clientPlayers.Count - 1; i >= 0; i--)
             {
                 if (clientPlayers[i] == null)
                     clientPlayers.RemoveAt(i);
@@ -218,7 +218,7 @@ public class MSFServerManager : NetworkBehaviour {
         // pair re-targeted.
         if (clientPlayers.Count > 2)
         {
-            for (int i = 0; i < clientPlayers.Count; i++)
+            for (int i = clientPlayers.Count - 1; i >= 0; i--)
             {
                 if (clientPlayers[i] == null)
                     clientPlayers.RemoveAt(i);
@@ -442,7 +442,8 @@ public class MSFServerManager : NetworkBehaviour {
             StartCoroutine(ExScoreManager.GetIns().WriteBattleLog(PlayerManager.ins().selectPoliticianID, PlayerManager.ins().enemyPoliticianID, PlayerManager.ins().selectPoliticianID, 1));
 
             localPlayer.voice.Result(true);
-            localPlayer.target.voice.Result(false);
+            if (localPlayer.target)
+                localPlayer.target.voice.Result(false);
         }
         else
         {
@@ -454,7 +455,8 @@ public class MSFServerManager : NetworkBehaviour {
             GameUI.ins().panel_ResultEx.Show(2);
 
             localPlayer.voice.Result(false);
-            localPlayer.target.voice.Result(true);
+            if (localPlayer.target)
+                localPlayer.target.voice.Result(true);
         }
 
         // true keeps only move input disabled, leaving the other controls active for the result.
@@ -492,9 +494,9 @@ public class MSFServerManager : NetworkBehaviour {
     public void TargetRpcCountTime(NetworkConnection target, bool count)
     {
         if (count)
-            StartCoroutine(CountTime());
+            StartCoroutine("CountTime");
         else
-            StopCoroutine(CountTime());
+            StopCoroutine("CountTime");
     }
 
     /// <summary>
@@ -508,7 +510,7 @@ public class MSFServerManager : NetworkBehaviour {
             tx_Time.text = ctime.ToString();
             yield return m_SecWait;
             ctime++;
-            StartCoroutine(CountTime());
+            StartCoroutine("CountTime");
         }
     }
 
@@ -561,9 +563,10 @@ public class MSFServerManager : NetworkBehaviour {
     }
 
     void ResetAllPlayers(){
-        for (int i = 0; i < netPlayers.Count; i++)
+        for (int i = 0; i < clientPlayers.Count; i++)
         {
-            netPlayers[i].Reset();
+            if (clientPlayers[i] != null)
+                clientPlayers[i].Reset();
         }
     }
 
