@@ -139,17 +139,17 @@ public class MarqueeUI : MonoBehaviour
     /// <summary>
     /// Climbs ancestors until one has equal horizontal anchors, whose sizeDelta.x is then a fixed
     /// width. Each stretched level below it scales that width by its anchor span and adds its
-    /// anchoredPosition.x and sizeDelta.x.
+    /// sizeDelta.x.
     /// </summary>
     float ParentWidth(RectTransform rect)
     {
         RectTransform parent = rect.transform.parent.GetComponent<RectTransform>();
         if (parent.anchorMin.x == parent.anchorMax.x)
         {
-            return parent.sizeDelta.x * (rect.anchorMax.x - rect.anchorMin.x) + (rect.anchoredPosition3D.x + rect.sizeDelta.x);
+            return parent.sizeDelta.x * (rect.anchorMax.x - rect.anchorMin.x) + rect.sizeDelta.x;
         }
 
-        return ParentWidth(parent) * (rect.anchorMax.x - rect.anchorMin.x) + (rect.anchoredPosition3D.x + rect.sizeDelta.x);
+        return ParentWidth(parent) * (rect.anchorMax.x - rect.anchorMin.x) + rect.sizeDelta.x;
     }
 
     IEnumerator Blinking()
