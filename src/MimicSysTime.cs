@@ -210,6 +210,7 @@ public class MimicSysTime : MonoBehaviour
         Dictionary<string, string> dic_Time_Chest_Timer = TableManager.ins().get_Server_Ref_Data("time_chest_timer");
         // The table value has ":00" appended, so "2:30" parses as 2 h 30 min.
         TimeSpan ts = TimeSpan.Parse(dic_Time_Chest_Timer["value"] + ":00");
+        TimeCorrection();
         long localNow = sysTime;
         // sysTime moves only in Init and TimeCorrection, not on each tick.
         PlayerManager.ins().NextAddTimeChest = sysTime + (long)ts.TotalMilliseconds;
