@@ -199,6 +199,7 @@ public class MyIAPItem : MonoBehaviour
 
         if(isSimplify)
         {
+            RewardTooltip.ins().OnCloseChestID -= OnChestUpdate;
             RewardTooltip.ins().OnCloseChestID += OnChestUpdate;
         }
         itemId = data["id"];
@@ -302,7 +303,8 @@ public class MyIAPItem : MonoBehaviour
         {
             buyAmount++;
             sold.SetActive(true);
-            iapItemInfo.gameObject.SetActive(false);
+            if (iapItemInfo != null)
+                iapItemInfo.gameObject.SetActive(false);
         }
     }
 
@@ -314,13 +316,16 @@ public class MyIAPItem : MonoBehaviour
             UpdateState();
             // iBuyLimit 0 means no cap. Otherwise free and paid together are the cap: free 1 and
             // paid 3 close the panel after the fourth purchase.
-            if (iBuyLimit == 0 || buyAmount < iBuyFree + iBuyLimit)
+            if (iapItemInfo != null)
             {
-                iapItemInfo.SetPrice(buyAmount >= iBuyFree ? iCurrentPrice: 0);
-            }
-            else
-            {
-                iapItemInfo.Close();
+                if (iBuyLimit == 0 || buyAmount < iBuyFree + iBuyLimit)
+                {
+                    iapItemInfo.SetPrice(buyAmount >= iBuyFree ? iCurrentPrice: 0);
+                }
+                else
+                {
+                    iapItemInfo.Close();
+                }
             }
         }
     }
