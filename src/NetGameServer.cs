@@ -39,8 +39,11 @@ public class NetGameServer : NetworkManager
         if (GameRoom == null)
         {
             GameRoom = FindObjectOfType<UnetGameRoom>();
-            Debug.LogError("Game Room property is not set on NetworkManager");
-            return;
+            if (GameRoom == null)
+            {
+                Debug.LogError("Game Room property is not set on NetworkManager");
+                return;
+            }
         }
 
         //Setting Logger's log level
