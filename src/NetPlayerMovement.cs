@@ -209,7 +209,7 @@ public class NetPlayerMovement : NetworkBehaviour
 
     void MoveAnimating(bool moving)
     {
-        if (!playerControl.animator.GetCurrentAnimatorStateInfo(0).IsName("isMoving"))
+        if (!moving || !playerControl.animator.GetCurrentAnimatorStateInfo(0).IsName("isMoving"))
         {
             playerControl.animator.SetBool("isMoving", moving);
         }
