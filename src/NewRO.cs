@@ -12,7 +12,7 @@ public class NewRO : MonoBehaviour
         if (Input.touchCount > 0)
         {
             // Touches over UI are ignored, so pressing buttons or a joystick never rotates.
-            if (EventSystem.current.IsPointerOverGameObject())
+            if (EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId))
                 return;
             Ray ray = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
             RaycastHit hit;
