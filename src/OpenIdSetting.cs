@@ -13,6 +13,8 @@ public class OpenIdSetting : MonoBehaviour
     public GameObject panel_Character;
     private RectTransform character_One;
     private RectTransform character_Two;
+    private Vector2 one_AnchorMin, one_AnchorMax, one_Pivot;
+    private Vector2 two_AnchorMin, two_AnchorMax, two_Pivot;
 
     [Space(10)]
     public GameObject panel_OpenId;
@@ -45,6 +47,12 @@ public class OpenIdSetting : MonoBehaviour
         // Requires panel_Character's first two children to carry RectTransforms.
         character_One = panel_Character.transform.GetChild(0).GetComponent<RectTransform>();
         character_Two = panel_Character.transform.GetChild(1).GetComponent<RectTransform>();
+        one_AnchorMin = character_One.anchorMin;
+        one_AnchorMax = character_One.anchorMax;
+        one_Pivot = character_One.pivot;
+        two_AnchorMin = character_Two.anchorMin;
+        two_AnchorMax = character_Two.anchorMax;
+        two_Pivot = character_Two.pivot;
     }
 
     
@@ -93,6 +101,12 @@ public class OpenIdSetting : MonoBehaviour
             character_Two.DOPause();
             character_One.localScale = Vector3.one;
             character_Two.localScale = Vector3.one;
+            character_One.anchorMin = one_AnchorMin;
+            character_One.anchorMax = one_AnchorMax;
+            character_One.pivot = one_Pivot;
+            character_Two.anchorMin = two_AnchorMin;
+            character_Two.anchorMax = two_AnchorMax;
+            character_Two.pivot = two_Pivot;
             character_One.anchoredPosition3D = new Vector3(-500, 188);
             character_Two.anchoredPosition3D = new Vector3(500, 163);
         }

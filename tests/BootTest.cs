@@ -38,6 +38,8 @@ public class BootTest
 
             run.Run("call OpenIdSetting.Logout", "call OpenIdSetting.AgreeService");
             Assert.True(login.panel_OpenId.activeSelf);
+            // The cover characters go back to their places beside the panel, not off the screen's corners.
+            Assert.Equal(new Vector2(0.5f, 0.5f), login.panel_Character.transform.GetChild(0).GetComponent<RectTransform>().anchorMin);
             HostRun.Web("exSetUserVote?User=127.0.0.1&Vote=10003");
             run.Run("call OpenIdSetting.GuestLogin");
             Assert.EndsWith("/privacy", OptionSetting.ins().LoadWeb.webView.URL);
