@@ -82,7 +82,7 @@ public class PlayerAnim : MonoBehaviour
         {
             // Value 0 only stops movement, but it still sets resultAction and so freezes later
             // updates.
-            case 0: MoveAction(false); 
+            case 0: anim.SetBool("isMoving", false); 
                 break;
             case 1: Debug.Log("Win");
                 anim.SetInteger("Result", 1);
