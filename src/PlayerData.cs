@@ -231,8 +231,8 @@ public class PlayerData : MonoBehaviour
 			}
 			else
 			{
-                // P effects skip the ContainsKey check. A buff effect id repeated on the same
-                // actor makes Dictionary.Add throw.
+                // P effects are checked in LoadPSkill, and a buff effect id already loaded on the
+                // same actor reuses the first object.
                 if (skills[i].buff_1_effect_id != "0")
                     LoadPSkill(skills[i].buff_1_effect_id, skills[i].play_position, skills[i].buff_1_target);
 
@@ -257,10 +257,10 @@ public class PlayerData : MonoBehaviour
             if (buffTarget == 2)
             {
                 // During setup the target may not exist yet, and then the effect is skipped.
-                if (playerControl.targetControl != null)
+                if (playerControl.targetControl != null && !playerControl.targetControl.data.skillFX.ContainsKey(effectId))
                     InstantiateFX(particlePrefab, playerControl.targetControl, pos, effectId);
             }
-            else
+            else if (!playerControl.data.skillFX.ContainsKey(effectId))
                 InstantiateFX(particlePrefab, playerControl, pos, effectId);
         }
     }
