@@ -883,6 +883,10 @@ public class PlayerManager : MonoBehaviour
 
     public void UpdateSkillExp(SkillItem ski)
     {
+        if (skills.Count == 0)
+        {
+            UserSkill(ski);
+        }
         for (int i = 0; i < skills.Count; i++)
         {
             if (skills[i].id == ski.id)
@@ -1166,7 +1170,7 @@ public class PlayerManager : MonoBehaviour
 
                         AvatarManager.ins().LoadAvatar(actorBone, avatars[pos]);
                     }
-                    equipAvatars.Insert(i, avatars[pos]);
+                    equipAvatars.Insert(i, usingEquips[i] != 0 ? avatars[pos] : new AvatarItem());
                 }
             }
 
@@ -1220,7 +1224,7 @@ public class PlayerManager : MonoBehaviour
                         avatars[pos].equip = 1;
                         AvatarManager.ins().LoadAvatar(actorBone, avatars[pos]);
                     }
-                    equipAvatars.Insert(i, avatars[pos]);
+                    equipAvatars.Insert(i, usingEquips[i] != 0 ? avatars[pos] : new AvatarItem());
                 }
             }
 
