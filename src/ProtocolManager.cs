@@ -29,6 +29,7 @@ public class ProtocolManager : MonoBehaviour {
     private ArrayList pRequests;
     private ArrayList pProtocols;
     private bool bPingServer;
+    private bool bRequestingZoneData;
     private DateTime dtNextPingServerTime;
     public string strUserID = "userid";
     public string strUserPwd = "userpwd";
@@ -190,6 +191,10 @@ public class ProtocolManager : MonoBehaviour {
     /// </summary>
     private void RequestZoneData()
     {
+        // A lookup already under way on a live login connection is left to finish.
+        if (bRequestingZoneData && pLoginSFS != null && (pLoginSFS.IsConnected || pLoginSFS.IsConnecting)) return;
+        bRequestingZoneData = true;
+
         if (pLoginSFS != null && pLoginSFS.IsConnected)
         {
             StartCoroutine(LoginLoginServer());
@@ -237,7 +242,7 @@ public class ProtocolManager : MonoBehaviour {
     private IEnumerator LoginLoginServer()
     {
         // This is the fallback address. The whoami body replaces it on success, and on a network
-        // error no login request is sent and nothing retries.
+        // error the login goes on with this address.
         strClientIP = Network.player.externalIP;
 
         Debug.Log("Ready to get Client ip.UserID = " + strUserID);
@@ -252,20 +257,20 @@ public class ProtocolManager : MonoBehaviour {
         else
         {
             strClientIP = www.downloadHandler.text;
-            Debug.Log("Get client ip : " + strClientIP);
-            Debug.Log("LoginLoginServer! ACType " + (int) eAccountType + " ,ID " + strUserID);
+        }
+        Debug.Log("Get client ip : " + strClientIP);
+        Debug.Log("LoginLoginServer! ACType " + (int) eAccountType + " ,ID " + strUserID);
 
-            // Machine-ID accounts send strUserPwd as the password. Other account types first trade
-            // it, as a token, for a password through tokenverify.
-            if(eAccountType != AccountType.MACHINE_ID)
-            {
-                StartCoroutine(GetOpenIdPwd());
-            }
-            else
-            {
-                sendLoginRequest(strUserPwd);
-            }
-        }        
+        // Machine-ID accounts send strUserPwd as the password. Other account types first trade
+        // it, as a token, for a password through tokenverify.
+        if(eAccountType != AccountType.MACHINE_ID)
+        {
+            StartCoroutine(GetOpenIdPwd());
+        }
+        else
+        {
+            sendLoginRequest(strUserPwd);
+        }
     }
 
     private IEnumerator GetOpenIdPwd()
@@ -280,6 +285,7 @@ public class ProtocolManager : MonoBehaviour {
         if (www.isNetworkError)
         {
             Debug.Log(www.error);
+            bRequestingZoneData = false;
         }
         else
         {
@@ -352,6 +358,7 @@ public class ProtocolManager : MonoBehaviour {
 
         if (cmd == "gzl2c")
         {
+            bRequestingZoneData = false;
             if (rs == Result.OK)
             {
                 ISFSObject reqObj = resp.GetSFSObject("d");
@@ -479,11 +486,11 @@ public class ProtocolManager : MonoBehaviour {
             return;
         }
 
-        if (this.pZoneSFS != null && this.pZoneSFS.IsConnected)
+        if (this.pZoneSFS != null && this.pZoneSFS.IsConnected && this.pZoneSFS.MySelf != null)
         {
             this.pZoneSFS.Send(new ExtensionRequest(cmd, request.GetRequestData()));
             request.setSendState(true);
-        }else
+        }else if (this.pZoneSFS == null || !(this.pZoneSFS.IsConnected || this.pZoneSFS.IsConnecting))
         {
             ConnectZoneServer();
         }

@@ -30,6 +30,8 @@ namespace Sfs2X
         private readonly object gate = new object();
         private Link link;
         private int sequence;
+        private bool connecting;
+        private SFSUser mySelf;
 
         private class Link
         {
@@ -63,6 +65,24 @@ namespace Sfs2X
             }
         }
 
+        /// <summary>True while Connect is under way (Connect returns when the connection is made or has failed).</summary>
+        public bool IsConnecting
+        {
+            get
+            {
+                lock (gate) return connecting;
+            }
+        }
+
+        /// <summary>The user this client is logged in as: set when the server's LOGIN arrives, null until then and after a disconnect.</summary>
+        public SFSUser MySelf
+        {
+            get
+            {
+                lock (gate) return mySelf;
+            }
+        }
+
         public void AddEventListener(string eventType, EventListenerDelegate listener)
         {
             lock (gate)
@@ -92,6 +112,7 @@ namespace Sfs2X
             }
             Hashtable args = new Hashtable();
             TcpClient client = new TcpClient();
+            lock (gate) connecting = true;
             try
             {
                 if (!client.ConnectAsync(host, port).Wait(ConnectTimeoutMilliseconds))
@@ -112,6 +133,7 @@ namespace Sfs2X
                 args["errorMessage"] = inner.Message;
                 Trace(LogLevel.INFO, "connection to " + host + ":" + port + " failed: " + inner.Message);
             }
+            lock (gate) connecting = false;
             Enqueue(new SFSEvent(SFSEvent.CONNECTION, args));
         }
 
@@ -227,7 +249,9 @@ namespace Sfs2X
                     return;
                 case "login":
                     Trace(LogLevel.DEBUG, "logged in as " + m.GetUtfString("u") + " to zone " + m.GetUtfString("z"));
-                    args["user"] = new SFSUser(m.GetUtfString("u"));
+                    SFSUser user = new SFSUser(m.GetUtfString("u"));
+                    lock (gate) mySelf = user;
+                    args["user"] = user;
                     args["data"] = m.GetSFSObject("p");
                     Enqueue(new SFSEvent(SFSEvent.LOGIN, args));
                     return;
@@ -254,6 +278,7 @@ namespace Sfs2X
             {
                 if (l.Closed) return;
                 l.Closed = true;
+                mySelf = null;
                 Monitor.PulseAll(gate);
             }
             try { l.Client.Close(); } catch (Exception) { }
