@@ -33,7 +33,9 @@ public partial class RankLevelUp: MonoBehaviour, IPointerClickHandler
         if (originalRank < 1 || originalRank > 10 || newRank < 1 || newRank > 10)
         {
             Debug.LogError("Original Rank " + originalRank + ", Variety Rank " + newRank);
-            Close();
+            this.gameObject.SetActive(false);
+            if (cat != null) cat();
+            cat = null;
             return;
         }
 
