@@ -54,9 +54,11 @@ public partial class RoleSelector : MonoBehaviour
         if (go == btn_RotateArea.gameObject)
         {
             isRotating = false;
+            rigid.angularVelocity = Vector3.zero;
             mouseEnd = Input.mousePosition;
-            // A leftward release snaps to the entry after the closest angle, clamped to the last
-            // one. A rightward release snaps to the entry before it, wrapping from 0 to the last.
+            // A leftward release snaps to the entry after the closest angle, wrapping from 360 to
+            // the first step. A rightward release snaps to the entry before it, wrapping from 0 to
+            // the step before 360.
             // At y 95 with 4 roles, left gives 180 and right gives 0.
             if (mouseTouch.x - mouseEnd.x > 0)
             {
@@ -74,7 +76,7 @@ public partial class RoleSelector : MonoBehaviour
                         int calcID = i + 1;
                         if (calcID >= angleList.Count)
                         {
-                            calcID = angleList.Count - 1;
+                            calcID = 1;
                         }
                         nearAngle = angleList[calcID];
                     }
@@ -93,7 +95,7 @@ public partial class RoleSelector : MonoBehaviour
                         int calcID = i - 1;
                         if (calcID < 0)
                         {
-                            calcID = angleList.Count - 1;
+                            calcID = angleList.Count - 2;
                         }
                         nearAngle = angleList[calcID];
                     }
@@ -132,7 +134,7 @@ public partial class RoleSelector : MonoBehaviour
         if (isRotating)
         {
             // Torque follows the pointer's viewport offset since the press and is added every
-            // physics step while held. Angular drag slows the spin after release.
+            // physics step while held. The spin is stopped on release before the snap.
             Vector3 velocity = Camera.main.ScreenToViewportPoint(Input.mousePosition - mouseTouch);
             rigid.angularDrag = turnDrag;
             rigid.AddTorque(velocity.x * turnSpeed * transform.up, ForceMode.VelocityChange);

@@ -27,8 +27,8 @@ public class EventTriggerListenerTest
 
         ExecuteEvents.Execute(area, pointer, ExecuteEvents.pointerUpHandler);
         EngineLoop.Run(1f);
-        // A leftward release snaps on to the next role, at 360 degrees.
-        Assert.True(picker.transform.eulerAngles.y > turned + 20);
+        // A leftward release near 360 degrees snaps on to the next role, past 360 to 90 degrees, and stays there.
+        Assert.Equal(90.0, picker.transform.eulerAngles.y, 2);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }
