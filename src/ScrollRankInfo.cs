@@ -72,13 +72,11 @@ public partial class ScrollRankInfo : MonoBehaviour
             this.RecentWinRate  = float.Parse(RankData["probability"]);
         }
         /// <summary>
-        /// Live values. Only the icon comes from the table; Level is cast to byte.
+        /// Live values. The icon is left empty; Level is cast to byte.
         /// </summary>
         public RankInfo(int Level, int score, int skillCount, int win, float recentWinRate)
         {
-            Dictionary<string, string> RankData = TableManager.ins().get_Rank_Data(Level.ToString());
-
-            this.Icon           = RankData["icon_id"];
+            this.Icon           = null;
             this.Level          = (byte)Level;
             this.Score          = score;
             this.SkillCount     = skillCount;
