@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using InventorySys;
 
 public class SkillManager
@@ -52,39 +53,39 @@ public class SkillManager
         skill.sound_id = int.Parse(skillData["sound_id"]);
 
         //SkillLv
-        skill.force = float.Parse(skillLvInfo["force"]);
+        skill.force = float.Parse(skillLvInfo["force"], CultureInfo.InvariantCulture);
         skill.atk = int.Parse(skillLvInfo["atk"]);
         skill.self_rc = int.Parse(skillLvInfo["self_rc"]);
         skill.target = int.Parse(skillLvInfo["target"]);
         skill.target_ra = int.Parse(skillLvInfo["target_ra"]);
-        skill.cd = float.Parse(skillLvInfo["cd"]);
-        skill.percent = float.Parse(skillLvInfo["percent"]);
-        skill.force_defense = float.Parse(skillLvInfo["force_defense"]);
-        skill.atk_defense = float.Parse(skillLvInfo["atk_defense"]);
+        skill.cd = float.Parse(skillLvInfo["cd"], CultureInfo.InvariantCulture);
+        skill.percent = float.Parse(skillLvInfo["percent"], CultureInfo.InvariantCulture);
+        skill.force_defense = float.Parse(skillLvInfo["force_defense"], CultureInfo.InvariantCulture);
+        skill.atk_defense = float.Parse(skillLvInfo["atk_defense"], CultureInfo.InvariantCulture);
         skill.number_atk = int.Parse(skillLvInfo["number_atk"]);
         skill.ignore_weight = byte.Parse(skillLvInfo["ignore_weight"]);
         skill.angle = int.Parse(skillLvInfo["round_angle"]);
         skill.direction = int.Parse(skillLvInfo["attack_direction"]);
-        skill.radius = float.Parse(skillLvInfo["effective_range"]);
+        skill.radius = float.Parse(skillLvInfo["effective_range"], CultureInfo.InvariantCulture);
         skill.fixed_direction = byte.Parse(skillLvInfo["fixed_direction"]);
         skill.target = int.Parse(skillLvInfo["target"]);
 
         //觸發條件
         skill.trigger = skillLvInfo["trigger"];
-        skill.trigger_value = float.Parse(skillLvInfo["trigger_value"]);
+        skill.trigger_value = float.Parse(skillLvInfo["trigger_value"], CultureInfo.InvariantCulture);
 
         //buff
         skill.buff_id_1 = int.Parse(skillLvInfo["buff_id_1"]);
         skill.buff_1_target = int.Parse(skillLvInfo["buff_1_target"]);
-        skill.buff_1_remain = float.Parse(skillLvInfo["buff_1_remain"]);
+        skill.buff_1_remain = float.Parse(skillLvInfo["buff_1_remain"], CultureInfo.InvariantCulture);
         skill.buff_1_effect_id = skillData["buff_1_effect_id"];
         skill.buff_id_2 = int.Parse(skillLvInfo["buff_id_2"]);
         skill.buff_2_target = int.Parse(skillLvInfo["buff_2_target"]);
-        skill.buff_2_remain = float.Parse(skillLvInfo["buff_2_remain"]);
+        skill.buff_2_remain = float.Parse(skillLvInfo["buff_2_remain"], CultureInfo.InvariantCulture);
         skill.buff_2_effect_id = skillData["buff_2_effect_id"];
         skill.buff_id_3 = int.Parse(skillLvInfo["buff_id_3"]);
         skill.buff_3_target = int.Parse(skillLvInfo["buff_3_target"]);
-        skill.buff_3_remain = float.Parse(skillLvInfo["buff_3_remain"]);
+        skill.buff_3_remain = float.Parse(skillLvInfo["buff_3_remain"], CultureInfo.InvariantCulture);
         skill.buff_3_effect_id = skillData["buff_3_effect_id"];
          
         return skill;

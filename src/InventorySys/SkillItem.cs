@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Sfs2X.Entities.Data;
 using UnityEngine;
 
@@ -107,40 +108,39 @@ namespace InventorySys
             Dictionary<string, string> skill_levelData = TableManager.ins().get_SkillLv_Data(id, lv.ToString());
             if (skill_levelData != null)
             {
-                // The parses use the current culture and throw on empty or malformed cells, which
-                // aborts the constructor.
-                force = float.Parse(skill_levelData["force"]);
+                // The parses throw on empty or malformed cells, which aborts the constructor.
+                force = float.Parse(skill_levelData["force"], CultureInfo.InvariantCulture);
                 atk = int.Parse(skill_levelData["atk"]);
                 self_rc = int.Parse(skill_levelData["self_rc"]);
                 target_ra = int.Parse(skill_levelData["target_ra"]);
-                cd = float.Parse(skill_levelData["cd"]);
-                percent = float.Parse(skill_levelData["percent"]);
-                force_defense = float.Parse(skill_levelData["force_defense"]);
-                atk_defense = float.Parse(skill_levelData["atk_defense"]);
+                cd = float.Parse(skill_levelData["cd"], CultureInfo.InvariantCulture);
+                percent = float.Parse(skill_levelData["percent"], CultureInfo.InvariantCulture);
+                force_defense = float.Parse(skill_levelData["force_defense"], CultureInfo.InvariantCulture);
+                atk_defense = float.Parse(skill_levelData["atk_defense"], CultureInfo.InvariantCulture);
                 number_atk = int.Parse(skill_levelData["number_atk"]);
                 ignore_weight = byte.Parse(skill_levelData["ignore_weight"]);
                 // These table columns are named differently from their fields: round_angle,
                 // attack_direction, effective_range.
                 angle = int.Parse(skill_levelData["round_angle"]);
                 direction = int.Parse(skill_levelData["attack_direction"]);
-                radius = float.Parse(skill_levelData["effective_range"]);
+                radius = float.Parse(skill_levelData["effective_range"], CultureInfo.InvariantCulture);
                 fixed_direction = byte.Parse(skill_levelData["fixed_direction"]);
                 target = int.Parse(skill_levelData["target"]);
                 sound_id = int.Parse(skill_levelData["sound_id"]);
 
                 trigger = skill_levelData["trigger"];
-                trigger_value = float.Parse(skill_levelData["trigger_value"]);
+                trigger_value = float.Parse(skill_levelData["trigger_value"], CultureInfo.InvariantCulture);
                 buff_id_1 = int.Parse(skill_levelData["buff_id_1"]);
                 buff_1_target = int.Parse(skill_levelData["buff_1_target"]);
-                buff_1_remain = float.Parse(skill_levelData["buff_1_remain"]);
+                buff_1_remain = float.Parse(skill_levelData["buff_1_remain"], CultureInfo.InvariantCulture);
                 buff_1_effect_id = skill_data["buff_1_effect_id"];
                 buff_id_2 = int.Parse(skill_levelData["buff_id_2"]);
                 buff_2_target = int.Parse(skill_levelData["buff_2_target"]);
-                buff_2_remain = float.Parse(skill_levelData["buff_2_remain"]);
+                buff_2_remain = float.Parse(skill_levelData["buff_2_remain"], CultureInfo.InvariantCulture);
                 buff_2_effect_id = skill_data["buff_2_effect_id"];
                 buff_id_3 = int.Parse(skill_levelData["buff_id_3"]);
                 buff_3_target = int.Parse(skill_levelData["buff_3_target"]);
-                buff_3_remain = float.Parse(skill_levelData["buff_3_remain"]);
+                buff_3_remain = float.Parse(skill_levelData["buff_3_remain"], CultureInfo.InvariantCulture);
                 buff_3_effect_id = skill_data["buff_3_effect_id"];
 
                 money = long.Parse(skill_levelData["money"]);
