@@ -82,6 +82,8 @@ public class SkillUI : MonoBehaviour
 
     IEnumerator CountCD()
     {
+        // Wait one frame so Start has assigned the UI references.
+        yield return null;
         while (enabled)
         {
             if (!ableDoNextAction && img_CD.fillAmount != 1)
@@ -116,5 +118,6 @@ public class SkillUI : MonoBehaviour
     public void CutCDTime(float percent)
     {
         img_CD.fillAmount = 1;
+        ableDoNextAction = true;
     }
 }
