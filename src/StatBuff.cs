@@ -16,6 +16,7 @@ public class StatBuff : MonoBehaviour
     public string effectId;
     GameObject effectObject;
     private float slowdownValue;
+    private int appliedCount;
 
     
     public void Init(BuffType buffType,float duration, int startTime, int repeatTime, float buffValue, string effectId, PlayerControl playerControl)
@@ -37,10 +38,9 @@ public class StatBuff : MonoBehaviour
 
     void OnDisable()
     {
-        // Cancels the pending ticks and end call and removes the component. The stat reversal in
-        // EndEffect does not run on this path.
-        CancelInvoke();
-        Destroy(this);
+        // Ends the buff through EndEffect, which reverts its changes, cancels the pending calls and
+        // removes the component.
+        EndEffect();
     }
 
     // Activate the effect
@@ -94,20 +94,22 @@ public class StatBuff : MonoBehaviour
             case BuffType.retaliate:
                 break;
             case BuffType.speed:
-                // The change is a fraction of base moveForce, stored so EndEffect removes the same
+                // The change is a fraction of base moveForce, summed so EndEffect removes the same
                 // amount. Base 100 with speed -0.3 adds -30.
-                slowdownValue = target.data.moveForce * buffValue;
-                target.movement.moveForce += slowdownValue;
+                float tickValue = target.data.moveForce * buffValue;
+                slowdownValue += tickValue;
+                target.movement.moveForce += tickValue;
                 break;
         }
+        appliedCount++;
         effectObject.SetActive(true);
     }
 
     // This stops the effect.
     protected virtual void EndEffect()
     {
-        // Only one-shot buffs are reverted. Repeating hp and rage ticks stay applied.
-        if (repeatTime == 0)
+        // Stat changes are reverted once for each applied tick. Hp and rage ticks stay applied.
+        if (appliedCount > 0)
         {
             switch (buffType)
             {
@@ -116,15 +118,15 @@ public class StatBuff : MonoBehaviour
                 case BuffType.rage:
                     break;
                 case BuffType.atk:
-                    target.skill.AddAtk -= buffValue; //Back to default
+                    target.skill.AddAtk -= buffValue * appliedCount; //Back to default
                     break;
                 case BuffType.feeling:
                     break;
                 case BuffType.force:
-                    target.skill.buffForce -= buffValue;//Back to default
+                    target.skill.buffForce -= buffValue * appliedCount;//Back to default
                     break;
                 case BuffType.mass:
-                    target.rigid.mass -= buffValue;
+                    target.rigid.mass -= buffValue * appliedCount;
                     break;
                 case BuffType.friction:
                     break;
@@ -140,6 +142,8 @@ public class StatBuff : MonoBehaviour
                     target.movement.moveForce -= slowdownValue;
                     break;
             }
+            appliedCount = 0;
+            slowdownValue = 0;
         }
 
         effectObject.SetActive(false);
