@@ -178,6 +178,7 @@ public class JSONReader
                 wr.Write(jsonText);
             }
         }
+        text = jsonText;
     }
 }
 
@@ -270,7 +271,7 @@ public class TableManagerJSON
 
     public void set_OwnerSkill(object obj)
     {
-        // Writes the file get_OwnerSkill reads, but does not refresh the text already held in
+        // Writes the file get_OwnerSkill reads and refreshes the text already held in
         // skill.
         skill.SaveAllTable("DefaultData/json/skill", obj);
     }
