@@ -136,7 +136,7 @@ public class OptionSetting : MonoBehaviour {
         StartCoroutine(ListenButtonClick());
     }
 
-    void FixedUpdate()
+    void Update()
     {
         // Escape closes the arena search panel; on Android it also asks to quit, and OK calls
         // QuitGame.

@@ -16,7 +16,7 @@ public class TestTime : MonoBehaviour
         Debug.LogError($"-=-=-=-=-=-=-=-=-=-=--=- start {checkTime}=-=-=-=-=-=-=-=-=-==-=-=-=-=");
     }
 
-    void FixedUpdate()
+    void Update()
     {
 
         Debug.Log(Time.time);
