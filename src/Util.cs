@@ -15,7 +15,7 @@ public class Util
     /// </summary>
     public static void initTimeDist(long unixDate)
     {
-        serverTimedist = DateTime.Now.Ticks - unixDate;
+        serverTimedist = unixDate - DateTime.Now.Ticks;
     }
     public static DateTime GetNowServerTime()
     {
