@@ -644,8 +644,8 @@ public class WarningUI : MonoBehaviour
         int dis = 0,
         string[] btnText = null)
     {
-        // This overload leaves alwaysOn as the last enum call set it, so one of those calls can
-        // keep this dialog from closing.
+        // This overload always shows a box that closes when a button is clicked.
+        this.alwaysOn = false;
         txt_BoxWarning.text = msg;
 
         ShowBoxMessage(Btn, isReverse, dis, btnText);
@@ -778,13 +778,14 @@ public class WarningUI : MonoBehaviour
     /// </summary>
     public void Confirm()
     {
-        // The handler runs before Reset. A handler that opens another box with alwaysOn left false
-        // has that box closed, and its new subscriptions cleared, as soon as it returns.
-        if (OnClickConfirm != null)
-        {
-            OnClickConfirm(); // 執行确认事件
-        }
+        // The handler runs after Reset, so a handler that opens another box keeps that box open
+        // and keeps its new subscriptions.
+        handlerOnClickConfirm handler = OnClickConfirm;
         Reset();
+        if (handler != null)
+        {
+            handler(); // 執行确认事件
+        }
     }
 
     /// <summary>
@@ -792,11 +793,12 @@ public class WarningUI : MonoBehaviour
     /// </summary>
     public void Cancel()
     {
-        if (OnClickCancel != null)
-        {
-            OnClickCancel();
-        }
+        handlerOnClickCancel handler = OnClickCancel;
         Reset();
+        if (handler != null)
+        {
+            handler();
+        }
     }
 
     /// <summary>
