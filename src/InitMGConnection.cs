@@ -231,11 +231,10 @@ public class InitMGConnection : MonoBehaviour
         }, true);
         StartCoroutine(backgroundEnumerator);
 
-        Msf.Client.Auth.LogInAsGuest((successful, loginError) =>
+        Msf.Client.Auth.LogInAsGuest((accountInfo, loginError) =>
         {
-            // The first callback argument is the account info, despite its name; null means the
-            // login failed.
-            if (successful == null)
+            // A null account info means the login failed.
+            if (accountInfo == null)
                 State_FailedToLogIn(loginError);
             else
                 State_LoggedIn(Msf.Client.Auth.AccountInfo.Username);

@@ -57,8 +57,7 @@ public class NetPlayerAnim : NetworkBehaviour {
 
     public override bool OnSerialize (NetworkWriter writer, bool forceAll)
     {
-        bool something = false;
-        return something;
+        return false;
     }
 
     public override void OnDeserialize (NetworkReader reader, bool initialState)

@@ -750,16 +750,16 @@ namespace InventorySys
             {
                 if (ItemsInInventory[i].id == itemID)
                 {
-                    long newTask = ItemsInInventory[i].exp + itemValue;
-                    if (newTask <= ItemsInInventory[i].maxStack)
+                    long newStack = ItemsInInventory[i].exp + itemValue;
+                    if (newStack <= ItemsInInventory[i].maxStack)
                     {
-                        ItemsInInventory[i].exp = newTask;
+                        ItemsInInventory[i].exp = newStack;
                         GameObject _itemInInventory = getItemGameObject(ItemsInInventory[i]);
                         if (_itemInInventory != null)
                         {
                             if (_itemInInventory.GetComponent<ConsumeItem>().duplication != null)
                             {
-                                _itemInInventory.GetComponent<ConsumeItem>().duplication.GetComponent<ItemOnObject>().item.exp = newTask;
+                                _itemInInventory.GetComponent<ConsumeItem>().duplication.GetComponent<ItemOnObject>().item.exp = newStack;
                             }
                         }
                         return true;
