@@ -103,7 +103,7 @@ public class GlobalBuyRewardTimesUI : MonoBehaviour
     }
     private void UpdateGold(long value)
     {
-        updateFund.CountToValue(UpdateFund.Field.Gold, (long)value, 1f, true);
+        updateFund.CountToValue(UpdateFund.Field.Gold, value, 1f, true);
     }
     #endregion
 

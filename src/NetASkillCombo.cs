@@ -129,7 +129,7 @@ public class NetASkillCombo : NetworkBehaviour {
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"Command CmdComboChange called on client.");
+            Debug.LogError("Command CmdComboChange called on client.");
         }
         else
         {
@@ -141,7 +141,7 @@ public class NetASkillCombo : NetworkBehaviour {
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdComboChange called on server.");
+            Debug.LogError("Command function CmdComboChange called on server.");
         }
         else if (isServer)
         {
@@ -165,7 +165,7 @@ public class NetASkillCombo : NetworkBehaviour {
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcShowCombo called on server.");
+            Debug.LogError("RPC RpcShowCombo called on server.");
         }
         else
         {
@@ -177,7 +177,7 @@ public class NetASkillCombo : NetworkBehaviour {
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"RPC Function RpcShowCombo called on client.");
+            Debug.LogError("RPC Function RpcShowCombo called on client.");
         }
         else
         {

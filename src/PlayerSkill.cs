@@ -130,7 +130,7 @@ public class PlayerSkill : MonoBehaviour
         {
             // Created only when A skills exist. CheckCombo reads it, which is why DoNormalSkill
             // returns early on an empty list.
-            aCombo = this.gameObject.AddComponent<ASkillCombo>() as ASkillCombo;
+            aCombo = this.gameObject.AddComponent<ASkillCombo>();
             aCombo.Init(playerControl, playerControl.data.comboTime);
 
             // Looked up by how many A skills are equipped and compared with Random.Range(0, 100),
@@ -568,7 +568,7 @@ public class PlayerSkill : MonoBehaviour
         for (int i = 0; i < skillItems.Count; i++)
         {
             // One PSkill per item. Each one subscribes to its trigger inside Init.
-            PSkill pscript = this.gameObject.AddComponent<PSkill>() as PSkill;
+            PSkill pscript = this.gameObject.AddComponent<PSkill>();
             pscript.Init(playerControl, skillItems[i]);
         }
     }

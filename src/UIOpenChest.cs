@@ -750,7 +750,7 @@ public class UIOpenChest : MonoBehaviour, IPointerClickHandler
                         CustomTimer.Update();
                         // Counts from 0 to the rank change, with the sign taken from the final
                         // value. For -30 the text goes from " - 0" to " - 30".
-                        txt_Score.text = " " + ((int)rankScore < 0 ? "-" : "+") + " " + Mathf.Abs((int)Mathf.Lerp(0, (float)(int)rankScore, CustomTimer.Progress));
+                        txt_Score.text = " " + ((int)rankScore < 0 ? "-" : "+") + " " + Mathf.Abs((int)Mathf.Lerp(0, (int)rankScore, CustomTimer.Progress));
                     }
                 }
                 break;

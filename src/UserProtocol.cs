@@ -494,7 +494,7 @@ public class UserProtocol : BaseProtocol
 			{
 				if (!isSimplify)
 				{
-					PlayerManager.ins().uiOpenChest.SetEnergy(new int?((int)gainedEnergy));
+					PlayerManager.ins().uiOpenChest.SetEnergy(gainedEnergy);
 				}
 				else
 				{
@@ -579,8 +579,7 @@ public class UserProtocol : BaseProtocol
 			ISFSObject progressObj = progressArray.GetSFSObject(j);
 			int progressType = progressObj.GetInt("t");
 			int progress = progressObj.GetInt("p");
-			// Progress arrives as int and is widened to long for the achievement store.
-			AchieveManager.ins().Achievement.SetProgress(progressType, (long)progress);
+			AchieveManager.ins().Achievement.SetProgress(progressType, progress);
 		}
 		AchieveManager.ins().Achievement.Refresh();
 	}
