@@ -84,10 +84,7 @@ public partial class ScrollRankInfo : MonoBehaviour
             this.RecentWinRate  = recentWinRate;
         }
 
-        /// <summary>
-        /// Must match DetailsCount, because both loops walk indices 0-4.
-        /// </summary>
-        public byte Count { get { return 5; } }
+        public byte Count { get { return DetailsCount; } }
         public string Data(int Index)
         {
             switch (Index)
