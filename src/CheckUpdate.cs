@@ -177,7 +177,7 @@ public class CheckUpdate : MonoBehaviour
         }
         else
         { 
-            LoginServerManager.GetInstance().addServer("10.1.1.75", 9933, "LoginServer"); //目前配置所有資料放在Login
+            LoginServerManager.GetInstance().addServer(ConnectionAddr.PrivateSFSIP, ConnectionAddr.PrivateSFSPort, ConnectionAddr.PrivateSFSField); //目前配置所有資料放在Login
         }
     }
 
@@ -190,7 +190,7 @@ public class CheckUpdate : MonoBehaviour
         }
         else
         {
-            OptionSetting.ins().SetPVP("10.1.1.146", 5000);
+            OptionSetting.ins().SetPVP(ConnectionAddr.PrivateGSIP, ConnectionAddr.PrivateGSPort);
         }
     }
 

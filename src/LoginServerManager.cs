@@ -41,7 +41,7 @@ public class LoginServerManager
 		bb.Sort ();
 		if(!CheckUpdate.ins().privateTest)
 		return bb[0] as ServerInfo;
-		return new ServerInfo (0, "10.1.1.75", 9933, "LoginServer");  // test server
+		return new ServerInfo (0, ConnectionAddr.PrivateSFSIP, ConnectionAddr.PrivateSFSPort, ConnectionAddr.PrivateSFSField);  // test server
 	}
 	
 }
