@@ -1,6 +1,7 @@
 using UnityEngine;
 using InventorySys;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class PlayerManager : MonoBehaviour
 {
@@ -1005,30 +1006,30 @@ public class PlayerManager : MonoBehaviour
                 // Copies the stats for the new level from the table. Parse throws if a column is
                 // missing or not numeric, and stats assigned earlier stay changed.
                 skillLvInfo = TableManager.ins().get_SkillLv_Data(skillID.ToString(), skillLevel.ToString());
-                skills[i].force = float.Parse(skillLvInfo["force"]);
+                skills[i].force = float.Parse(skillLvInfo["force"], CultureInfo.InvariantCulture);
                 skills[i].atk = int.Parse(skillLvInfo["atk"]);
                 skills[i].self_rc = int.Parse(skillLvInfo["self_rc"]);
                 skills[i].target = int.Parse(skillLvInfo["target"]);
                 skills[i].target_ra = int.Parse(skillLvInfo["target_ra"]);
-                skills[i].cd = float.Parse(skillLvInfo["cd"]);
-                skills[i].percent = float.Parse(skillLvInfo["percent"]);
+                skills[i].cd = float.Parse(skillLvInfo["cd"], CultureInfo.InvariantCulture);
+                skills[i].percent = float.Parse(skillLvInfo["percent"], CultureInfo.InvariantCulture);
                 skills[i].angle = int.Parse(skillLvInfo["round_angle"]);
                 skills[i].direction = int.Parse(skillLvInfo["attack_direction"]);
                 skills[i].radius = int.Parse(skillLvInfo["effective_range"]);
                 skills[i].trigger = skillLvInfo["trigger"];
-                skills[i].trigger_value = float.Parse(skillLvInfo["trigger_value"]);
+                skills[i].trigger_value = float.Parse(skillLvInfo["trigger_value"], CultureInfo.InvariantCulture);
 
                 skills[i].buff_id_1 = int.Parse(skillLvInfo["buff_id_1"]);
                 skills[i].buff_1_target = int.Parse(skillLvInfo["buff_1_target"]);
-                skills[i].buff_1_remain = float.Parse(skillLvInfo["buff_1_remain"]);
+                skills[i].buff_1_remain = float.Parse(skillLvInfo["buff_1_remain"], CultureInfo.InvariantCulture);
 
                 skills[i].buff_id_2 = int.Parse(skillLvInfo["buff_id_2"]);
                 skills[i].buff_2_target = int.Parse(skillLvInfo["buff_2_target"]);
-                skills[i].buff_2_remain = float.Parse(skillLvInfo["buff_2_remain"]);
+                skills[i].buff_2_remain = float.Parse(skillLvInfo["buff_2_remain"], CultureInfo.InvariantCulture);
 
                 skills[i].buff_id_3 = int.Parse(skillLvInfo["buff_id_3"]);
                 skills[i].buff_3_target = int.Parse(skillLvInfo["buff_3_target"]);
-                skills[i].buff_3_remain = float.Parse(skillLvInfo["buff_3_remain"]);
+                skills[i].buff_3_remain = float.Parse(skillLvInfo["buff_3_remain"], CultureInfo.InvariantCulture);
 
                 MenuUI.ins().panel_Equip.mainInv.UpdateSkill(skills[i]);
                 MenuUI.ins().StartSkillLvUpEffect(skills[i]);

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -72,8 +73,8 @@ public class SkillTestManager : MonoBehaviour
 
     #region 查表
     /// <summary>
-    /// Every column read below must exist and be well formed. A missing key throws, Enum.Parse
-    /// rejects unknown type names, and the Parse calls use the current culture's number format.
+    /// Every column read below must exist and be well formed. A missing key throws, and Enum.Parse
+    /// rejects unknown type names.
     /// </summary>
     private void ReadAllSkill()
     {
@@ -87,12 +88,12 @@ public class SkillTestManager : MonoBehaviour
             tmpskillItem.id = tmpAllSkill["id"];
             tmpskillItem.name = tmpAllSkill["name"];
             tmpskillItem.type = (ItemType)System.Enum.Parse(typeof(ItemType), tmpAllSkill["type"]);
-            tmpskillItem.force = float.Parse(tmpAllSkill["force"]);
+            tmpskillItem.force = float.Parse(tmpAllSkill["force"], CultureInfo.InvariantCulture);
             tmpskillItem.atk = int.Parse(tmpAllSkill["atk"]);
             tmpskillItem.self_rc = int.Parse(tmpAllSkill["self_rc"]);
             tmpskillItem.target = int.Parse(tmpAllSkill["target"]);
             tmpskillItem.target_ra = int.Parse(tmpAllSkill["target_ra"]);
-            tmpskillItem.cd = float.Parse(tmpAllSkill["cd"]);
+            tmpskillItem.cd = float.Parse(tmpAllSkill["cd"], CultureInfo.InvariantCulture);
             skillItems.Add(tmpskillItem);
         }
     }
@@ -375,14 +376,14 @@ public class SkillTestManager : MonoBehaviour
                 tmpskillItem.id = tmpSkill["id"];
                 tmpskillItem.name = tmpSkill["name"];
                 tmpskillItem.type = (ItemType)System.Enum.Parse(typeof(ItemType), tmpSkill["type"]);
-                tmpskillItem.force = float.Parse(tmpSkill["force"]);
+                tmpskillItem.force = float.Parse(tmpSkill["force"], CultureInfo.InvariantCulture);
                 tmpskillItem.atk = int.Parse(tmpSkill["atk"]);
                 tmpskillItem.self_rc = int.Parse(tmpSkill["self_rc"]);
                 tmpskillItem.target = int.Parse(tmpSkill["target"]);
                 tmpskillItem.target_ra = int.Parse(tmpSkill["target_ra"]);
-                tmpskillItem.cd = float.Parse(tmpSkill["cd"]);
+                tmpskillItem.cd = float.Parse(tmpSkill["cd"], CultureInfo.InvariantCulture);
                 tmpskillItem.trigger = tmpSkill["trigger"];
-                tmpskillItem.trigger_value = float.Parse(tmpSkill["trigger_value"]);
+                tmpskillItem.trigger_value = float.Parse(tmpSkill["trigger_value"], CultureInfo.InvariantCulture);
                 tmpskillItem.buff_id_1 = int.Parse(tmpSkill["buff_id_1"]);
                 tmpskillItem.buff_1_target = int.Parse(tmpSkill["buff_1_target"]);
                 tmpskillItem.buff_1_remain = int.Parse(tmpSkill["buff_1_remain"]);
