@@ -97,18 +97,18 @@ public class ScrollCharInfo:MonoBehaviour
         if (PVPTotal == 0) PVPTotal = 1;
         attr.DisplayAttributeLabel(TitleContent(5), ((float)DataInfo.PVP_Win / (float)PVPTotal).ToString("#0.0%"));
         // The recent fight count is recent wins plus recent losses.
-        attr.DisplayAttributeLabel(TitleContent(6), (DataInfo.PVP_RecentWin + DataInfo.PVP_RecentLose).ToString());
         int RecentTotal = DataInfo.PVP_RecentWin + DataInfo.PVP_RecentLose;
+        attr.DisplayAttributeLabel(TitleContent(6), RecentTotal.ToString());
+        Dictionary<string, string> Rank = TableManager.ins().get_Rank_Data(DataInfo.Rank.ToString());
         // As in PlayerManager.RecentWinRate, the rate shows 0 until the recent fights reach the
         // probability_limit of the displayed rank.
-        bool RecentCounted = RecentTotal > 0 && RecentTotal >= int.Parse(TableManager.ins().get_Rank_Data(DataInfo.Rank.ToString())["probability_limit"]);
+        bool RecentCounted = RecentTotal > 0 && RecentTotal >= int.Parse(Rank["probability_limit"]);
         attr.DisplayAttributeLabel(TitleContent(7), (RecentCounted ? (float)DataInfo.PVP_RecentWin / (float)RecentTotal : 0f).ToString("#0.0%"));
         attr.DisplayAttributeLabel(TitleContent(8), DataInfo.PVF_Win.ToString());
         int PVFTotal = DataInfo.PVF_Win + DataInfo.PVF_Lose;
         // Same zero guard as the PVP rate above.
         if (PVFTotal == 0) PVFTotal = 1;
         attr.DisplayAttributeLabel(TitleContent(9), ((float)DataInfo.PVF_Win / (float)PVFTotal).ToString("#0.0%"));
-        Dictionary<string, string> Rank = TableManager.ins().get_Rank_Data(DataInfo.Rank.ToString());
         attr.DisplayAttributeLabel(TitleContent(10), Rank["rank_name"]);
         attr.DisplayAttributeLabel(TitleContent(11), DataInfo.SkillCount.ToString());
         attr.DisplayAttributeLabel(TitleContent(12), DataInfo.Guild);
