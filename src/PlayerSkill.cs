@@ -185,10 +185,10 @@ public class PlayerSkill : MonoBehaviour
         {
             if (hit.collider.tag == "Enemy" || hit.collider.tag == "Player")
             {
+                hitControl = hit.collider.GetComponent<PlayerControl>();
+
                 if (OnAttack != null)
                     OnAttack(hitControl, HitType.Normal);
-
-                hitControl = hit.collider.GetComponent<PlayerControl>();
 
                 // Example: force 10 with buffForce 0.2 gives 12. Unlike B skills, this push is not
                 // reduced by the target's force defence.
@@ -495,7 +495,8 @@ public class PlayerSkill : MonoBehaviour
 
     public void GrabEnd(float damage = 0, float delay = 0)
     {
-        playerControl.movement.beenGrabed = false;
+        if (hitTarget != null)
+            hitTarget.GetComponent<PlayerMovement>().beenGrabed = false;
 
         startGrabTarget = false;
         inGrabbingMode = false;

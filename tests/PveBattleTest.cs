@@ -45,8 +45,13 @@ public class PveBattleTest
             PlayerControl foe = GameManagerAdv.ins().enemys[0].GetComponent<PlayerControl>();
             Assert.Equal("10003", foe.GetComponent<ActorAI>().EnemyID);
             Assert.Equal("Mori Kenta", foe.data.name);
+            // The player's blows tell their listeners whom they hit.
+            var hit = new System.Collections.Generic.List<PlayerControl>();
+            GameManagerAdv.ins().playerControl.skill.OnAttack += (target, type) => hit.Add(target);
 
             FightToRingOut(toward: true);
+            Assert.NotEmpty(hit);
+            Assert.All(hit, target => Assert.Same(foe, target));
             var battle = Host.Servers.SmartFox.RequestsOf("vbc2z")[0].Params;
             Assert.Equal(10003, battle.GetInt("e"));
             Assert.True(battle.GetSFSObject("b").GetBool("w"));
