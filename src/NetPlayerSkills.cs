@@ -138,6 +138,7 @@ public class NetPlayerSkills : NetworkBehaviour
 
         skill.force                 = System.Single.Parse(skillLvInfo["force"]);
         skill.atk                   = System.Int32.Parse(skillLvInfo["atk"]);
+        skill.self_rc               = System.Int32.Parse(skillLvInfo["self_rc"]);
         skill.ignore_weight         = System.Byte.Parse(skillLvInfo["ignore_weight"]);
         skill.target_ra             = System.Int32.Parse(skillLvInfo["target_ra"]);
         skill.number_atk            = System.Int32.Parse(skillLvInfo["number_atk"]);

@@ -74,6 +74,9 @@ public class PvpTest
                 // The phone is held level until the round plays.
                 run.Run("tilt 0 0 -1", Fight, "opponent 10003 10001");
                 NetPlayerController me = MSFServerManager.ins().localPlayer, second = me.target;
+                int rageChanges = 0, blows = 0;
+                me.hpNRage.OnRageVariety += () => rageChanges++;
+                me.skill.OnAttack += (target, type) => { if (type == HitType.Normal) blows++; };
 
                 // The player moves once the round plays (before it, a push out of the ring would end the match before any blow).
                 Assert.True(EngineLoop.RunUntil(() => BattleSetup.ins().GameState == GAMESTATES.GAMESTATE_PLAYING, 15f));
@@ -93,6 +96,9 @@ public class PvpTest
                 HUDUI hud = GameUI.ins().Panel_HUD;
                 Assert.True(second.hpNRage.health < second.hpNRage.maxHealth);
                 Assert.Equal(second.hpNRage.health, hud.targetHp.value);
+                // Each swing gathers collisionRageAdd, and each blow that lands its A skill's self_rc (15 for 10101 and 10102).
+                Assert.True(blows > 0);
+                Assert.Equal(BattleSetup.collisionRageAdd * (rageChanges - blows) + 15 * blows, me.hpNRage.ragePoint);
                 Assert.Equal(me.hpNRage.ragePoint, hud.localRage.value);
                 Assert.Equal(match, Host.Servers.Web.Logs.Count);
                 Assert.Equal(10001, Host.Servers.Web.Logs[match - 1].Winner);
