@@ -11,6 +11,7 @@ public class ServerInfo:IComparable
     private string strLoginZoneName = String.Empty;
     private int iServerState = STATE_PERFECT; 
     private static Random RandomSeed = new Random();
+    private int iRandomOrder = RandomSeed.Next(0, 100);
      
 
     public ServerInfo(string host, int port, string zone)
@@ -78,15 +79,9 @@ public class ServerInfo:IComparable
         }
         else
         {
-            int randmonVal = RandomSeed.Next(0, 100); // 0~99
-            if (randmonVal > 50)
-            {
-                return 1;
-            }
-            else
-            {
-                return -1;
-            }
+            // Servers of the same state keep the random order drawn for each one, so a sort
+            // always sees the same answer for the same pair.
+            return iRandomOrder.CompareTo(serverInfo.iRandomOrder);
         }
     }
 }

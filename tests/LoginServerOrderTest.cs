@@ -17,4 +17,19 @@ public class LoginServerOrderTest
         servers.Sort();
         Assert.Equal(new[] { 1, 2, 0 }, new[] { ((ServerInfo)servers[0]).getIndex(), ((ServerInfo)servers[1]).getIndex(), ((ServerInfo)servers[2]).getIndex() });
     }
+
+    /// <summary>Servers in the same state come in a random order that holds through a sort: a server ties with itself, and two
+    /// others compare the same way each time, and the opposite way round.</summary>
+    [Fact]
+    public void ServersInTheSameStateCompareTheSameWayEachTime()
+    {
+        ServerInfo a = new ServerInfo(0, "127.0.0.1", 9933, "a"), b = new ServerInfo(1, "127.0.0.1", 9934, "b");
+        Assert.Equal(0, a.CompareTo(a));
+        int first = a.CompareTo(b);
+        for (int i = 0; i < 20; i++)
+        {
+            Assert.Equal(first, a.CompareTo(b));
+            Assert.Equal(-first, b.CompareTo(a));
+        }
+    }
 }
