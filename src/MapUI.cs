@@ -193,8 +193,10 @@ public class MapUI : MonoBehaviour {
         stages[stageID].DOScale(new Vector3(1.45f, 1.45f, 1), 0.5f);
         if (isShowEnemyInfo) {
             int num = OptionSetting.ins().levelNum;
-            // ShowBattlePrepare indexes levelInfo, so this needs GetLevelInfo to return a non-null
-            // dictionary for that slot.
+            // GetLevelInfo reads this stage's warning, which OpenLevel sets. ShowBattlePrepare
+            // indexes levelInfo, so this needs GetLevelInfo to return a non-null dictionary for
+            // that slot.
+            OpenLevel();
             ShowBattlePrepare(num, GetLevelInfo(num));
         }
     }
