@@ -195,7 +195,8 @@ public class FightOptionUI : MonoBehaviour
         gameObject.GetComponent<RectTransform>().DOAnchorPos3D(Vector3.zero, 0.3f).SetUpdate(true);
         isActive = false;
 
-        panel_Shield.gameObject.SetActive(false);
+        if (panel_Shield != null)
+            panel_Shield.gameObject.SetActive(false);
         // After closing, the pause button is shown only in PVE.
         btn_PauseResume.gameObject.SetActive(OptionSetting.ins().battleState == BattleState.PVE);
         btn_PauseResume.image.sprite = img_Pause;
