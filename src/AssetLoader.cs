@@ -152,7 +152,6 @@ public class AssetLoader : MonoBehaviour
     {
         Dictionary<string, Sprite> dictionary = new Dictionary<string, Sprite>();
         UnityEngine.Object assetBundle = updater.LoadAssetBundle("iconui/" + folderName, true);
-        updater.DestroyAssetBundle("iconui/" + folderName, false);
         return assetBundle;
     }
 
