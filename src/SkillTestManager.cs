@@ -68,7 +68,10 @@ public class SkillTestManager : MonoBehaviour
         // on load.
         Application.targetFrameRate = 60;
         FloatingTextController.Initialize();
+        panel_Fight = GameUI.ins().Panel_Fight.GetComponent<FightUI>();
+        panel_Result = GameUI.ins().Panel_Result.transform;
         SpawnAllActors();
+        countEnemyInArena = enemys.Count;
     }
 
     #region 查表

@@ -8,7 +8,7 @@ public class SkillTestSceneTest
     /// From the host's start with --skilltest: SkillLoader patches and reads the tables, the manager spawns the player and the enemy
     /// with its AI. The panel sets the force and the enemy's mass; Fight lets the player walk up to the enemy (tilt), the
     /// counter-attack pushes the enemy back, and Reset puts both on their spawn points. The enemy's mode and the view are chosen by
-    /// taps on their drop-downs' items: an active enemy walks, and pushed out of the ring its round ends; the top-down view puts up its
+    /// taps on their drop-downs' items: an active enemy walks, and pushed out of the ring the player wins; the top-down view puts up its
     /// walls. A damage pop-up goes back to its pool.
     /// </summary>
     [Fact]
@@ -37,13 +37,14 @@ public class SkillTestSceneTest
             Assert.False(player.GetComponent<PlayerMovement>().enabled);
             Assert.Contains("btn_Reset/tx_ResetNFight: Fight", run.Output.ToString());
 
-            // The enemy, active, walks; pushed out of the ring, its round ends.
+            // The enemy, active, walks; pushed out of the ring, he loses and the player wins.
             run.Run("click Canvas_SkillTest/dropdownAP", "click Canvas_SkillTest/dropdownAP/Dropdown List/Item 1: Active",
                     "click Canvas_SkillTest/btn_Reset", "wait 1");
             Assert.True(Vector3.Distance(test.ePos[0].position, enemy.position) > 1f);
             run.Run("type Canvas_SkillTest/input_ForceValue 30", "type Canvas_SkillTest/input_MassValue 0.5", "click Canvas_SkillTest/btn_Reset",
                     "click Canvas_SkillTest/btn_Reset", "tilt 0 1 -1", "wait 0.5", "tilt 0 0 -1", "click Canvas_SkillTest/btn_Skill", "wait 3");
             Assert.Equal(2, enemy.GetComponent<PlayerControl>().anim.anim.GetInteger("Result"));
+            Assert.Equal(Localization.ins().Get_Text("victory"), GameUI.ins().Panel_Result.tx_Result.text);
 
             run.Run("click Canvas_SkillTest/dropdownView", "click Canvas_SkillTest/dropdownView/Dropdown List/Item 1: Top Down");
             Assert.True(Object.FindObjectOfType<SkillTestUI>().tdLimit.activeSelf);
